@@ -59,6 +59,16 @@ namespace foam_cswrapper // FoamFormat
         Json2FoamTypeInfoMax,
     }
 
+    /// <summary>
+    /// Socket-layer results of FoamInit, FoamReInit and FoamUseSnfs. ESOCK_FLG_DOT_CONS reports a
+    /// socket layer that was already started; its value lies in the socket block after the FecWsa
+    /// codes, where no FecErr code stands.
+    /// </summary>
+    public enum FOAM_SOCKET_ERRORS
+    {
+        ESOCK_FLG_DOT_CONS = 14847
+    }
+
     public enum FOAMTOSTRING_MODE
 	{
 		Default,			// Indented Foam format
