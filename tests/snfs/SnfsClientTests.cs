@@ -58,10 +58,9 @@ namespace BrareMex.Tests.Snfs
                 Assert.Equal("R", r);
                 Assert.False(local.Mount(dir, NewAlias()));
 
-                string alias = local.Alias;
                 Assert.True(local.UMount());
                 Assert.Null(local.Alias);
-                Assert.False(new CsSnfsClient { Alias = alias }.UMount());
+                Assert.False(local.ReadTextFile("local.txt", out l));
             }
             Directory.Delete(Path.Combine(Exports(), export), true);
         }
