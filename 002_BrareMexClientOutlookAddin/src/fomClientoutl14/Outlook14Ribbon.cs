@@ -341,7 +341,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                         return OMClientAddin_Globals.g_Settings.NoAutoFindEmailInspector;
                     }
                 case "mnuVoiceToMyPhone":
-                case "btnPlayVoiceMsg":
+                case "btnPlayVoice":
                 case "btnToMyPhone":
                     if (!string.IsNullOrWhiteSpace(OMClientAddin_Globals.g_Settings.FmsrvServer))
                     {
@@ -534,6 +534,15 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                     OMClientAddin.g_Ribbon.InvalidateControl("btnPlayVoice");
                     break;
                 }
+                case "btnFindNumbers":
+                    {
+                        OutlookExplorerUI OutlookUi = GetExplorer(control);
+                        if (OutlookUi != null)
+                        {
+                            OutlookUi.FindNumbers();
+                        }
+                        break;
+                    }
                 case "btnToMyPhone":
                     {
                         OMClientAddin_Globals.g_log.Log(Level.Debug, "OutlookExplorer To My Phone Clicked");
@@ -618,6 +627,10 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                 case "btnSettingsClientAddin":
                 {
                     return OMClientAddin_Resources.ResourceManager.GetString("Settings");
+                }
+                case "btnFindNumbers":
+                {
+                    return OMClientAddin_Resources.ResourceManager.GetString("FindNumbers");
                 }
                 case "mnuVoiceToMyPhone":
                 {
