@@ -113,9 +113,9 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
       Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): start ");
 
       String assemblyLocation = this.GetType().Assembly.Location;
-      // The manifest is expected beside this assembly; the path is cut at the last backslash of
-      // the assembly location.
-      String ManifestPath = assemblyLocation.Substring(0, assemblyLocation.LastIndexOf(@"\")) + @"\oblaVan.vsto";
+      // The manifest is expected beside this assembly, in the assembly's folder (C:\App\x.dll gives
+      // C:\App\oblaVan.vsto).
+      String ManifestPath = Path.Combine(Path.GetDirectoryName(assemblyLocation), "oblaVan.vsto");
       String AddInName = "oblaVan";
 
       Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): ManifestPath = " + ManifestPath);
@@ -276,7 +276,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
       String AddInName = "oblaVan";
 
       String assemblyLocation = this.GetType().Assembly.Location;
-      String ManifestPath = assemblyLocation.Substring(0, assemblyLocation.LastIndexOf(@"\")) + @"\oblaVan.vsto";
+      String ManifestPath = Path.Combine(Path.GetDirectoryName(assemblyLocation), "oblaVan.vsto");
       Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): ManifestPath = " + ManifestPath);
 
       if (arg_bAllUsers)

@@ -113,10 +113,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
             Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): start ");
 
             String AssemblyLocation = this.GetType().Assembly.Location;
-            // The manifest is expected beside the installer assembly. LastIndexOf("\\") cuts the
-            // path to its folder; for example, C:\App\x.dll becomes C:\App\valviNex.vsto.
-            String ManifestPath = AssemblyLocation.Substring(0, AssemblyLocation.LastIndexOf("\\"))
-                + @"\valviNex.vsto";
+            // The manifest is expected beside the installer assembly. Path.GetDirectoryName gives
+            // its folder; for example, C:\App\x.dll becomes C:\App\valviNex.vsto.
+            String ManifestPath = Path.Combine(Path.GetDirectoryName(AssemblyLocation),
+                "valviNex.vsto");
 
             /* OK: Outlook 16 AddIn name */
             String AddinName = "valviNex";
@@ -269,8 +269,8 @@ namespace BrareMex.Client.OutlookAddin.valviNex
             String AddinName = "valviNex";
 
             String AssemblyLocation = this.GetType().Assembly.Location;
-            String ManifestPath = AssemblyLocation.Substring(0, AssemblyLocation.LastIndexOf("\\"))
-                + @"\valviNex.vsto";
+            String ManifestPath = Path.Combine(Path.GetDirectoryName(AssemblyLocation),
+                "valviNex.vsto");
             Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): ManifestPath = " + ManifestPath);
 
             if (arg_bAllUsers)
