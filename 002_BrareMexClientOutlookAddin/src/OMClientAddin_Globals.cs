@@ -14,12 +14,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
-using EvreRo.UnifiedMessaging.Interfaces.Fax;
-using EvreRo.UnifiedMessaging.Interfaces.Voxing;
-using EvreRo.UnifiedMessaging.MAPI.DataAccess;
 using NSpring.Logging;
-
-using EvreRo.UnifiedMessaging.Client;
 
 namespace BrareMex.Client.OutlookAddin
 {
@@ -746,7 +741,7 @@ namespace BrareMex.Client.OutlookAddin
             g_pipeFaxSender.Dispose();
 
             g_log.Log(Level.Info, "Cleanup TempVox Directory");
-            EvreRo.UnifiedMessaging.Interfaces.Voxing.Voxing.CleanupTempVox();
+            Voxing.CleanupTempVox();
 
             g_log.Log(Level.Info, "Release call handling Dummy window");
             if (g_frmDummy != null)

@@ -18,7 +18,6 @@ namespace BrareMex.Client.OutlookAddin
     using Microsoft.Office.Interop.Outlook;
 
     using NSpring.Logging;
-    using nspring_cswrapper;
 
     using foam_cswrapper;
 

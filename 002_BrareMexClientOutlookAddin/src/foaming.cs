@@ -939,11 +939,11 @@ namespace BrareMex.Client.OutlookAddin {
                 IntPtr l_index = IntPtr.Zero;
                 FOAM_DATA_TYPE found_type = fData.getFirstElement(ref lpsz_elem_nam, ref l_index);
                 int error = 0;
-                while (found_type != FOAM_DATA_TYPE.FOAM_DATA_NONE)
+                while (found_type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
                     // Only sub-units are sets. Plain values at the top level of the file are
                     // skipped.
-                    if (found_type == FOAM_DATA_TYPE.FOAM_DATA_SUBUNIT)
+                    if (found_type == FOAM_DATA_TYPE.FoamTypeDataUnit)
                     {
                         var sSubUnit = new CsFoamDataUnit(fData.getSubUnit(lpsz_elem_nam, 0));
                         if (sSubUnit.isData())

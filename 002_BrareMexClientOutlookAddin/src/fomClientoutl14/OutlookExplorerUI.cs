@@ -49,6 +49,15 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14 {
         #endregion events
 
         /// <summary>
+        /// Wraps the explorer window and follows its selection.
+        /// </summary>
+        internal OutlookExplorerUI(Microsoft.Office.Interop.Outlook.Explorer explorer) {
+            m_oeOutlookExplorer = explorer;
+            ((ExplorerEvents_10_Event)m_oeOutlookExplorer).SelectionChange += OutlookExplorerWindow_SelectionChange;
+            Attach();
+        }
+
+        /// <summary>
         /// Marks loading as complete before the attach check, so SelectedItem starts answering
         /// after the first selection event even when the explorer is not attached yet.
         /// </summary>

@@ -431,6 +431,89 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
         }
         #endregion
 
+        /// <summary>
+        /// Wraps the inspector's window and item: hooks their events and prepares the number
+        /// search. The search starts when the item opens (Attach).
+        /// </summary>
+        internal OutlookInspectorUI(Microsoft.Office.Interop.Outlook.Inspector inspector)
+        {
+            m_oiOutlookInspector = inspector;
+            m_objCurrentItem = inspector.CurrentItem;
+            m_oMail = m_objCurrentItem as MailItem;
+            m_bIsMail = m_oMail != null;
+            m_bIsNewMail = m_bIsMail && !m_oMail.Sent;
+            m_bIsVoxMessage = Voxing.IsVoiceMessage(m_objCurrentItem);
+            if (m_bIsMail)
+                m_iRcpCount = m_oMail.Recipients.Count;
+            m_lstFaxItems = new List<string>();
+            m_lstSmsItems = new List<string>();
+
+            m_bwFindNumbers = new OutlookBackgroundWorker();
+            m_bwFindNumbers.WorkerSupportsCancellation = true;
+            m_bwFindNumbers.WorkerReportsProgress = true;
+            m_bwFindNumbers.DoWork += new DoWorkEventHandler(bwFindNumbers_DoWork);
+            m_bwFindNumbers.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bwFindNumbers_RunWorkerCompleted);
+            m_bwFindNumbers.ProgressChanged += new ProgressChangedEventHandler(bwFindNumbers_ProgressChanged);
+
+            HookEvents(true);
+        }
+
+        private void HookEvents(bool bHook)
+        {
+            ItemEvents_10_Event itemEvents = m_objCurrentItem as ItemEvents_10_Event;
+            InspectorEvents_10_Event windowEvents = (InspectorEvents_10_Event)m_oiOutlookInspector;
+            if (bHook)
+            {
+                if (itemEvents != null)
+                {
+                    itemEvents.Send += itemEvents_Send;
+                    itemEvents.BeforeCheckNames += itemEvents_BeforeCheckNames;
+                    itemEvents.PropertyChange += itemEvents_PropertyChange;
+                    itemEvents.Open += itemEvents_Open;
+                    itemEvents.Forward += OMClientAddin_Globals.VoiceMessage_Forward;
+                }
+                windowEvents.PageChange += OutlookWindow_PageChange;
+                windowEvents.Close += OutlookWindow_Close;
+            }
+            else
+            {
+                if (itemEvents != null)
+                {
+                    itemEvents.Send -= itemEvents_Send;
+                    itemEvents.BeforeCheckNames -= itemEvents_BeforeCheckNames;
+                    itemEvents.PropertyChange -= itemEvents_PropertyChange;
+                    itemEvents.Open -= itemEvents_Open;
+                    itemEvents.Forward -= OMClientAddin_Globals.VoiceMessage_Forward;
+                }
+                windowEvents.PageChange -= OutlookWindow_PageChange;
+                windowEvents.Close -= OutlookWindow_Close;
+            }
+        }
+
+        /// <summary>
+        /// The window closes: its events are unhooked, so that the item, if opened again, is
+        /// served by the new window's wrapper only.
+        /// </summary>
+        private void OutlookWindow_Close()
+        {
+            HookEvents(false);
+            if (Close != null)
+                Close(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Runs once per window; starts the number search unless it is left to the find button.
+        /// </summary>
+        internal void Attach()
+        {
+            if (m_bAttached)
+                return;
+            OMClientAddin_Globals.g_log.Log(Level.Debug, "OutlookInspector Attach()");
+            m_bAttached = true;
+            if (!OMClientAddin_Globals.g_Settings.NoAutoFindEmailInspector)
+                FindNumbers();
+        }
+
         internal void Attach(Microsoft.Office.Core.IRibbonUI rib)
         {
             this.m_ribbon = rib;
