@@ -3942,7 +3942,7 @@ namespace foam_cswrapper
                     CsFec.DisplayError(e);
                 // just display...
             }
-            if (arg_piErrStore == 0)
+            if (returnValue == null || returnValue.Length == 0)
             {
                 return (arg_sDefault);
             }
@@ -4014,7 +4014,7 @@ namespace foam_cswrapper
                     CsFec.DisplayError(e);
                 // just display...
             }
-            if (arg_piErrStore == 0)
+            if (returnValue == null || returnValue.Length == 0)
             {
                 return (arg_sDefault);
             }
@@ -6368,83 +6368,84 @@ namespace foam_cswrapper
                                 {
                                     setBool(strippedarg_sMemberName,
                                         arg_roSource.getBool(strippedarg_sMemberName,
-                                        false, ref (retc), arg_iFuzzyIndex));
+                                        false, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeChar:
                                 {
                                     setChar(strippedarg_sMemberName,
                                         arg_roSource.getChar(strippedarg_sMemberName,
-                                        ' ', ref (retc), arg_iFuzzyIndex));
+                                        ' ', ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeShort:
                                 {
                                     setShort(strippedarg_sMemberName,
                                         arg_roSource.getShort(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeUShort:
                                 {
                                     setUShort(strippedarg_sMemberName,
                                         arg_roSource.getUShort(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeLong:
                                 {
                                     setLong(strippedarg_sMemberName,
                                         arg_roSource.getLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeULong:
                                 {
                                     setULong(strippedarg_sMemberName,
                                         arg_roSource.getULong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeLongLong:
                                 {
                                     setLongLong(strippedarg_sMemberName,
                                         arg_roSource.getLongLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeULongLong:
                                 {
                                     setULongLong(strippedarg_sMemberName,
                                         arg_roSource.getULongLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeFloat:
                                 {
                                     setFloat(strippedarg_sMemberName,
                                         arg_roSource.getFloat(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeDouble:
                                 {
                                     setDouble(strippedarg_sMemberName,
                                         arg_roSource.getDouble(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex));
+                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeString:
                                 {
                                     setString(strippedarg_sMemberName,
                                         arg_roSource.getString(strippedarg_sMemberName,
-                                        null, ref (retc), arg_iFuzzyIndex));
+                                        null, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
                                 }
                                 break;
                             // A struct element is inserted as a whole unit when the target has
                             // none at that index. When both exist, the source members are merged
                             // one by one into the target sub-unit, each with all of its indices.
                             case FOAM_DATA_TYPE.FoamTypeStruct:
+                            case FOAM_DATA_TYPE.FoamTypeDataUnit:
                                 {
                                     // Both wrappers are built with AutoDelete false, so disposing
                                     // or finalizing them frees nothing in either unit.

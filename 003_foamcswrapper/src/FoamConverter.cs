@@ -43,7 +43,7 @@ namespace foam_cswrapper
             // result.
             if (value is FOAMSerializer && value != null)
             {
-                CsFoamDataUnit oData = new CsFoamDataUnit();
+                CsFoamDataUnit oData = new CsFoamDataUnit(true, true);
                 EnumFoamSer(value as FOAMSerializer, ref oData);
 
                 return oData;
@@ -67,7 +67,7 @@ namespace foam_cswrapper
         {
             if (destinationType == typeof(CsFoamDataUnit) && value != null && value is FOAMSerializer)
             {
-                CsFoamDataUnit oData = new CsFoamDataUnit();
+                CsFoamDataUnit oData = new CsFoamDataUnit(true, true);
                 EnumFoamSer(value as FOAMSerializer, ref oData);
 
                 return oData;
@@ -211,8 +211,8 @@ namespace foam_cswrapper
                             sValueString = arg_oData.getStringCrypt(sNameLocal, "", ref iReadError, iIndex); ;
                             if (iReadError != 0) { oSerFoamData.Value = sValueString; }
                             break;
-                        // Struct and data-unit entries both recurse. The nested serializer's Data
-                        // list becomes this entry's value, so nesting depth follows the native
+                        // Struct and data-unit entries both recurse. The nested serializer
+                        // becomes this entry's value, so nesting depth follows the native
                         // unit's depth.
                         case FOAM_DATA_TYPE.FoamTypeStruct:
                         case FOAM_DATA_TYPE.FoamTypeDataUnit:
@@ -223,7 +223,7 @@ namespace foam_cswrapper
                             {
                                 FOAMSerializer oSerFoam = new FOAMSerializer();
                                 EnumFoamDataUnit(oDataSub, ref oSerFoam);
-                                oSerFoamData.Value = oSerFoam.Data;
+                                oSerFoamData.Value = oSerFoam;
                             }
                             break;
                     }
@@ -488,16 +488,16 @@ namespace foam_cswrapper
                 }
 
                 xmlNode = arg_xnXmlElem.SelectSingleNode("Name");
-                String sName = (xmlNode != null ? xmlNode.Value : string.Empty);
+                String sName = (xmlNode != null ? xmlNode.InnerText : string.Empty);
                 xmlNode = arg_xnXmlElem.SelectSingleNode("Type");
                 // A missing Type node gives 0, which is then cast to the type enum. A Type or
                 // Index text that is not an integer throws FormatException out of this method,
                 // because nothing here catches it.
-                int iType = (xmlNode != null ? Convert.ToInt32(xmlNode.Value) : 0);
+                int iType = (xmlNode != null ? Convert.ToInt32(xmlNode.InnerText) : 0);
                 xmlNode = arg_xnXmlElem.SelectSingleNode("Value");
-                String sValue = (xmlNode != null ? xmlNode.Value : string.Empty);
+                String sValue = (xmlNode != null ? xmlNode.InnerText : string.Empty);
                 xmlNode = arg_xnXmlElem.SelectSingleNode("Index");
-                int iIndex = (xmlNode != null ? Convert.ToInt32(xmlNode.Value) : 0);
+                int iIndex = (xmlNode != null ? Convert.ToInt32(xmlNode.InnerText) : 0);
                 // Only FoamTypeDataUnit builds a sub unit from XML. A struct type falls through to
                 // SetFoamData, whose switch has no struct case, so nothing is stored.
                 if ((FOAM_DATA_TYPE)iType == FOAM_DATA_TYPE.FoamTypeDataUnit)
@@ -574,13 +574,13 @@ namespace foam_cswrapper
                     }
 
                     xmlNode = arg_xnXmlElem.SelectSingleNode("Name");
-                    String sName = (xmlNode != null ? xmlNode.Value : string.Empty);
+                    String sName = (xmlNode != null ? xmlNode.InnerText : string.Empty);
                     xmlNode = arg_xnXmlElem.SelectSingleNode("Type");
-                    int iType = (xmlNode != null ? Convert.ToInt32(xmlNode.Value) : 0);
+                    int iType = (xmlNode != null ? Convert.ToInt32(xmlNode.InnerText) : 0);
                     xmlNode = arg_xnXmlElem.SelectSingleNode("Value");
-                    String sValueData = (xmlNode != null ? xmlNode.Value : string.Empty);
+                    String sValueData = (xmlNode != null ? xmlNode.InnerText : string.Empty);
                     xmlNode = arg_xnXmlElem.SelectSingleNode("Index");
-                    int iIndex = (xmlNode != null ? Convert.ToInt32(xmlNode.Value) : 0);
+                    int iIndex = (xmlNode != null ? Convert.ToInt32(xmlNode.InnerText) : 0);
 
                     if ((FOAM_DATA_TYPE)iType == FOAM_DATA_TYPE.FoamTypeDataUnit)
                     {

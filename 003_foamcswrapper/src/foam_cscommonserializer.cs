@@ -128,12 +128,11 @@ namespace foam_cswrapper
         #endregion
 
         /// <summary>
-        /// The type text already ends in a slash, so the result has a double slash, e.g. TCP,
-        /// "5000", "host" gives "tcp//5000/host".
+        /// The type text already ends in a slash, e.g. TCP, "5000", "host" gives "tcp/5000/host".
         /// </summary>
         public override string ToString()
         {
-            return string.Format("{0}/{1}/{2}", SerializeConnType(ConnType), Port, Server);
+            return string.Format("{0}{1}/{2}", SerializeConnType(ConnType), Port, Server);
         }
     }
 
@@ -422,13 +421,12 @@ namespace foam_cswrapper
         #region Input/Output
 
         /// <summary>
-        /// This reads "foamser.xml" as UTF-16, while Write() with no argument writes
-        /// "foamserialize.xml", so the two defaults do not round-trip. The method returns a new
-        /// instance and leaves this one unchanged.
+        /// This reads "foamserialize.xml" as UTF-16, the file Write() with no argument writes. The
+        /// method returns a new instance and leaves this one unchanged.
         /// </summary>
         public FOAMSerializer Read()
         {
-            StreamReader srR = new StreamReader(@"foamser.xml", Encoding.Unicode);
+            StreamReader srR = new StreamReader(@"foamserialize.xml", Encoding.Unicode);
             FOAMSerializer cTask = ReadFromStream(srR);
             // Close is skipped if deserialization throws, which leaves the file open.
             srR.Close();
