@@ -110,7 +110,7 @@ namespace BrareMex.Client.OutlookAddin
                                                                 pipe.m_sPipeName,
                                                                 PipeDirection.InOut,
                                                                 1,
-                                                                PipeTransmissionMode.Message,
+                                                                Type.GetType("Mono.Runtime") != null ? PipeTransmissionMode.Byte : PipeTransmissionMode.Message,
                                                                 PipeOptions.None))
                     {
                         OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Info, "FaxPipeServer: wait for connection");
@@ -179,8 +179,9 @@ namespace BrareMex.Client.OutlookAddin
 
                         OMClientAddin_Globals.g_log.Log(NSpring.Logging.Level.Info, "FaxPipeServer: wait for drain");
                         // Waits until the client has read the reply before disposing closes the
-                        // pipe.
-                        pipeServer.WaitForPipeDrain();
+                        // pipe. Mono has no drain (nor message mode): it throws there.
+                        if (Type.GetType("Mono.Runtime") == null)
+                            pipeServer.WaitForPipeDrain();
                     }
                 }
                 catch (IOException e)

@@ -262,16 +262,14 @@ namespace Microsoft.Office.Interop.Outlook
             return true;
         }
 
-        /// <summary>A new mail with subject "FW: ...", the body, attachments, class and user properties copied;
-        /// raises Forward on this mail first (null when cancelled).</summary>
+        /// <summary>A new mail (class IPM.Note) with subject "FW: ...", the body and attachments copied; raises Forward
+        /// on this mail with it (null when cancelled).</summary>
         public MailItem Forward()
         {
             MailItemClass fw = new MailItemClass(Application);
             fw.m_subject = "FW: " + Subject;
             fw.m_body = Body;
-            fw.MessageClass = MessageClass;
             fw.AttachmentList.List.AddRange(AttachmentList.List);
-            fw.UserPropertyList.List.AddRange(UserPropertyList.List.Select(u => new UserPropertyClass(u.Name) { Value = u.Value }));
             return RaiseForward(fw) ? null : fw;
         }
     }
@@ -298,6 +296,7 @@ namespace Microsoft.Office.Interop.Outlook
         public string BusinessFaxNumber { get; set; }
         public string HomeFaxNumber { get; set; }
         public string OtherFaxNumber { get; set; }
+        public string Body { get; set; }
 
         static string Join(string sep, params string[] parts) { return string.Join(sep, parts.Where(p => !string.IsNullOrEmpty(p))); }
         public string FullName { get { return Join(" ", FirstName, LastName); } }
