@@ -377,7 +377,12 @@ namespace BrareMex.Client.OutlookAddin
                                     // Opens the file with the application the shell associates
                                     // with its extension. Only the first matching attachment is
                                     // played, and its path is returned.
-                                    System.Diagnostics.Process.Start(strFullAttPath);
+                                    // Mono (6.6 and later) answers a file that is not executable with "Access denied"
+                                    // instead of handing it to xdg-open, so there xdg-open is started with the file.
+                                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                                        System.Diagnostics.Process.Start("xdg-open", "\"" + Path.GetFullPath(strFullAttPath) + "\"");
+                                    else
+                                        System.Diagnostics.Process.Start(strFullAttPath);
                                     return strFullAttPath;
                                 }
                                 else
@@ -715,6 +720,7 @@ namespace BrareMex.Client.OutlookAddin
                                 "Error", null);
                         }
                         OMClientAddin_Globals.g_log.Log(Level.Verbose, "ToMyPhone: sent data");
+                        conns.receiveDataTimeout(ref foamReceived, 10);
                         conns.disconnectFromServer();
 
                         int iIndex = 0;
