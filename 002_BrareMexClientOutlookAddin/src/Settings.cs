@@ -888,11 +888,11 @@ namespace BrareMex.Client.OutlookAddin
         {
             get
             {
-                return System.Convert.ToString(this["VoxEnableCalendarReporting", ""]);
+                return System.Convert.ToString(this["VoxMwiMode", ""]);
             }
             set
             {
-                this["VoxEnableCalendarReporting"] = value;
+                this["VoxMwiMode"] = value;
             }
         }
         internal string VoxToMyPhoneMsn

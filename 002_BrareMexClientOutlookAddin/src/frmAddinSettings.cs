@@ -360,6 +360,8 @@ namespace BrareMex.Client.OutlookAddin {
 				tabctrlSettings.TabPages.Remove(this.tabAddrExt);
 				tabctrlSettings.TabPages.Remove(this.tabVoice);
 			}
+			// Mono leaves a page hidden that is re-added and becomes selected by removing the page before it.
+			tabctrlSettings.SelectedTab.Show();
 		}
 
 		private void btnRefreshFmsrvCfgSet_Click(object sender, EventArgs e) {
@@ -375,7 +377,7 @@ namespace BrareMex.Client.OutlookAddin {
 			cboVoxLang.Items.Clear();
 			if(String.IsNullOrEmpty(txtFmsrvName.Text)) {
 				if(sender != null) {
-					MessageBox.Show(this, OMClientAddin_Resources.ResourceManager.GetString("Settings.NoServerName.Msg"), OMClientAddin_Resources.ResourceManager.GetString("Settings.NoUserData.Cpt"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					MessageBox.Show(this, OMClientAddin_Resources.ResourceManager.GetString("Settings.NoServerName.Msg"), OMClientAddin_Resources.ResourceManager.GetString("Settings.NoServerName.Cpt"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				}
 				return;
 			}
