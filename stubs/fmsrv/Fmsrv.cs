@@ -175,7 +175,7 @@ namespace fmsrv
                 case "GetUserId":
                     if (Str(q, "QueryType") != "login")
                         return $"unknown QueryType '{Str(q, "QueryType")}'";
-                    var (file, p) = FindUser("login", Str(q, "QueryString"));
+                    var (file, p) = FindUser("Login", Str(q, "QueryString"));
                     if (file == null)
                         return $"unknown login '{Str(q, "QueryString")}'";
                     r.setString("UserId", p["UserId"]);
@@ -257,16 +257,17 @@ namespace fmsrv
             return null;
         }
 
-        // users/<login>.ini; UserId defaults to the login
+        // users/<name>.ini; Login defaults to the file's name, UserId to the login
         (string file, Dictionary<string, string> p) FindUser(string key, string value)
         {
             var dir = Path.Combine(data, "users");
             foreach (var f in Directory.Exists(dir) ? Directory.GetFiles(dir, "*.ini") : new string[0])
             {
                 var p = ReadIni(f)[0].Value;
-                p["login"] = Path.GetFileNameWithoutExtension(f);
+                if (!p.ContainsKey("Login"))
+                    p["Login"] = Path.GetFileNameWithoutExtension(f);
                 if (!p.ContainsKey("UserId"))
-                    p["UserId"] = p["login"];
+                    p["UserId"] = p["Login"];
                 if (value != null && p.TryGetValue(key, out var v) && v == value)
                     return (f, p);
             }
