@@ -64,6 +64,8 @@ namespace BrareMex.Tests.Voice
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             psi.EnvironmentVariables["XDG_DATA_HOME"] = Dir;
             psi.EnvironmentVariables["PATH"] = Path.Combine(Dir, "bin") + ":" + Environment.GetEnvironmentVariable("PATH");
+            // a user name of its own: the add-in's fax pipe is named after it, so other tests' pipe clients miss this host
+            psi.EnvironmentVariables["USER"] = Path.GetFileName(Dir);
             return Process.Start(psi);
         }
 
