@@ -794,6 +794,7 @@ namespace BrareMex.Client.OutlookAddin
                             if (arg_lstFoldersToLookIn != null && arg_lstFoldersToLookIn.Count > 0 && !arg_lstFoldersToLookIn.Contains(curFolder))
                             {
                                 g_log.Log(Level.Verbose, String.Format("FindEmailEntries: Folder {0} is excluded by filter", curFolder));
+                                FindPrivateAddressEmailEntries(worker, null, fldChild, arg_lstFieldsToLookIn, arg_lstFieldValuesToLookFor, arg_lstFoldersToLookIn);
                                 continue;
                             }
 

@@ -219,8 +219,9 @@ namespace Microsoft.Office.Interop.Outlook
             Importance = OlImportance.olImportanceNormal;
         }
 
-        public string Subject { get { return m_subject; } set { m_subject = value; RaisePropertyChange("Subject"); } }
-        public string Body { get { return m_body; } set { m_body = value; RaisePropertyChange("Body"); } }
+        // as in Outlook, an unset text is empty, not null
+        public string Subject { get { return m_subject ?? ""; } set { m_subject = value; RaisePropertyChange("Subject"); } }
+        public string Body { get { return m_body ?? ""; } set { m_body = value; RaisePropertyChange("Body"); } }
         public string To { get { return RecipientList.Names(1); } set { RecipientList.Set(1, value); RaisePropertyChange("To"); } }
         public string CC { get { return RecipientList.Names(2); } set { RecipientList.Set(2, value); RaisePropertyChange("CC"); } }
         public string BCC { get { return RecipientList.Names(3); } set { RecipientList.Set(3, value); RaisePropertyChange("BCC"); } }

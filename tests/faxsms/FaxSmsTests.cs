@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Microsoft.Office.Interop.Outlook;
+using Xunit;
+using static BrareMex.Tests.Addin.AddinHost;
+
+namespace BrareMex.Tests.FaxSms
+{
+    /// <summary>Jobs A5-A7, the add-in driven in the Outlook stand-in (tests/addin/AddinHost.cs) as a user would:
+    /// number search and the fax/SMS menus, rewriting recipients and the SMS length check, the fax options dialog.
+    /// Each test adds its own folders and items to the store. The add-in's settings are its defaults (fax and SMS
+    /// address extensions "[FAX:...]", "[SMS:...]", SmsMaxParts 1), except where a test sets one for its run.</summary>
+    [Collection("addin")]
+    public class FaxSmsTests
+    {
+        const string Xprop = "http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-";
+
+        static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+        static FolderClass Folder(FolderClass parent, string name, OlItemType type)
+        {
+            Assert.NotNull(Host);
+            return parent.AddFolder(Unique(name), type);
+        }
+
+        static ContactItemClass Contact(FolderClass folder, string first, string last)
+        {
+            var c = new ContactItemClass(Host.Application) { FirstName = first, LastName = last, Email1Address = first.ToLower() + "@" + last.ToLower() + ".example" };
+            folder.Add(c);
+            return c;
+        }
+
+        static FolderClass ContactsFolder => (FolderClass)Host.Application.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
+
+        /// <summary>Waits on another thread for the modal form of the type named that the add-in shows on the host's
+        /// UI thread (inside the command run meanwhile), runs drive on it there and returns its caption; null when
+        /// none came within timeoutMs.</summary>
+        static Task<string> Answer(string formType, Action<Form> drive, int timeoutMs = 20000) => Task.Run(() =>
+        {
+            for (int waited = 0; waited < timeoutMs; waited += 50, Thread.Sleep(50))
+            {
+                Form form;
+                try { form = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == formType); }
+                catch (InvalidOperationException) { continue; } // the list changed meanwhile
+                if (form != null)
+                    return (string)form.Invoke(new Func<string>(() => { drive(form); return form.Text; }));
+            }
+            return null;
+        });
+
+        static Action<Form> Press(DialogResult result) => f => f.DialogResult = result;
+
+        static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+        /// <summary>Sets one of the add-in's settings as the settings dialog would (the add-in reads them once); returns
+        /// the old value.</summary>
+        static object Setting(string name, object value)
+        {
+            object settings = Type.GetType("BrareMex.Client.OutlookAddin.OMClientAddin_Globals, BrareMex.Client.OutlookAddin", true)
+                .GetField("g_Settings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            PropertyInfo p = settings.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            object old = p.GetValue(settings, null);
+            p.SetValue(settings, value, null);
+            return old;
+        }
+
+        /// <summary>Job A5: the explorer's Find numbers button on a received mail searches the contacts folders the
+        /// settings list (here one below Contacts) for its sender (found by name and by address, listed once); the
+        /// contact's mobile, pager and radio numbers fill the SMS menus, its fax numbers the fax menus (ribbon and
+        /// context menu); an entry opens a new mail to the number with the fax prefix and postfix.</summary>
+        [Fact]
+        public void ExplorerFindNumbersFillsFaxAndSmsMenusAndEntryOpensNewFax()
+        {
+            FolderClass team = Folder(ContactsFolder, "Team", OlItemType.olContactItem);
+            ContactItemClass eva = Contact(team, "Eva", "Lind");
+            eva.MobileTelephoneNumber = "+49 171 5550001";
+            eva.PagerNumber = "0160 5550002";
+            eva.RadioTelephoneNumber = "+49 171 5550001";
+            eva.BusinessFaxNumber = "+49 40 5550003";
+            eva.OtherFaxNumber = "040 5550004";
+            Contact(Folder(ContactsFolder, "Old", OlItemType.olContactItem), "Eva", "Lind").HomeFaxNumber = "030 999";
+            FolderClass inbox = Folder(Host.Application.Root, "Mail", OlItemType.olMailItem);
+            inbox.Add(new MailItemClass(Host.Application) { Sent = true, SenderName = "Eva Lind", SenderEmailAddress = eva.Email1Address, Subject = "Order" });
+
+            object folders = Setting("FindEmailContactFolders", new StringCollection { team.FullFolderPath });
+            try
+            {
+                Run("select " + inbox.Name + " 1");
+                Assert.Contains("id=\"btnFindNumbers\"", Run("menu Mail_mnuFaxClient"));
+                Run("click btnFindNumbers");
+                string fax = RunUntil("menu Mail_mnuFaxClient", "Other: 040");
+                Assert.EndsWith("<menuSeparator id=\"mnuFindButtonSeparator\" />" +
+                                "<button id=\"btnFax0\" tag=\"+49 40 5550003\" label=\"Eva Lind - Business: +49 40 5550003\" onAction=\"FaxButtonClicked\"/>" +
+                                "<button id=\"btnFax1\" tag=\"040 5550004\" label=\"Eva Lind - Other: 040 5550004\" onAction=\"FaxButtonClicked\"/></menu>\n", fax.Replace("\r", ""));
+                Assert.EndsWith("<menu xmlns=\"http://schemas.microsoft.com/office/2009/07/customui\">" +
+                                "<button id=\"btnSms0\" tag=\"+49 171 5550001\" label=\"Eva Lind - Mobile: +49 171 5550001\" onAction=\"SmsButtonClicked\"/>" +
+                                "<button id=\"btnSms1\" tag=\"0160 5550002\" label=\"Eva Lind - Pager: 0160 5550002\" onAction=\"SmsButtonClicked\"/></menu>\n",
+                                Run("menu CtxMail_ctxmnuSmsClient").Replace("\r", ""));
+            }
+            finally
+            {
+                Setting("FindEmailContactFolders", folders);
+            }
+            Run("menu Mail_mnuFaxClient");
+            Assert.Contains("window: Microsoft.Outlook.Mail.Compose", Run("click btnFax1"));
+            Assert.Contains("Recipient: [FAX:040 5550004] <> type 1 unresolved", Run("show"));
+            Run("close");
+        }
+
+        /// <summary>Job A6: entering recipients in a new mail with a subject rewrites typed numbers into SMS and fax
+        /// addresses (PropertyChange "To"); sending a text longer than one SMS part asks, and No cancels the
+        /// send.</summary>
+        [Fact]
+        public void NewMailRecipientsBecomeSmsAndFaxAddressesAndLongSmsSendIsCancelledOnNo()
+        {
+            Run("new", "set Subject Meeting", "set To 0171 1234567; Otto Kern: 089 5550011");
+            string shown = Run("show");
+            Assert.Contains("Recipient: 0171 1234567 <01711234567> type 1 resolved SMS", shown);
+            Assert.Contains("Recipient: Otto Kern <0895550011> type 1 resolved FAX", shown);
+
+            Run("set Body " + new string('x', 160));
+            Task<string> box = Answer("MessageBoxForm", Press(DialogResult.No));
+            Assert.Contains("send cancelled", Run("send"));
+            Assert.Equal("Max. SMS Parts reached", box.Result);
+            Assert.Contains("window: Microsoft.Outlook.Explorer", Run("close"));
+        }
+
+        /// <summary>Rewriting on Check names (BeforeCheckNames) in To and CC: "name: number" keeps the name, a number
+        /// starting like a mobile one becomes SMS and any other fax, a typed address and an e-mail address stay as
+        /// they are.</summary>
+        [Fact]
+        public void CheckNamesRewritesByRule()
+        {
+            Run("new", "set To Otto Kern: 089 5550011; 0160 1234567; [SMS:0171 999]; x@example.org", "set CC 030 1234567");
+            Assert.Contains("all names resolved", Run("check"));
+            string shown = Run("show");
+            Assert.Contains("Recipient: Otto Kern <0895550011> type 1 resolved FAX", shown);
+            Assert.Contains("Recipient: 0160 1234567 <01601234567> type 1 resolved SMS", shown);
+            Assert.Contains("Recipient: 0171 999 <0171 999> type 1 resolved SMS", shown);
+            Assert.Contains("Recipient: x@example.org <x@example.org> type 1 resolved SMTP", shown);
+            Assert.Contains("Recipient: 030 1234567 <0301234567> type 2 resolved FAX", shown);
+            Run("close");
+        }
+
+        /// <summary>The SMS length check counts subject (plus 2) and body: exactly one part is sent without asking;
+        /// one character more (a mail without subject) asks, and Yes sends.</summary>
+        [Fact]
+        public void SmsAtTheLimitIsSentAndOverItIsSentOnYes()
+        {
+            foreach (string subject in new[] { "Hi", "" })
+            {
+                Run("new", subject == "" ? "show" : "set Subject " + subject, "set Body " + new string('y', subject == "" ? 161 : 156), "set To 0171 7654321");
+                Task<string> box = Answer("MessageBoxForm", Press(DialogResult.Yes), subject == "" ? 20000 : 2000);
+                Assert.Contains("sent to the Outbox", Run("send"));
+                Assert.Equal(subject == "" ? "Max. SMS Parts reached" : null, box.Result);
+            }
+        }
+
+        /// <summary>Job A7: Fax options in a fax draft opens with the mail's stored options; "&lt;get from server&gt;"
+        /// fills the cover pages and letterheads from the messaging server (stand-in); OK writes the user properties
+        /// and the X-Priroza properties and saves the mail.</summary>
+        [Fact]
+        public void FaxOptionsShowStoredOptionsFetchDocumentsAndSaveChoices()
+        {
+            string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Unique("fmsrv").Replace(" ", "-"))).FullName;
+            foreach (string f in new[] { "coverpages/Confidential.txt", "coverpages/Standard.txt", "letterheads/Company.txt", "config/voiceclient.ini" })
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(data, Path.GetDirectoryName(f))).FullName, Path.GetFileName(f)), "[Main]\nInfoComp=Info\n"); // the set names the INFO component
+            FolderClass drafts = Folder(Host.Application.Root, "Drafts", OlItemType.olMailItem);
+            MailItemClass mail = new MailItemClass(Host.Application) { Subject = "Invoice", To = "Otto Kern [FAX:0895550011]" };
+            mail.UserPropertyList.Add("FCoverpageName", OlUserPropertyType.olText, false, null).Value = "Confidential";
+            mail.UserPropertyList.Add("FResolution", OlUserPropertyType.olYesNo, false, null).Value = true;
+            drafts.Add(mail);
+
+            using (fmsrv.Fmsrv server = fmsrv.Fmsrv.Start(data, 0))
+            {
+                object[] old = { Setting("FmsrvServer", "127.0.0.1"), Setting("FmsrvPort", server.CtrlPort.ToString()), Setting("FmsrvInfoComp", "Info") };
+                try
+                {
+                    Assert.Contains("window: Microsoft.Outlook.Mail.Compose mail: Invoice", Run("open " + drafts.Name + " 1"));
+                    string stored = null, covers = null, letterheads = null;
+                    Task<string> dialog = Answer("frmFaxOptions", f =>
+                    {
+                        ComboBox cover = Find<ComboBox>(f, "cboCover");
+                        stored = cover.Text + " " + Find<RadioButton>(f, "optResFine").Checked + " " + Find<CheckBox>(f, "chkNoPrintout").Checked;
+                        cover.SelectedItem = "<get from server>";
+                        covers = string.Join(",", cover.Items.Cast<string>());
+                        letterheads = string.Join(",", Find<ComboBox>(f, "cboLetterBody").Items.Cast<string>());
+                        cover.SelectedItem = "Standard";
+                        Find<ComboBox>(f, "cboLetterBody").SelectedItem = "Company";
+                        Find<CheckBox>(f, "chkNoPrintout").Checked = true;
+                        f.DialogResult = DialogResult.OK;
+                    });
+                    Run("click btnFaxOptions");
+                    Assert.Equal("Fax options", dialog.Result);
+                    Assert.Equal("Confidential True False", stored);
+                    Assert.Equal("Confidential,Standard", covers);
+                    Assert.Equal("Company", letterheads);
+                }
+                finally
+                {
+                    Setting("FmsrvServer", old[0]);
+                    Setting("FmsrvPort", old[1]);
+                    Setting("FmsrvInfoComp", old[2]);
+                }
+            }
+            string shown = Run("show");
+            Assert.Contains("Saved: True", shown);
+            foreach (string line in new[] { "UserProperty.FCoverpageName: Standard", "UserProperty.FResolution: True", "UserProperty.FLetterCoverpage: Company",
+                                            "UserProperty.FPrinterCopyOff: True", "Property " + Xprop + "FCoverpageName: Standard",
+                                            "Property " + Xprop + "FLetterCoverpage: Company", "Property " + Xprop + "FPrinterCopyOff: True",
+                                            "Property " + Xprop + "FResolution: True", "Property " + Xprop + "FECMOff: False" })
+                Assert.Contains(line, shown);
+            Run("close");
+        }
+    }
+}
