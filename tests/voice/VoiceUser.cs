@@ -113,6 +113,8 @@ namespace BrareMex.Tests.Voice
         {
             var titles = new List<string>();
             IntPtr d = XOpenDisplay(null);
+            if (d == IntPtr.Zero)
+                return titles;
             var todo = new Stack<IntPtr>(new[] { XDefaultRootWindow(d) });
             while (todo.Count > 0)
             {
