@@ -379,7 +379,7 @@ namespace BrareMex.Client.OutlookAddin
                                     // played, and its path is returned.
                                     // Mono (6.6 and later) answers a file that is not executable with "Access denied"
                                     // instead of handing it to xdg-open, so there xdg-open is started with the file.
-                                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                                    if (Type.GetType("Mono.Runtime") != null)
                                         System.Diagnostics.Process.Start("xdg-open", "\"" + Path.GetFullPath(strFullAttPath) + "\"");
                                     else
                                         System.Diagnostics.Process.Start(strFullAttPath);
