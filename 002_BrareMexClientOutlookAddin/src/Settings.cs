@@ -1969,7 +1969,8 @@ namespace BrareMex.Client.OutlookAddin
                 else
                 {
                     System.Collections.Specialized.StringCollection cwnew = new System.Collections.Specialized.StringCollection();
-                    string[] sH = oValue.ToString().Split(new char[] {','});
+                    // An empty list is saved as "", which names no folder (no filter).
+                    string[] sH = oValue.ToString().Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var item in sH)
                     {
                         cwnew.Add(item);

@@ -38,21 +38,34 @@ namespace BrareMex.Tests.FaxSms
 
         static FolderClass ContactsFolder => (FolderClass)Host.Application.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
 
-        /// <summary>Waits on another thread for the modal form of the type named that the add-in shows on the host's
-        /// UI thread (inside the command run meanwhile), runs drive on it there and returns its caption; null when
-        /// none came within timeoutMs.</summary>
-        static Task<string> Answer(string formType, Action<Form> drive, int timeoutMs = 20000) => Task.Run(() =>
+        /// <summary>Runs command; while it runs, answers the modal form of the type named that the add-in shows on the
+        /// host's UI thread by running drive on it there. Returns what the command printed, and the form's caption
+        /// (null when none was shown).</summary>
+        static string RunAnswering(string command, string formType, Action<Form> drive, out string caption)
         {
-            for (int waited = 0; waited < timeoutMs; waited += 50, Thread.Sleep(50))
+            var done = new ManualResetEventSlim();
+            Task<string> watcher = Task.Run(() =>
             {
-                Form form;
-                try { form = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == formType); }
-                catch (InvalidOperationException) { continue; } // the list changed meanwhile
-                if (form != null)
-                    return (string)form.Invoke(new Func<string>(() => { drive(form); return form.Text; }));
-            }
-            return null;
-        });
+                for (; !done.IsSet; Thread.Sleep(50))
+                {
+                    Form form;
+                    try { form = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == formType && f.Visible); }
+                    catch (InvalidOperationException) { continue; } // the list changed meanwhile
+                    if (form != null)
+                        return (string)form.Invoke(new Func<string>(() =>
+                        {
+                            try { drive(form); }
+                            finally { if (form.DialogResult == DialogResult.None) form.DialogResult = DialogResult.Cancel; } // never left open
+                            return form.Text;
+                        }));
+                }
+                return null;
+            });
+            string output = Run(command);
+            done.Set();
+            caption = watcher.Result;
+            return output;
+        }
 
         static Action<Form> Press(DialogResult result) => f => f.DialogResult = result;
 
@@ -113,6 +126,44 @@ namespace BrareMex.Tests.FaxSms
             Run("close");
         }
 
+        /// <summary>A new user whose folder list was saved empty (the settings dialog saves "" for no folders) gets the
+        /// sender's numbers from every contacts folder: Outlook (stand-in) in a process of its own, started on the
+        /// store tests/addin/store with that registry, the inspector's Find numbers button on a mail.</summary>
+        [Fact]
+        public void FolderListSavedEmptySearchesEveryContactsFolder()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Unique("faxsms").Replace(" ", "-"))).FullName;
+            Func<string, string, System.Diagnostics.Process> start = (program, args) =>
+            {
+                var psi = new System.Diagnostics.ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+                psi.EnvironmentVariables["HOME"] = psi.EnvironmentVariables["XDG_DATA_HOME"] = dir;
+                psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dir, "registry");
+                return System.Diagnostics.Process.Start(psi);
+            };
+            start("csharp", "-e \"Microsoft.Win32.Registry.SetValue(@\\\"" + AddinKey + "\\\", \\\"FindEmailContactFolders\\\", \\\"\\\");\"").WaitForExit();
+            string store = Path.Combine(Path.GetDirectoryName(typeof(FaxSmsTests).Assembly.Location), "..", "..", "..", "addin", "store");
+            using (System.Diagnostics.Process host = start("mono", "\"" + typeof(OutlookHost.OutlookHost).Assembly.Location + "\" \"" + store + "\""))
+            {
+                Func<string, string> run = command =>
+                {
+                    host.StandardInput.WriteLine(command + "\n?");
+                    var text = new System.Text.StringBuilder();
+                    for (string line; (line = host.StandardOutput.ReadLine()) != null && !line.StartsWith("commands: ");)
+                        text.AppendLine(line);
+                    return text.ToString();
+                };
+                run("open Inbox 1");
+                run("menu mnuSmsClient");
+                run("click btnFindNumbers");
+                string menu = "";
+                for (int i = 0; i < 100 && !menu.Contains("tag="); i++, Thread.Sleep(100))
+                    menu = run("menu mnuSmsClient").Replace(" tag=\"btnFindNumbers\"", "");
+                host.StandardInput.WriteLine("quit");
+                Assert.Contains("label=\"Anna Berg - Mobile: +49 170 1111111\"", menu);
+                Assert.True(host.WaitForExit(20000));
+            }
+        }
+
         /// <summary>Job A6: entering recipients in a new mail with a subject rewrites typed numbers into SMS and fax
         /// addresses (PropertyChange "To"); sending a text longer than one SMS part asks, and No cancels the
         /// send.</summary>
@@ -125,9 +176,8 @@ namespace BrareMex.Tests.FaxSms
             Assert.Contains("Recipient: Otto Kern <0895550011> type 1 resolved FAX", shown);
 
             Run("set Body " + new string('x', 160));
-            Task<string> box = Answer("MessageBoxForm", Press(DialogResult.No));
-            Assert.Contains("send cancelled", Run("send"));
-            Assert.Equal("Max. SMS Parts reached", box.Result);
+            Assert.Contains("send cancelled", RunAnswering("send", "MessageBoxForm", Press(DialogResult.No), out string box));
+            Assert.Equal("Max. SMS Parts reached", box);
             Assert.Contains("window: Microsoft.Outlook.Explorer", Run("close"));
         }
 
@@ -156,9 +206,8 @@ namespace BrareMex.Tests.FaxSms
             foreach (string subject in new[] { "Hi", "" })
             {
                 Run("new", subject == "" ? "show" : "set Subject " + subject, "set Body " + new string('y', subject == "" ? 161 : 156), "set To 0171 7654321");
-                Task<string> box = Answer("MessageBoxForm", Press(DialogResult.Yes), subject == "" ? 20000 : 2000);
-                Assert.Contains("sent to the Outbox", Run("send"));
-                Assert.Equal(subject == "" ? "Max. SMS Parts reached" : null, box.Result);
+                Assert.Contains("sent to the Outbox", RunAnswering("send", "MessageBoxForm", Press(DialogResult.Yes), out string box));
+                Assert.Equal(subject == "" ? "Max. SMS Parts reached" : null, box);
             }
         }
 
@@ -184,7 +233,7 @@ namespace BrareMex.Tests.FaxSms
                 {
                     Assert.Contains("window: Microsoft.Outlook.Mail.Compose mail: Invoice", Run("open " + drafts.Name + " 1"));
                     string stored = null, covers = null, letterheads = null;
-                    Task<string> dialog = Answer("frmFaxOptions", f =>
+                    Action<Form> choose = f =>
                     {
                         ComboBox cover = Find<ComboBox>(f, "cboCover");
                         stored = cover.Text + " " + Find<RadioButton>(f, "optResFine").Checked + " " + Find<CheckBox>(f, "chkNoPrintout").Checked;
@@ -195,9 +244,9 @@ namespace BrareMex.Tests.FaxSms
                         Find<ComboBox>(f, "cboLetterBody").SelectedItem = "Company";
                         Find<CheckBox>(f, "chkNoPrintout").Checked = true;
                         f.DialogResult = DialogResult.OK;
-                    });
-                    Run("click btnFaxOptions");
-                    Assert.Equal("Fax options", dialog.Result);
+                    };
+                    RunAnswering("click btnFaxOptions", "frmFaxOptions", choose, out string dialog);
+                    Assert.Equal("Fax options", dialog);
                     Assert.Equal("Confidential True False", stored);
                     Assert.Equal("Confidential,Standard", covers);
                     Assert.Equal("Company", letterheads);
