@@ -21,7 +21,8 @@ namespace BrareMex.Tests.FaxSms
     {
         const string Xprop = "http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-";
 
-        static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        // one word, never all digits (the host reads trailing numbers as item numbers)
+        static string Unique(string name) => name + "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
 
         static FolderClass Folder(FolderClass parent, string name, OlItemType type)
         {
@@ -132,7 +133,7 @@ namespace BrareMex.Tests.FaxSms
         [Fact]
         public void FolderListSavedEmptySearchesEveryContactsFolder()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Unique("faxsms").Replace(" ", "-"))).FullName;
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Unique("faxsms"))).FullName;
             Func<string, string, System.Diagnostics.Process> start = (program, args) =>
             {
                 var psi = new System.Diagnostics.ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
@@ -217,7 +218,7 @@ namespace BrareMex.Tests.FaxSms
         [Fact]
         public void FaxOptionsShowStoredOptionsFetchDocumentsAndSaveChoices()
         {
-            string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Unique("fmsrv").Replace(" ", "-"))).FullName;
+            string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Unique("fmsrv"))).FullName;
             foreach (string f in new[] { "coverpages/Confidential.txt", "coverpages/Standard.txt", "letterheads/Company.txt", "config/voiceclient.ini" })
                 File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(data, Path.GetDirectoryName(f))).FullName, Path.GetFileName(f)), "[Main]\nInfoComp=Info\n"); // the set names the INFO component
             FolderClass drafts = Folder(Host.Application.Root, "Drafts", OlItemType.olMailItem);
