@@ -430,6 +430,14 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
         }
 
         /// <summary>
+        /// getEnabled of the find button in the dynamic menus (RibbonMenuInspectorFindButton).
+        /// </summary>
+        public bool Inspector_GetEnabled(Office.IRibbonControl control)
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Callback to display custom icons in the menu in the ribbon  
         /// </summary>
         /// <param name="control"></param>
@@ -806,6 +814,14 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// getEnabled of the find button in the dynamic menus (RibbonMenuExplorerFindButton).
+        /// </summary>
+        public bool Explorer_GetEnabled(Office.IRibbonControl control)
+        {
+            return true;
         }
 
         /// <summary>
