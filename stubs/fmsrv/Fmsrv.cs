@@ -15,10 +15,10 @@ namespace fmsrv
         static readonly string[] InfoKeys = { "CtiPhone", "ToMyPhoneOAD", "CtiOad", "Voicebox", "MwiPhoneNumber", "FaxNumber", "SmsNumber" };
         static readonly string[] VoiceKeys = { "AllowedNumber_1", "AllowedNumber_2", "AllowedNumber_3", "User_Pin", "User_Script", "User_Log_Call",
             "User_EnableCallerNumberReporting", "User_EnableCalendarReporting", "User_MWI", "User_ToMyPhoneNumber", "User_Audio" };
-        // status and error text fields of each component's replies
+        // status and (where the add-in reads one) error text fields of each component's replies
         static readonly Dictionary<string, string[]> Status = new Dictionary<string, string[]> {
-            { "CTRL", new[] { "Result", "ErrText" } }, { "CFG", new[] { "resp", "ErrText" } }, { "SNFS", new[] { "Result", "ErrText" } },
-            { "INFO", new[] { "Status", "Error" } }, { "VOICE", new[] { "ProcessFoamJob", "Error" } } };
+            { "CTRL", new[] { "Result", "ErrText" } }, { "CFG", new[] { "resp" } }, { "SNFS", new[] { "Result" } },
+            { "INFO", new[] { "Status" } }, { "VOICE", new[] { "ProcessFoamJob", "Error" } } };
 
         readonly string data, host;
         readonly TextWriter log;
@@ -103,7 +103,7 @@ namespace fmsrv
                     rep.setULong(f[0], err == null ? 0U : 1U);
                 else
                     rep.setLong(f[0], err == null ? 0 : 1);
-                if (err != null)
+                if (err != null && f.Length > 1)
                     rep.setString(f[1], err);
                 log?.WriteLine($"{name} {sConn}: {Str(req, "ClientFunction") ?? Str(req, "Command") ?? Str(req, "MsgType") ?? Str(req, "name")}: {err ?? "OK"}");
                 con.sendData(ref rep);
@@ -133,7 +133,6 @@ namespace fmsrv
 
         string RegList(CsFoamDataUnit r)
         {
-            r.setString("MsgType", "RegListConf");
             for (int j = 0; j < comps.Count; j++)
             {
                 var u = new CsFoamDataUnit(r.createSubUnit("RegListComp", j));

@@ -135,22 +135,16 @@ static elem *slot(unit *u, const char *name, int idx, int t)
     return e;
 }
 
-static int set_int(int t, int64_t v, const char *name, int idx, void *h)
+static int set_num(int t, int64_t i, double d, const char *name, int idx, void *h)
 {
     lock();
     elem *e = slot(U(h), name, idx, t);
-    if (e) e->i = v;
+    if (e) e->i = i, e->d = d;
     unlock();
     return e != NULL;
 }
-static int set_dbl(int t, double v, const char *name, int idx, void *h)
-{
-    lock();
-    elem *e = slot(U(h), name, idx, t);
-    if (e) e->d = v;
-    unlock();
-    return e != NULL;
-}
+#define set_int(t, v, n, i, h) set_num(t, v, 0, n, i, h)
+#define set_dbl(t, v, n, i, h) set_num(t, 0, v, n, i, h)
 static int set_bytes(int t, const void *p, size_t n, const char *name, int idx, void *h)
 {
     lock();
@@ -268,8 +262,6 @@ int FoamArraySelectDouble(double *o, const char *n, int i, void **u) { return ge
 int FoamArraySelectChar(const char **o, const char *n, int i, void **u) { return get_str(o, T_CHAR, n, i, u); }
 int FoamArraySelectString(const char **o, const char *n, int i, void **u) { return get_str(o, T_STRING, n, i, u); }
 int FoamArraySelectStringCrypt(const char **o, const char *n, int i, void **u) { return get_str(o, T_STRINGCRYPT, n, i, u); }
-int FoamGetStringW(const char **o, const char *n, int i, void *h) { void *u[] = { h, NULL }; return get_str(o, T_STRING, n, i, u); }
-int FoamGetStringWCrypt(const char **o, const char *n, int i, void *h) { void *u[] = { h, NULL }; return get_str(o, T_STRINGCRYPT, n, i, u); }
 
 int FoamArraySelectFileByName(const char *path, const char *name, int idx, void **units)
 {

@@ -77,7 +77,7 @@ EXPORT int snfs_mount_timeout(const char *pathspec, const char *alias, unsigned 
     struct stat st;
     int remote = pathspec && strchr(pathspec, '[') && strchr(pathspec, ']');
     if (!alias || !*alias || !pathspec) return fail(EINVAL);
-    if (remote ? !remote_path(pathspec, path) : !resolve(pathspec, path)) return -1;
+    if (!resolve(pathspec, path)) return -1;
     int found = realpath(path, real) && !stat(real, &st);
     if (!found || !S_ISDIR(st.st_mode))
         return fail(remote ? E_NOEXPORT : !found ? errno : ENOTDIR);
