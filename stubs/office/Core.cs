@@ -19,24 +19,17 @@ namespace Microsoft.Office.Tools.Outlook
 {
     public class Factory
     {
-        readonly Ribbon.RibbonFactory m_ribbonFactory = new Ribbon.RibbonFactory();
-        public Ribbon.RibbonFactory GetRibbonFactory() { return m_ribbonFactory; }
+        public Ribbon.RibbonFactory GetRibbonFactory() { return new Ribbon.RibbonFactory(); }
     }
 
     /// <summary>The add-in's base: the host creates the add-in with a factory and a service provider that
     /// serves the Outlook application, then calls OnStartup, GetRibbonExtensibility and OnShutdown.</summary>
     public abstract class OutlookAddInBase
     {
-        protected readonly Factory Factory;
-        protected readonly IServiceProvider ServiceProvider;
         public event EventHandler Startup;
         public event EventHandler Shutdown;
 
-        protected OutlookAddInBase(Factory factory, IServiceProvider serviceProvider)
-        {
-            Factory = factory;
-            ServiceProvider = serviceProvider;
-        }
+        protected OutlookAddInBase(Factory factory, IServiceProvider serviceProvider) { }
 
         protected virtual object CreateRibbonExtensibilityObject() { return null; }
 

@@ -10,7 +10,6 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlImportance { olImportanceLow = 0, olImportanceNormal = 1, olImportanceHigh = 2 }
     public enum OlUserPropertyType { olText = 1, olYesNo = 6 }
     public enum OlAttachmentType { olByValue = 1 }
-    public enum OlMailRecipientType { olOriginator = 0, olTo = 1, olCC = 2, olBCC = 3 }
 
     public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_BeforeCheckNamesEventHandler(ref bool Cancel);
@@ -52,11 +51,10 @@ namespace Microsoft.Office.Interop.Outlook
         Items Items { get; }
     }
 
-    public interface Folders : IEnumerable { int Count { get; } }
+    public interface Folders : IEnumerable { }
 
-    public interface Items : IEnumerable
+    public interface Items
     {
-        int Count { get; }
         object Find(string Filter);
         object FindNext();
     }
@@ -94,7 +92,6 @@ namespace Microsoft.Office.Interop.Outlook
         void Save();
         void Send();
         void Display(object Modal = null);
-        MailItem Forward();
     }
 
     public interface MailItem : _MailItem, ItemEvents_10_Event { }
@@ -113,12 +110,11 @@ namespace Microsoft.Office.Interop.Outlook
         string BusinessFaxNumber { get; }
         string HomeFaxNumber { get; }
         string OtherFaxNumber { get; }
-        void Display(object Modal = null);
     }
 
     public interface ExchangeUser { string Name { get; } string MobileTelephoneNumber { get; } }
 
-    public interface Recipients : IEnumerable
+    public interface Recipients
     {
         int Count { get; }
         Recipient this[object Index] { get; }
@@ -133,7 +129,6 @@ namespace Microsoft.Office.Interop.Outlook
         int Type { get; set; }
         bool Resolved { get; }
         AddressEntry AddressEntry { get; }
-        bool Resolve();
     }
 
     public interface AddressEntry { string Name { get; } string Address { get; } string Type { get; } }
@@ -152,16 +147,16 @@ namespace Microsoft.Office.Interop.Outlook
         UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat);
     }
 
-    public interface UserProperty { string Name { get; } object Value { get; set; } }
+    public interface UserProperty { object Value { get; set; } }
 
     public interface PropertyAccessor { object GetProperty(string SchemaName); void SetProperty(string SchemaName, object Value); }
 
-    public interface Selection : IEnumerable { int Count { get; } object this[object Index] { get; } }
+    public interface Selection { int Count { get; } object this[object Index] { get; } }
 
     public interface ExplorerEvents_10_Event { event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange; }
     public interface Explorer : ExplorerEvents_10_Event { Selection Selection { get; } MAPIFolder CurrentFolder { get; } }
     public interface ExplorersEvents_Event { event ExplorersEvents_NewExplorerEventHandler NewExplorer; }
-    public interface Explorers : ExplorersEvents_Event, IEnumerable { int Count { get; } }
+    public interface Explorers : ExplorersEvents_Event { }
 
     public interface InspectorEvents_10_Event
     {
@@ -171,5 +166,5 @@ namespace Microsoft.Office.Interop.Outlook
     }
     public interface Inspector : InspectorEvents_10_Event { object CurrentItem { get; } }
     public interface InspectorsEvents_Event { event InspectorsEvents_NewInspectorEventHandler NewInspector; }
-    public interface Inspectors : InspectorsEvents_Event, IEnumerable { int Count { get; } }
+    public interface Inspectors : InspectorsEvents_Event { }
 }

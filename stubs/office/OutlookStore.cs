@@ -105,7 +105,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         readonly List<FolderClass> m_list;
         public FoldersClass(List<FolderClass> list) { m_list = list; }
-        public int Count { get { return m_list.Count; } }
         public IEnumerator GetEnumerator() { return m_list.ToList().GetEnumerator(); }
     }
 
@@ -116,7 +115,6 @@ namespace Microsoft.Office.Interop.Outlook
         List<ItemClass> m_found = new List<ItemClass>();
 
         public int Count { get { return List.Count; } }
-        public IEnumerator GetEnumerator() { return List.ToList().GetEnumerator(); }
 
         /// <summary>Filter: terms "[Field] = 'value'" ('' for a quote) joined by OR or AND, read left to right;
         /// strings compare ignoring case. A malformed filter throws as Outlook does.</summary>
@@ -316,7 +314,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         public int Count { get { return List.Count; } }
         public Recipient this[object Index] { get { return List[Convert.ToInt32(Index) - 1]; } }
-        public IEnumerator GetEnumerator() { return List.ToList().GetEnumerator(); }
         public Recipient Add(string Name)
         {
             RecipientClass r = new RecipientClass(m_app, Name.Trim(), 1);
@@ -447,7 +444,6 @@ namespace Microsoft.Office.Interop.Outlook
         public SelectionClass(IEnumerable<object> items) { m_list = items.ToList(); }
         public int Count { get { return m_list.Count; } }
         public object this[object Index] { get { return m_list[Convert.ToInt32(Index) - 1]; } }
-        public IEnumerator GetEnumerator() { return m_list.GetEnumerator(); }
     }
 
     public class ExplorerClass : Explorer
@@ -471,15 +467,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         public event ExplorersEvents_NewExplorerEventHandler NewExplorer;
         public ExplorerClass Active { get { return Count > 0 ? this[Count - 1] : null; } }
-        /// <summary>Opens a new explorer window on folder and raises NewExplorer.</summary>
-        public ExplorerClass Open(MAPIFolder folder)
-        {
-            ExplorerClass e = new ExplorerClass(folder);
-            Add(e);
-            if (NewExplorer != null)
-                NewExplorer(e);
-            return e;
-        }
     }
 
     public class InspectorClass : Inspector
@@ -499,7 +486,6 @@ namespace Microsoft.Office.Interop.Outlook
             if (Activate != null)
                 Activate();
         }
-        public void RaisePageChange(string page) { if (PageChange != null) PageChange(ref page); }
 
         /// <summary>Raises Close and takes the window off the application's inspectors.</summary>
         public void CloseWindow()
