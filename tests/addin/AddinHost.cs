@@ -28,6 +28,8 @@ namespace BrareMex.Tests.Addin
             foreach (var s in Settings)
                 Registry.SetValue(AddinKey, s.Name, s.Value);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
+            // the fax pipe is named after the user: a user of its own keeps other runs' pipe clients out
+            Environment.SetEnvironmentVariable("USER", Path.GetFileName(DataHome));
             OutlookHost.OutlookHost host = new OutlookHost.OutlookHost(StoreDir(), TextWriter.Null);
             StartText = host.Start();
             return host;
