@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.Win32;
@@ -38,6 +39,22 @@ namespace BrareMex.Tests.Addin
         public static OutlookHost.OutlookHost Host => s_host.Value;
 
         static string StoreDir([CallerFilePath] string source = "") => Path.Combine(Path.GetDirectoryName(source), "store");
+
+        /// <summary>Runs f on the host's UI thread, where the add-in's windows live (Control.Invoke on Mono runs on the
+        /// calling thread when the control's handle is not yet made there).</summary>
+        public static T OnUi<T>(Func<T> f)
+        {
+            T result = default(T);
+            UiContext.Send(_ => result = f(), null);
+            return result;
+        }
+
+        public static void OnUi(Action a) => UiContext.Send(_ => a(), null);
+
+        public static void PostUi(Action a) => UiContext.Post(_ => a(), null);
+
+        static SynchronizationContext UiContext =>
+            (SynchronizationContext)typeof(OutlookHost.OutlookHost).GetField("m_ui", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Host);
 
         /// <summary>Runs the host's commands (README, "Outlook stand-in") in turn; returns what they printed.</summary>
         public static string Run(params string[] commands) => string.Concat(commands.Select(c => Host.Execute(c)));

@@ -53,12 +53,12 @@ namespace BrareMex.Tests.FaxSms
                     try { form = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == formType && f.Visible); }
                     catch (InvalidOperationException) { continue; } // the list changed meanwhile
                     if (form != null)
-                        return (string)form.Invoke(new Func<string>(() =>
+                        return OnUi(() =>
                         {
                             try { drive(form); }
                             finally { if (form.DialogResult == DialogResult.None) form.DialogResult = DialogResult.Cancel; } // never left open
                             return form.Text;
-                        }));
+                        });
                 }
                 return null;
             });

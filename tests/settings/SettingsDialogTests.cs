@@ -78,8 +78,8 @@ namespace BrareMex.Tests.Settings
                 Directory.Delete(Path.Combine(voice, dir + id), true);
         }
 
-        T Ui<T>(Func<T> f) => (T)form.Invoke(f);
-        void Ui(Action a) => form.Invoke(a);
+        T Ui<T>(Func<T> f) => AddinHost.OnUi(f);
+        void Ui(Action a) => AddinHost.OnUi(a);
         T C<T>(string name) => (T)Get(form, name);
 
         /// <summary>Clicks the explorer's settings button; returns once the modal dialog shows.</summary>
@@ -99,7 +99,7 @@ namespace BrareMex.Tests.Settings
         /// <summary>Clicks the button; returns the caption and text of the message box it shows, which is closed.</summary>
         (string, string) MessageOf(string button)
         {
-            form.BeginInvoke(new Action(() => C<Button>(button).PerformClick()));
+            AddinHost.PostUi(() => C<Button>(button).PerformClick());
             Form box = null;
             for (int i = 0; i < 600 && box == null; i++, Thread.Sleep(50))
                 box = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"));
