@@ -35,9 +35,10 @@ namespace BrareMex.Tests.Voice
             using (var user = new VoiceUser(Mails(VoiceMail)))
             {
                 int n = 0;
-                foreach (string[] click in new[] { new[] { "select Inbox 1", "click Mail_btnPlayVoice" }, new[] { "open", "click btnPlayVoice" }, new[] { "click CtxAtt_btnPlayVoice" } })
+                foreach (string[] click in new[] { new[] { "select Inbox 1", "Mail_btnPlayVoice" }, new[] { "open", "btnPlayVoice" }, new[] { "CtxAtt_btnPlayVoice" } })
                 {
-                    user.Run(click);
+                    user.Run(click.Take(click.Length - 1).ToArray());
+                    user.Click(click.Last());
                     VoiceUser.WaitFor(() => user.Opened.Length > n, "the opener after " + click.Last());
                     string file = user.Opened[n++];
                     Assert.Equal(Path.Combine(user.Dir, "FFUMS", "Clientoutl", "tempvox", "2026-12-02 14_05_00ZVoiceMessage.wav"), file);
@@ -55,9 +56,10 @@ namespace BrareMex.Tests.Voice
             {
                 Assert.Contains("UnRead: True", user.Run("select Inbox 1", "show"));
                 int n = 0;
-                foreach (string[] click in new[] { new[] { "click Mail_btnToMyPhone" }, new[] { "open", "click btnToMyPhone" }, new[] { "click CtxAtt_btnToMyPhone" } })
+                foreach (string[] click in new[] { new[] { "Mail_btnToMyPhone" }, new[] { "open", "btnToMyPhone" }, new[] { "CtxAtt_btnToMyPhone" } })
                 {
-                    user.Run(click);
+                    user.Run(click.Take(click.Length - 1).ToArray());
+                    user.Click(click.Last());
                     VoiceUser.WaitFor(() => user.Calls.Length > n, "a call record after " + click.Last());
                     string[] call = File.ReadAllLines(user.Calls[n++]);
                     Assert.Equal(new[] { "PhoneNumber=" + VoiceUser.MyPhone, "CallerNumber=0301234567", "EnableCallerNumberReporting=1", "VoiceAddress=" + VoiceUser.Voicebox,
@@ -98,11 +100,13 @@ namespace BrareMex.Tests.Voice
             {
                 for (int i = 1; i <= 4; i++)
                 {
-                    user.Run("select Inbox " + i, "click Mail_btnPlayVoice");
+                    user.Run("select Inbox " + i);
+                    user.Click("Mail_btnPlayVoice");
                     VoiceUser.WaitFor(() => user.Opened.Length == i, "the opener for mail " + i);
                 }
                 Assert.Equal(new[] { "Msg-VoiceMessage-1.wav", "Msg-VoiceMessage-2.wav", "Msg-VoiceMessage-3.mp3", "voicemessage.MP3" }, user.Opened.Select(f => Path.GetFileName(f).Substring(20)));
-                user.Run("select Inbox 5", "click Mail_btnPlayVoice");
+                user.Run("select Inbox 5");
+                user.Click("Mail_btnPlayVoice");
                 Caption("Play Message");
                 Assert.Equal(4, user.Opened.Length);
             }
