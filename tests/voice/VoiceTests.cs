@@ -72,14 +72,17 @@ namespace BrareMex.Tests.Voice
             }
         }
 
-        /// <summary>A9: the forward of a voice mail keeps the class IPM.NOTE.FFVOICE; a plain mail's forward stays IPM.Note.</summary>
+        /// <summary>A9: the forward of a voice mail keeps the class IPM.NOTE.FFVOICE; a plain mail's forward stays IPM.Note.
+        /// The inspector shows the voice buttons for the voice mail only.</summary>
         [Fact]
         public void ForwardOfAVoiceMailKeepsItsClass()
         {
             using (var user = new VoiceUser(Mails(VoiceMail, PlainMail)))
             {
-                Assert.Contains("MessageClass: IPM.NOTE.FFVOICE", user.Run("open Inbox 1", "forward", "show"));
-                Assert.Contains("MessageClass: IPM.Note\n", user.Run("close", "close", "open Inbox 2", "forward", "show").Replace("\r", ""));
+                Assert.EndsWith("visible", user.Run("open Inbox 1", "visible btnPlayVoice").Trim());
+                Assert.Contains("MessageClass: IPM.NOTE.FFVOICE", user.Run("forward", "show"));
+                Assert.EndsWith("hidden", user.Run("close", "close", "open Inbox 2", "visible btnPlayVoice").Trim());
+                Assert.Contains("MessageClass: IPM.Note\n", user.Run("forward", "show").Replace("\r", ""));
             }
         }
 

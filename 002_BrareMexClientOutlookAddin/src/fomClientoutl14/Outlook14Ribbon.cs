@@ -304,7 +304,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
             {
                 // For attachment context menus the Office control context is not an Inspector, so
                 // the active inspector is used instead. The voice items appear only when a server
-                // is configured, voice is enabled, and the open item is a mail item.
+                // is configured, voice is enabled, and the open item is a voice message (IsVoxMessage).
                 case "CtxAtt_btnToMyPhone":
                 case "CtxAtt_btnPlayVoice":
                 case "CtxAtt_mnuVoiceToMyPhone":
@@ -321,7 +321,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                                 OutlookInspectorUI OutlookUi = OMClientAddin.FindOutlookInspector(m_olApplication.ActiveInspector());
                                 if (OutlookUi != null)
                                 {
-                                    return (OutlookUi.CurrentItem is Oli.MailItem);
+                                    return OutlookUi.IsVoxMessage;
                                 }
                             }
                         }
@@ -352,7 +352,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                                 OutlookInspectorUI OutlookUi = GetInspector(control);
                                 if (OutlookUi != null)
                                 {
-                                    return (OutlookUi.CurrentItem is Oli.MailItem);
+                                    return OutlookUi.IsVoxMessage;
                                 }
                             }
                         }
