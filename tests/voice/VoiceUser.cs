@@ -83,12 +83,10 @@ namespace BrareMex.Tests.Voice
 
         /// <summary>Clicks a voice button; the add-in refuses a job while the last one is still finishing ("currently busy",
         /// as on a quick second click), and then the click is made again.</summary>
-        public string Click(string button)
+        public void Click(string button)
         {
-            string text = "";
-            for (int i = 0; i < 200 && (text = Run("click " + button)).Contains("currently busy"); i++)
+            for (int i = 0; i < 200 && Run("click " + button).Contains("currently busy"); i++)
                 Thread.Sleep(100);
-            return text;
         }
 
         public string[] Opened => File.Exists(Path.Combine(Dir, "opened.txt")) ? File.ReadAllLines(Path.Combine(Dir, "opened.txt")) : new string[0];
