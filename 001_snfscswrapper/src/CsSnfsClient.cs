@@ -996,10 +996,9 @@ namespace snfs_cswrapper
             arg_bytFileContent = null;
 
             long iLen;
-            // The length comes from a separate open/seek/close in FileLength, and that call takes
-            // no timeout. This step can therefore wait without limit even when a timeout is passed
-            // to ReadFile. The file is then opened a second time below.
-            if (!FileLength(arg_sRelativeFilePath, out iLen))
+            // The length comes from a separate open/seek/close in FileLength, with the same timeout.
+            // The file is then opened a second time below.
+            if (!FileLength(arg_sRelativeFilePath, out iLen, timeout))
                 return false;
 
             IntPtr pFilePath = MakePathPtr(arg_sRelativeFilePath);
@@ -1033,10 +1032,10 @@ namespace snfs_cswrapper
                 iReadLen = (uint)iLen;
             }
 
-            // The return value of snfs_fread is treated as the number of bytes now in pBuffer. It
-            // is used both as the copy length and as the amount added to iTotalRead. The loop ends
-            // on the first return of 0.
-            while ((iRead = snfs_fread(pBuffer, iReadLen, 1, pFilePointer)) > 0)
+            // snfs_fread reads iReadLen items of one byte, so its return value is the number of bytes
+            // now in pBuffer. It is used both as the copy length and as the amount added to
+            // iTotalRead. The loop ends on the first return of 0.
+            while ((iRead = snfs_fread(pBuffer, 1, iReadLen, pFilePointer)) > 0)
             {
                 if (iRead + iTotalRead >= iLen)
                 {

@@ -160,8 +160,8 @@ EXPORT void *snfs_fopen_timeout(const char *spec, const char *mode, unsigned ms)
 
 EXPORT int snfs_fclose(void *f) { return fclose(f); }
 EXPORT char *snfs_fgets(char *buf, int n, void *f) { return fgets(buf, n, f); }
-/* the result is the number of bytes read */
-EXPORT unsigned snfs_fread(void *buf, unsigned size, unsigned n, void *f) { return fread(buf, 1, (size_t)size * n, f); }
+/* C semantics: the result is the number of whole items read */
+EXPORT unsigned snfs_fread(void *buf, unsigned size, unsigned n, void *f) { return fread(buf, size, n, f); }
 EXPORT unsigned snfs_fwrite(const void *buf, unsigned size, unsigned n, void *f) { return fwrite(buf, size, n, f); }
 /* 0 on success */
 EXPORT int snfs_fputs(const char *s, void *f) { return fputs(s, f) < 0 ? fail(errno) : 0; }
