@@ -28,14 +28,14 @@ namespace BrareMex.Client.OutlookAddin
         }
 
         /// <summary>
-        /// Destructor. Releases the outlook item.
+        /// Dispose. Releases the outlook item.
         /// </summary>
         /// 
-        ~OutlookBackgroundWorker()
+        protected override void Dispose(bool disposing)
         {
-            // Runs on the finalizer thread, not the thread that set the item, so releasing the COM
-            // reference here happens whenever the garbage collector gets to this object.
-            if (m_oOutlookItem != null)
+            // Only an explicit Dispose, on the owner's thread, releases the COM reference; the
+            // finalizer thread leaves the item to the runtime.
+            if (disposing && m_oOutlookItem != null)
             {
                 // Drops this wrapper's reference count on the Outlook item; other holders of the
                 // same runtime callable wrapper can no longer use it afterwards.
@@ -44,6 +44,7 @@ namespace BrareMex.Client.OutlookAddin
                 // again.
                 m_oOutlookItem = null;
             }
+            base.Dispose(disposing);
         }
         /// <summary>
         /// Gets or sets the outlook item.
@@ -52,7 +53,7 @@ namespace BrareMex.Client.OutlookAddin
         public object OutlookItem
         {
             // Stores the reference as given; a previously held item is not released here, and only
-            // the item held at finalization is released.
+            // the item held at Dispose is released.
             set { m_oOutlookItem = value; }
             get { return m_oOutlookItem; }
         }

@@ -29,6 +29,8 @@ namespace BrareMex.Client.OutlookAddin
     {
         OutlookBackgroundWorker m_bwPlayVox;
         OutlookBackgroundWorker m_bwToMyPhoneVox;
+        // The item of a job asked for while its worker was still busy; started when that worker completes.
+        object m_oNextPlayItem, m_oNextToMyPhoneItem;
 
         internal Voxing()
         {
@@ -51,10 +53,14 @@ namespace BrareMex.Client.OutlookAddin
             }
 
             // CancelAsync only sets a request, and a running job stops at its next
-            // CancellationPending check. Both jobs are asked to stop before the new one starts.
+            // CancellationPending check. Both jobs are asked to stop before the new one starts; while
+            // the worker is still busy, the new job waits for its completion.
             m_bwPlayVox.CancelAsync();
             m_bwToMyPhoneVox.CancelAsync();
-            m_bwPlayVox.RunWorkerAsync(item);
+            if (m_bwPlayVox.IsBusy)
+                m_oNextPlayItem = item;
+            else
+                m_bwPlayVox.RunWorkerAsync(item);
         }
 
         internal void ToMyPhone(object item)
@@ -66,7 +72,10 @@ namespace BrareMex.Client.OutlookAddin
 
             m_bwPlayVox.CancelAsync();
             m_bwToMyPhoneVox.CancelAsync();
-            m_bwToMyPhoneVox.RunWorkerAsync(item);
+            if (m_bwToMyPhoneVox.IsBusy)
+                m_oNextToMyPhoneItem = item;
+            else
+                m_bwToMyPhoneVox.RunWorkerAsync(item);
         }
 
         void bwToMyPhoneVox_DoWork(object sender, DoWorkEventArgs e)
@@ -92,6 +101,11 @@ namespace BrareMex.Client.OutlookAddin
 
         void bwToMyPhoneVox_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (m_oNextToMyPhoneItem != null)
+            {
+                m_bwToMyPhoneVox.RunWorkerAsync(m_oNextToMyPhoneItem);
+                m_oNextToMyPhoneItem = null;
+            }
             // Errors of a cancelled run are dropped. Exceptions that are not VoxException are
             // never shown.
             if (e.Cancelled == false && e.Error != null)
@@ -135,6 +149,11 @@ namespace BrareMex.Client.OutlookAddin
 
         void bwPlayVox_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (m_oNextPlayItem != null)
+            {
+                m_bwPlayVox.RunWorkerAsync(m_oNextPlayItem);
+                m_oNextPlayItem = null;
+            }
             // Errors of a cancelled run are dropped. Exceptions that are not VoxException are
             // never shown.
             if (e.Cancelled == false && e.Error != null)

@@ -87,7 +87,8 @@ namespace BrareMex.Tests.FaxSms
         /// <summary>Job A5: the explorer's Find numbers button on a received mail searches the contacts folders the
         /// settings list (here one below Contacts) for its sender (found by name and by address, listed once); the
         /// contact's mobile, pager and radio numbers fill the SMS menus, its fax numbers the fax menus (ribbon and
-        /// context menu); an entry opens a new mail to the number with the fax prefix and postfix.</summary>
+        /// context menu); an entry opens a new mail to the number with the fax prefix and postfix. With auto find on,
+        /// selecting a mail searches at once.</summary>
         [Fact]
         public void ExplorerFindNumbersFillsFaxAndSmsMenusAndEntryOpensNewFax()
         {
@@ -116,15 +117,23 @@ namespace BrareMex.Tests.FaxSms
                                 "<button id=\"btnSms0\" tag=\"+49 171 5550001\" label=\"Eva Lind - Mobile: +49 171 5550001\" onAction=\"SmsButtonClicked\"/>" +
                                 "<button id=\"btnSms1\" tag=\"0160 5550002\" label=\"Eva Lind - Pager: 0160 5550002\" onAction=\"SmsButtonClicked\"/></menu>\n",
                                 Run("menu CtxMail_ctxmnuSmsClient").Replace("\r", ""));
+                Run("menu Mail_mnuFaxClient");
+                Assert.Contains("window: Microsoft.Outlook.Mail.Compose", Run("click btnFax1"));
+                Assert.Contains("Recipient: [FAX:040 5550004] <> type 1 unresolved", Run("show"));
+                Run("close");
+
+                // with auto find on, selecting a mail searches for its sender at once
+                Contact(team, "Tom", "Rau").BusinessFaxNumber = "+49 40 5550009";
+                inbox.Add(new MailItemClass(Host.Application) { Sent = true, SenderName = "Tom Rau", SenderEmailAddress = "tom@rau.example", Subject = "Offer" });
+                Setting("NoAutoFindEmailExplorer", false);
+                Run("select " + inbox.Name + " 2");
+                RunUntil("menu Mail_mnuFaxClient", "Tom Rau - Business: +49 40 5550009");
             }
             finally
             {
                 Setting("FindEmailContactFolders", folders);
+                Setting("NoAutoFindEmailExplorer", true);
             }
-            Run("menu Mail_mnuFaxClient");
-            Assert.Contains("window: Microsoft.Outlook.Mail.Compose", Run("click btnFax1"));
-            Assert.Contains("Recipient: [FAX:040 5550004] <> type 1 unresolved", Run("show"));
-            Run("close");
         }
 
         /// <summary>A new user whose folder list was saved empty (the settings dialog saves "" for no folders) gets the

@@ -47,6 +47,20 @@ namespace BrareMex.Tests.Voice
             }
         }
 
+        /// <summary>A Play or To my phone clicked while the last one still runs is taken: the newest mail is played once
+        /// that job ends.</summary>
+        [Fact]
+        public void ASecondClickWhileTheLastJobRunsIsTaken()
+        {
+            using (var user = new VoiceUser(Mails(VoiceMail, VoiceMail.Replace("14:05:00", "15:10:00"))))
+            {
+                Assert.DoesNotContain("error", user.Run("select Inbox 1", "click Mail_btnPlayVoice", "select Inbox 2", "click Mail_btnPlayVoice",
+                    "click Mail_btnToMyPhone", "click Mail_btnToMyPhone"));
+                VoiceUser.WaitFor(() => user.Opened.Any(f => f.EndsWith("15_10_00ZVoiceMessage.wav")), "the opener for the second mail");
+                VoiceUser.WaitFor(() => user.Calls.Length > 0, "a call record");
+            }
+        }
+
         /// <summary>A4: from the same three places the server gets the call with the user's numbers, the caller from
         /// the information header and the audio; the mail turns read and is saved.</summary>
         [Fact]

@@ -81,13 +81,8 @@ namespace BrareMex.Tests.Voice
             return text.ToString();
         }
 
-        /// <summary>Clicks a voice button; the add-in refuses a job while the last one is still finishing ("currently busy",
-        /// as on a quick second click), and then the click is made again.</summary>
-        public void Click(string button)
-        {
-            for (int i = 0; i < 200 && Run("click " + button).Contains("currently busy"); i++)
-                Thread.Sleep(100);
-        }
+        /// <summary>Clicks a voice button; a click while the last job is still finishing is taken too (no "currently busy").</summary>
+        public void Click(string button) => Assert.DoesNotContain("error", Run("click " + button));
 
         public string[] Opened => File.Exists(Path.Combine(Dir, "opened.txt")) ? File.ReadAllLines(Path.Combine(Dir, "opened.txt")) : new string[0];
         public string[] Calls => Directory.Exists(Path.Combine(Dir, "srv", "outbox")) ? Directory.GetFiles(Path.Combine(Dir, "srv", "outbox"), "*.call").OrderBy(f => f).ToArray() : new string[0];

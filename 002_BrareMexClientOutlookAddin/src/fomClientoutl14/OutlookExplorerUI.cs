@@ -99,9 +99,9 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14 {
                          Explorer.Selection[1] == null)
                         return;
 
-                    // Only contacts start a search from here; other item types leave the menus as
-                    // they were.
-                    if (Explorer.Selection[1] is ContactItem) {
+                    // Only contacts and mails start a search from here; other item types leave the
+                    // menus as they were.
+                    if (Explorer.Selection[1] is ContactItem || Explorer.Selection[1] is MailItem) {
                         FindNumbers();
                     }
                 }

@@ -202,6 +202,8 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
         #region BackgroundWorker DKs
 
         private OutlookBackgroundWorker m_bwFindNumbers = null;
+        // A search asked for while the worker was still busy; it starts when the worker completes.
+        private bool m_bFindNumbersAgain = false;
 
         /// <summary>
         /// Runs on the thread that started the worker and adds the found contact numbers to the
@@ -290,6 +292,11 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
             {
                 this.RaiseInvalidateControl("mnuFaxClient");
                 this.RaiseInvalidateControl("mnuSmsClient");
+                if (m_bFindNumbersAgain)
+                {
+                    m_bFindNumbersAgain = false;
+                    FindNumbers();
+                }
             }
             catch (System.Runtime.InteropServices.COMException exC) 
             {
@@ -421,13 +428,16 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
             if (this.m_objCurrentItem == null)
                 return;
 
-            // CancelAsync only sets a request flag. If the previous run is still busy,
-            // RunWorkerAsync throws.
+            // CancelAsync only sets a request flag. While the previous run is still busy, the new
+            // search starts when it completes.
             m_bwFindNumbers.CancelAsync();
             this.RaiseInvalidateControl("mnuFaxClient");
             this.RaiseInvalidateControl("mnuSmsClient");
 
-            m_bwFindNumbers.RunWorkerAsync(this.m_objCurrentItem);
+            if (m_bwFindNumbers.IsBusy)
+                m_bFindNumbersAgain = true;
+            else
+                m_bwFindNumbers.RunWorkerAsync(this.m_objCurrentItem);
         }
         #endregion
 
