@@ -401,7 +401,7 @@ namespace BrareMex.Client.OutlookAddin {
 				}
 				// Setting SelectedIndex fires cboFmsrvCfgSet_SelectedIndexChanged when the index
 				// changes, and that handler queries the server for the user's voice settings.
-				cboFmsrvCfgSet.SelectedIndex = iIndex;
+				cboFmsrvCfgSet.SelectedIndex = cboFmsrvCfgSet.Items.Count > 0 ? iIndex : -1;
 				if(iIndex >= 0 && cboFmsrvCfgSet.SelectedItem != null) {
 					Dictionary<string, string> dicCfgSet = null;
 					if(dicCfgSets.TryGetValue(cboFmsrvCfgSet.SelectedItem.ToString(), out dicCfgSet)) {
@@ -549,14 +549,16 @@ namespace BrareMex.Client.OutlookAddin {
 			txtVoxAllowed2.Text = OMClientAddin_Globals.g_Settings.VoxAllowed.Count > 1 ? OMClientAddin_Globals.g_Settings.VoxAllowed[1] : "";
 			txtVoxAllowed3.Text = OMClientAddin_Globals.g_Settings.VoxAllowed.Count > 2 ? OMClientAddin_Globals.g_Settings.VoxAllowed[2] : "";
 			int iIndex = 0;
+			// The combos show the display names, the keys of their Tag dictionaries; the settings
+			// hold the dictionaries' values.
 			if(!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxLanguage)) {
-				iIndex = cboVoxLang.FindString(OMClientAddin_Globals.g_Settings.VoxLanguage);
+				iIndex = cboVoxLang.FindStringExact((cboVoxLang.Tag as Dictionary<string, string>)?.FirstOrDefault(kvp => kvp.Value == OMClientAddin_Globals.g_Settings.VoxLanguage).Key);
 			} else {
 				iIndex = cboVoxLang.FindString("<default>");
 			}
 			cboVoxLang.SelectedIndex = iIndex;
 			if(!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxProject)) {
-				iIndex = cboVoxProject.FindString(OMClientAddin_Globals.g_Settings.VoxProject);
+				iIndex = cboVoxProject.FindStringExact((cboVoxProject.Tag as Dictionary<string, string>)?.FirstOrDefault(kvp => kvp.Value == OMClientAddin_Globals.g_Settings.VoxProject).Key);
 			} else {
 				iIndex = cboVoxProject.FindString("<default>");
 			}

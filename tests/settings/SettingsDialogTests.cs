@@ -123,9 +123,14 @@ namespace BrareMex.Tests.Settings
             Assert.Contains("eng" + id, Ui(() => C<ComboBox>("cboVoxLang").Items.Cast<string>().ToArray()));
             Assert.Equal(2, Ui(() => C<ComboBox>("cboVoxMwiMode").SelectedIndex));
 
+            // another set chosen and back: the project and language stay the user's
+            Ui(() => { C<ComboBox>("cboFmsrvCfgSet").SelectedIndex = 0; C<ComboBox>("cboFmsrvCfgSet").SelectedIndex = 1; });
+            Assert.Equal(("Standard " + id, "Deutsch " + id), Ui(() => ((string)C<ComboBox>("cboVoxProject").SelectedItem, (string)C<ComboBox>("cboVoxLang").SelectedItem)));
+
             Ui(() => { C<TextBox>("txtVoxPin").Text = "4711"; C<ComboBox>("cboVoxMwiMode").SelectedIndex = 4; C<Button>("btnOK").PerformClick(); });
             Assert.Contains("invalidate btnPlayVoice", click.Result);
             Assert.Contains("User_Pin=4711", File.ReadAllLines(user));
+            Assert.Contains("User_Script=S" + id, File.ReadAllLines(user));
             Assert.Contains("User_MWI=3", File.ReadAllLines(user));
             Assert.Equal(new object[] { "4711", "3", "xVoice", "127.0.0.1" }, new[] { "VoxPin", "VoxMwiMode", "FmsrvCfgSet", "FmsrvServer" }.Select(Registered));
         }
@@ -171,6 +176,11 @@ namespace BrareMex.Tests.Settings
             Ui(() => { C<TextBox>("txtFmsrvName").Text = "127.0.0.1"; C<TextBox>("txtFmsrvPort").Text = port; });
             Assert.Equal((Resources.GetString("Settings.NoUserData.Cpt"), Resources.GetString("Settings.NoUserData.Msg")), MessageOf("btnRefreshFmsrvCfgSet"));
             Assert.Equal(0, Ui(() => C<ComboBox>("cboFmsrvCfgSet").Items.Count));
+
+            // a server without configuration sets: nothing to select
+            File.WriteAllText(Path.Combine(data, "config", "voiceclient.ini"), "");
+            Ui(() => { C<TextBox>("txtFmsrvPort").Text = server.CtrlPort.ToString(); C<Button>("btnRefreshFmsrvCfgSet").PerformClick(); });
+            Assert.Equal(-1, Ui(() => C<ComboBox>("cboFmsrvCfgSet").SelectedIndex));
         }
     }
 }
