@@ -1875,8 +1875,14 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 if (rkNew == null)
                 {
-                    // With no addin key in either hive, Load ends here. The column lists then keep
-                    // the defaults built inside their getters.
+                    // With no addin key in either hive, Load ends here, loaded all the same. The
+                    // column lists then keep the defaults built inside their getters.
+                    m_bLoaded = true;
+                    if (this.SettingsLoaded != null)
+                    {
+                        this.SettingsLoaded(this, null);
+                    }
+                    m_bLoading = false;
                     return;
                 }
                 // A missing value stores the default list outright. A present value replaces the

@@ -34,6 +34,8 @@ namespace BrareMex.Tests.Addin
             string log = File.ReadAllText(Path.Combine(dir, "FFUMS", "Clientoutl", "log", "Clientoutl." + DateTime.Now.DayOfWeek + ".log"));
             Assert.Contains("---Start !!!---", log);
             Assert.Contains("---End !!!---", log);
+            // a new user without the add-in's key: the settings load completes and asks the server (none set) for the user
+            Assert.Contains("GetUserInfo: Can't get Connection to Messaging Server", log);
         }
     }
 }
