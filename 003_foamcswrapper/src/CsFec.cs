@@ -19,7 +19,7 @@ namespace foam_cswrapper // CsFec
             /* Error handling */
             FecSuccess				= 0,
             /// <summary>
-            /// Codes 1 to 4 name which member of FecErrInf.details holds the native error number.
+            /// Codes 1 to 4 name which member of FecErrInf.detail holds the native error number.
             /// </summary>
             FecAnsiErr				= 1,
             FecWinErr				= 2,
@@ -205,9 +205,10 @@ namespace foam_cswrapper // CsFec
         public struct FecErrInf 
 	    {
             public FecErr code;
+            public details detail;
             /// <summary>
-            /// A nested type declaration adds no field, so FecErrInf marshals as the code alone;
-            /// the three members overlay one 4-byte slot at offset 0.
+            /// The native error number of codes 1 to 4; the three members overlay one 4-byte slot
+            /// at offset 0.
             /// </summary>
             [StructLayout(LayoutKind.Explicit)]
             public struct details

@@ -24,7 +24,7 @@
 
 enum { T_BOOL = 1, T_CHAR, T_UCHAR, T_SHORT, T_USHORT, T_LONG, T_ULONG, T_LONGLONG, T_ULONGLONG,
        T_FLOAT, T_DOUBLE, T_STRING, T_FILE, T_STRUCT, T_UNIT, T_BIN, T_STRINGCRYPT, T_BINCRYPT };
-enum { E_NOMEM = 4096, E_HOST = 4100, E_NET = 4103, E_INVARG = 4107, E_NOFILE = 4108,
+enum { E_ANSI = 1, E_NOMEM = 4096, E_HOST = 4100, E_NET = 4103, E_INVARG = 4107,
        E_INVCONNTYPE = 12288, E_INVCONN, E_CLOSED, E_INVDATA = 12296, E_INVTYPE, E_WRITE,
        E_SYNTAX, E_EOF, E_BREAK = 12302, E_BROKEN, E_SIZE, E_TIMEOUT = 12306 };
 #define ESOCK_FLG_DOT_CONS 14847
@@ -33,12 +33,12 @@ typedef struct unit unit;
 typedef struct elem { int idx; int64_t i; double d; char *s; size_t n; unit *sub; struct elem *next; } elem;
 typedef struct member { char *name; int type; elem *el; struct member *next; } member;
 struct unit { int enc; unit *parent; member *first; };
-typedef struct { int code; } FecErrInf;
+typedef struct { int code; union { int ansi; int snfs; unsigned win; } details; } FecErrInf;   /* E_ANSI: errno in ansi */
 
 static pthread_mutex_t L;
 static pthread_once_t once = PTHREAD_ONCE_INIT;
 static void *live;                       /* tsearch set of every unit, sub-units included */
-static __thread int err_code;
+static __thread FecErrInf err;
 static __thread char err_msg[256];
 static int inited, write_mode;
 
@@ -55,10 +55,11 @@ static void unlock(void) { pthread_mutex_unlock(&L); }
 static int fail(int code, const char *fmt, ...)
 {
     va_list ap;
+    err.details.ansi = code == E_ANSI ? errno : 0;
     va_start(ap, fmt);
     vsnprintf(err_msg, sizeof err_msg, fmt, ap);
     va_end(ap);
-    err_code = code;
+    err.code = code;
     return 0;
 }
 
@@ -178,7 +179,7 @@ int FoamSetBinCrypt(const void *p, int len, const char *n, int i, void *h) { ret
 int FoamSetFileByName(const char *path, const char *n, int i, void *h)
 {
     FILE *f = path ? fopen(path, "rb") : NULL;
-    if (!f) return fail(E_NOFILE, "cannot open %s", path ? path : "(null)");
+    if (!f) return fail(path ? E_ANSI : E_INVARG, "cannot open %s", path ? path : "(null)");
     char *buf = NULL; size_t len = 0, cap = 0, r;
     do {
         if (len == cap) buf = realloc(buf, cap = cap ? cap * 2 : 65536);
@@ -675,7 +676,7 @@ int FoamReInit(char **err, void *lib) { (void)lib; if (err) *err = NULL; inited 
 int FoamUseSnfs(char **err, void *lib) { (void)lib; if (err) *err = NULL; return 0; }
 void FoamSetWriteMode(int mode) { write_mode = mode; }
 
-FecErrInf FecGetErr(void) { FecErrInf e = { err_code }; return e; }
+FecErrInf FecGetErr(void) { return err; }
 const char *FecGetErrMsg(void) { return err_msg; }
 const char *FecGetErrText(FecErrInf e)
 {
@@ -685,7 +686,7 @@ const char *FecGetErrText(FecErrInf e)
     case E_HOST: return "host undefined";
     case E_NET: return "network error";
     case E_INVARG: return "invalid argument";
-    case E_NOFILE: return "file not found";
+    case E_ANSI: return strerror(e.details.ansi);
     case E_INVCONNTYPE: return "invalid connection type";
     case E_INVCONN: return "invalid connection handle";
     case E_CLOSED: return "connection closed";

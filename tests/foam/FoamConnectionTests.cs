@@ -114,6 +114,9 @@ namespace BrareMex.Tests.Foam
                 int rc = 0;
                 Assert.True(u.setFile("MessageFile", Path.Combine(dir, "in.wav")));
                 Assert.False(u.setFile("Missing", Path.Combine(dir, "missing.wav")));
+                string text = null;
+                Assert.Equal(CsFec.FecErr.FecAnsiErr, CsFec.GetErrorString(ref text).code);
+                Assert.Equal("No such file or directory", text);
                 u.setString("Name", "in.wav");
                 Assert.True(u.getFile("MessageFile", Path.Combine(dir, "out.wav"), ref rc));
                 Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(dir, "out.wav")));
