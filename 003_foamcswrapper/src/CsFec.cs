@@ -262,10 +262,6 @@ namespace foam_cswrapper // CsFec
             {
                 if (!bIs64Initialized)
                 {
-                    // Marked before the checks run, so an unexpected pointer size leaves bIs64Bit
-                    // false and it is not rechecked.
-                    bIs64Initialized = true;
-
                     // determine if we are running as a 64 or 32 bit process
                     if (Type.GetType("Mono.Runtime") != null)
                     {
@@ -282,6 +278,9 @@ namespace foam_cswrapper // CsFec
                         // 64 bit process
                         bIs64Bit = true;
                     }
+                    // Marked after the checks, so a concurrent first call never reads the flag set
+                    // before bIs64Bit is stored; an unexpected pointer size leaves bIs64Bit false.
+                    bIs64Initialized = true;
                 }
 
                 return bIs64Bit; 

@@ -26,7 +26,6 @@ namespace foam_cswrapper
             {
                 if (!bIs64Initialized)
                 {
-                    bIs64Initialized = true;
                     if (Type.GetType("Mono.Runtime") != null)
                         bIs64Bit = false;
                     else
@@ -36,6 +35,7 @@ namespace foam_cswrapper
                         else if (Marshal.SizeOf(typeof(nint)) == 8)
                             bIs64Bit = true;
                     }
+                    bIs64Initialized = true;
                 }
                 return bIs64Bit;
             }

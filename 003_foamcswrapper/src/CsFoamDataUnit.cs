@@ -538,15 +538,16 @@ namespace foam_cswrapper
             {
                 if (!bIs64Initialized)
                 {
-                    // The flag is set before the size test, so any other pointer size is cached as
-                    // well. bIs64Bit then stays false and every call goes to the foam32 imports.
-                    bIs64Initialized = true;
                     if (Marshal.SizeOf(typeof(IntPtr)) == 4){
                         bIs64Bit = false;
                     }
                     else if (Marshal.SizeOf(typeof(IntPtr)) == 8){
                         bIs64Bit = true;
                     }
+                    // The flag is set after the size test, so a concurrent first call never reads
+                    // it before bIs64Bit is stored. Any other pointer size is cached as well:
+                    // bIs64Bit then stays false and every call goes to the foam32 imports.
+                    bIs64Initialized = true;
                 }
 
                 return bIs64Bit;
@@ -564,8 +565,8 @@ namespace foam_cswrapper
         }
 
         /// <summary>
-        /// Releases a native unit. Only resetObject calls this, and only when the wrapper owns the
-        /// handle, that is when AutoDelete is true.
+        /// Releases a native unit. resetObject calls this only when the wrapper owns the handle,
+        /// that is when AutoDelete is true; CsFoamInit.SetEnv frees its probe unit with it.
         /// </summary>
         internal static void FoamFreeDataUnit([In] IntPtr hData)
         {

@@ -47,9 +47,6 @@ namespace foam_cswrapper
             {
                 if (!bIs64Initialized)
                 {
-                    // Only check once...
-                    bIs64Initialized = true;
-
                     // Is the runtime Mono?
                     if (Type.GetType("Mono.Runtime") != null)
                     {
@@ -66,6 +63,8 @@ namespace foam_cswrapper
                     {
                         bIs64Bit = true;
                     }
+                    // Only check once, and mark it only once bIs64Bit is stored.
+                    bIs64Initialized = true;
                 }
 
                 // If the pointer size is neither 4 nor 8, the flag keeps its default of false and
@@ -147,9 +146,10 @@ namespace foam_cswrapper
             try
             {
                 // Creating a data unit forces the native library to load. A missing DLL or entry
-                // point throws, which is caught and reported as false. The returned handle is not
-                // kept.
+                // point throws, which is caught and reported as false. The returned handle is
+                // freed at once.
                 IntPtr foamDataHandle = FoamCreateDataUnit();
+                CsFoamDataUnit.FoamFreeDataUnit(foamDataHandle);
                 return true;
             }
             catch
