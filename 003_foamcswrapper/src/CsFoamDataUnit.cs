@@ -3345,7 +3345,7 @@ namespace foam_cswrapper
             {
                 IntPtr hString = Marshal.StringToHGlobalAnsi(arg_sName);
                 arg_piErrStore =
-                    FoamArraySelectString(ref (storage),hString, arg_iIndex, m_hData);
+                    FoamArraySelectString(ref (storage),hString, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(hString);
             }
             catch (Exception e)
@@ -3505,7 +3505,7 @@ namespace foam_cswrapper
                 int rc = 0;
                 arg_piErrStore = 0;
                 while ((rc = FoamArraySelectString(ref (storage), hString, 
-                                                    index, m_hData)) != 0)
+                                                    index, m_hData, NULLDataUnit)) != 0)
                 {
                     arg_piErrStore = rc;
                     String v = Utf8Ptr2String(storage);
@@ -3678,7 +3678,7 @@ namespace foam_cswrapper
                     IntPtr storage = IntPtr.Zero;
                     IntPtr hString =
                         Marshal.StringToHGlobalAnsi(arg_sName);
-                    index = FoamArraySelectString(ref storage, hString, i, m_hData);
+                    index = FoamArraySelectString(ref storage, hString, i, m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(hString);
                     if (index == 0)
                     {
@@ -3864,7 +3864,7 @@ namespace foam_cswrapper
                 IntPtr hString = Marshal.StringToHGlobalAnsi(arg_sName);
                 arg_piErrStore =
                     FoamArraySelectStringCrypt(ref(storage),
-                    hString, arg_iIndex, m_hData);
+                    hString, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(hString);
             }
             catch (Exception e)
@@ -4001,7 +4001,7 @@ namespace foam_cswrapper
                 while (getStringWCrypt(arg_sName,
                     null, ref (arg_piErrStore), index) != null)
                 {
-                    innerArray.Add(getStringCrypt(arg_sName,
+                    innerArray.Add(getStringWCrypt(arg_sName,
                         null, ref (arg_piErrStore), index));
                     index++;
                 }
