@@ -362,6 +362,8 @@ namespace foam_cswrapper
 
         public bool connectToServer(string arg_sDestination)
         {
+            // Closes any connection this instance already holds before m_hCon is overwritten.
+            disconnectFromServer();
             try
             {
                 IntPtr ipDestination = Marshal.StringToHGlobalAnsi(arg_sDestination);
@@ -386,6 +388,8 @@ namespace foam_cswrapper
 
         public bool connectToServer(string arg_sDestination, uint arg_uiTimeout)
         {
+            // Closes any connection this instance already holds before m_hCon is overwritten.
+            disconnectFromServer();
             try
             {
                 IntPtr ipDestination = Marshal.StringToHGlobalAnsi(arg_sDestination);

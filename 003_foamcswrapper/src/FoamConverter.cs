@@ -50,10 +50,10 @@ namespace foam_cswrapper
             }
             if (value is CsFoamDataUnit && value != null)
             {
-                CsFoamDataUnit oData = new CsFoamDataUnit();
-                EnumFoamSer(value as FOAMSerializer, ref oData);
+                FOAMSerializer oFoamSer = new FOAMSerializer();
+                EnumFoamDataUnit(value as CsFoamDataUnit, ref oFoamSer);
 
-                return oData;
+                return oFoamSer;
             }
             if (value is String && value != null)
             {
@@ -674,12 +674,12 @@ namespace foam_cswrapper
                 if (bOk && arg_oData.isData())
                 {
                     oClient.sendData(ref arg_oData);
+                }
 
-                    // The reference is dropped only after a successful disconnect.
-                    if (oClient.disconnectFromServer())
-                    {
-                        oClient = null;
-                    }
+                // The reference is dropped only after a successful disconnect.
+                if (oClient.disconnectFromServer())
+                {
+                    oClient = null;
                 }
             }
         }

@@ -238,6 +238,8 @@ namespace foam_cswrapper
 
                 case FOAM_DATA_TYPE.FoamTypeBin:
                     return "BIN";
+                case FOAM_DATA_TYPE.FoamTypeBinCrypt:
+                    return "BINCRYPT";
                 case FOAM_DATA_TYPE.FoamTypeDataUnit:
                 case FOAM_DATA_TYPE.FoamTypeStruct:
                     return "STRUCT";
@@ -300,6 +302,8 @@ namespace foam_cswrapper
                     
                 case "BIN":
                     return FOAM_DATA_TYPE.FoamTypeBin;
+                case "BINCRYPT":
+                    return FOAM_DATA_TYPE.FoamTypeBinCrypt;
                 case "STRUCT":
                     return FOAM_DATA_TYPE.FoamTypeDataUnit;
 
@@ -426,11 +430,10 @@ namespace foam_cswrapper
         /// </summary>
         public FOAMSerializer Read()
         {
-            StreamReader srR = new StreamReader(@"foamserialize.xml", Encoding.Unicode);
-            FOAMSerializer cTask = ReadFromStream(srR);
-            // Close is skipped if deserialization throws, which leaves the file open.
-            srR.Close();
-            return cTask;
+            using (StreamReader srR = new StreamReader(@"foamserialize.xml", Encoding.Unicode))
+            {
+                return ReadFromStream(srR);
+            }
         }
 
         /// <summary>
@@ -456,9 +459,10 @@ namespace foam_cswrapper
         {
             // The target file is overwritten, not appended to, and written as UTF-16 to match
             // Read.
-            StreamWriter srW = new StreamWriter(arg_sTargetFile, false, Encoding.Unicode);
-            WriteToStream(srW);
-            srW.Close();
+            using (StreamWriter srW = new StreamWriter(arg_sTargetFile, false, Encoding.Unicode))
+            {
+                WriteToStream(srW);
+            }
         }
 
         /// <summary>

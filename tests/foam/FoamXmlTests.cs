@@ -17,6 +17,7 @@ namespace BrareMex.Tests.Foam
             new CsFoamDataUnit(u.createSubUnit("Sub", 0)).setString("In", "y");
             var conv = new FoamConverter();
             var ser = (FOAMSerializer)conv.ConvertTo(u, typeof(FOAMSerializer));
+            Assert.Equal(string.Join(";", ser.Data), string.Join(";", ((FOAMSerializer)conv.ConvertFrom(u)).Data));
             ser.Connection = new SerFoamConn(SerFoamConn.FoamConnectionType.TCP, "4000", "127.0.0.1");
             Assert.Equal("tcp/4000/127.0.0.1", ser.Connection.ToString());
             var ms = new MemoryStream();
@@ -36,11 +37,13 @@ namespace BrareMex.Tests.Foam
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "<Data xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\">" +
                 "<anyType xsi:type=\"FoamData\"><Name>Port</Name><Type>6</Type><Value>5060</Value><Index>1</Index></anyType>" +
-                "<anyType xsi:type=\"FoamData\"><Name>Name</Name><Type>12</Type><Value>x</Value><Index>0</Index></anyType></Data>");
+                "<anyType xsi:type=\"FoamData\"><Name>Name</Name><Type>12</Type><Value>x</Value><Index>0</Index></anyType>" +
+                "<anyType xsi:type=\"FoamData\"><Name>Sub</Name><Type>15</Type><Index>0</Index>" +
+                "<anyType xsi:type=\"FoamData\"><Name>In</Name><Type>12</Type><Value>y</Value><Index>0</Index></anyType></anyType></Data>");
             try
             {
                 var u = new FoamConverter().ParseXML(file, false);
-                Assert.Equal("(Port[]:([1]5060) Name:(\"x\"))", u.DumpBuf(FOAMTOSTRING_MODE.Foam));
+                Assert.Equal("(Port[]:([1]5060) Name:(\"x\") Sub:((In:(\"y\"))))", u.DumpBuf(FOAMTOSTRING_MODE.Foam));
             }
             finally
             {
@@ -53,10 +56,13 @@ namespace BrareMex.Tests.Foam
         {
             var ser = new FOAMSerializer();
             ser.Data.Add(new SerFoamData("n", FOAM_DATA_TYPE.FoamTypeLong, 5));
+            ser.Data.Add(new SerFoamData("b", FOAM_DATA_TYPE.FoamTypeBinCrypt, new byte[] { 1 }));
             ser.Write();
             try
             {
-                Assert.Equal(5, ser.Read().Data[0].Value);
+                var back = ser.Read();
+                Assert.Equal(5, back.Data[0].Value);
+                Assert.Equal(FOAM_DATA_TYPE.FoamTypeBinCrypt, back.Data[1].DataType);
             }
             finally
             {
