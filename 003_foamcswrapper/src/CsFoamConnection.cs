@@ -26,7 +26,6 @@ namespace foam_cswrapper
             {
                 if (!bIs64Initialized)
                 {
-                    bIs64Initialized = true;
                     if (Type.GetType("Mono.Runtime") != null)
                         bIs64Bit = false;
                     else
@@ -36,6 +35,7 @@ namespace foam_cswrapper
                         else if (Marshal.SizeOf(typeof(nint)) == 8)
                             bIs64Bit = true;
                     }
+                    bIs64Initialized = true;
                 }
                 return bIs64Bit;
             }
@@ -362,6 +362,8 @@ namespace foam_cswrapper
 
         public bool connectToServer(string arg_sDestination)
         {
+            // Closes any connection this instance already holds before m_hCon is overwritten.
+            disconnectFromServer();
             try
             {
                 IntPtr ipDestination = Marshal.StringToHGlobalAnsi(arg_sDestination);
@@ -386,6 +388,8 @@ namespace foam_cswrapper
 
         public bool connectToServer(string arg_sDestination, uint arg_uiTimeout)
         {
+            // Closes any connection this instance already holds before m_hCon is overwritten.
+            disconnectFromServer();
             try
             {
                 IntPtr ipDestination = Marshal.StringToHGlobalAnsi(arg_sDestination);

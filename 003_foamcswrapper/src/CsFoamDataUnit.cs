@@ -538,15 +538,16 @@ namespace foam_cswrapper
             {
                 if (!bIs64Initialized)
                 {
-                    // The flag is set before the size test, so any other pointer size is cached as
-                    // well. bIs64Bit then stays false and every call goes to the foam32 imports.
-                    bIs64Initialized = true;
                     if (Marshal.SizeOf(typeof(IntPtr)) == 4){
                         bIs64Bit = false;
                     }
                     else if (Marshal.SizeOf(typeof(IntPtr)) == 8){
                         bIs64Bit = true;
                     }
+                    // The flag is set after the size test, so a concurrent first call never reads
+                    // it before bIs64Bit is stored. Any other pointer size is cached as well:
+                    // bIs64Bit then stays false and every call goes to the foam32 imports.
+                    bIs64Initialized = true;
                 }
 
                 return bIs64Bit;
@@ -564,8 +565,8 @@ namespace foam_cswrapper
         }
 
         /// <summary>
-        /// Releases a native unit. Only resetObject calls this, and only when the wrapper owns the
-        /// handle, that is when AutoDelete is true.
+        /// Releases a native unit. resetObject calls this only when the wrapper owns the handle,
+        /// that is when AutoDelete is true; CsFoamInit.SetEnv frees its probe unit with it.
         /// </summary>
         internal static void FoamFreeDataUnit([In] IntPtr hData)
         {
@@ -3344,7 +3345,7 @@ namespace foam_cswrapper
             {
                 IntPtr hString = Marshal.StringToHGlobalAnsi(arg_sName);
                 arg_piErrStore =
-                    FoamArraySelectString(ref (storage),hString, arg_iIndex, m_hData);
+                    FoamArraySelectString(ref (storage),hString, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(hString);
             }
             catch (Exception e)
@@ -3504,7 +3505,7 @@ namespace foam_cswrapper
                 int rc = 0;
                 arg_piErrStore = 0;
                 while ((rc = FoamArraySelectString(ref (storage), hString, 
-                                                    index, m_hData)) != 0)
+                                                    index, m_hData, NULLDataUnit)) != 0)
                 {
                     arg_piErrStore = rc;
                     String v = Utf8Ptr2String(storage);
@@ -3677,7 +3678,7 @@ namespace foam_cswrapper
                     IntPtr storage = IntPtr.Zero;
                     IntPtr hString =
                         Marshal.StringToHGlobalAnsi(arg_sName);
-                    index = FoamArraySelectString(ref storage, hString, i, m_hData);
+                    index = FoamArraySelectString(ref storage, hString, i, m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(hString);
                     if (index == 0)
                     {
@@ -3863,7 +3864,7 @@ namespace foam_cswrapper
                 IntPtr hString = Marshal.StringToHGlobalAnsi(arg_sName);
                 arg_piErrStore =
                     FoamArraySelectStringCrypt(ref(storage),
-                    hString, arg_iIndex, m_hData);
+                    hString, arg_iIndex, m_hData, NULLDataUnit);
                 Marshal.FreeHGlobal(hString);
             }
             catch (Exception e)
@@ -4000,7 +4001,7 @@ namespace foam_cswrapper
                 while (getStringWCrypt(arg_sName,
                     null, ref (arg_piErrStore), index) != null)
                 {
-                    innerArray.Add(getStringCrypt(arg_sName,
+                    innerArray.Add(getStringWCrypt(arg_sName,
                         null, ref (arg_piErrStore), index));
                     index++;
                 }
