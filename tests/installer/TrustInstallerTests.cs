@@ -146,5 +146,14 @@ namespace BrareMex.Tests.Installer
                 Assert.False(Directory.Exists(Lm(@"Software\Wow6432Node\Microsoft\Office\Outlook\Addins\" + version[0])));
             }
         }
+
+        [Fact]
+        public void AllUsersInstallWithoutOfficeUserSettingsTrustsBothManifestsInTheMachineInclusionList()
+        {
+            Seed(Lm(@"Software\Wow6432Node"));
+            Installutil("/allUsers=1");
+            string[] urls = Directory.GetDirectories(Lm(@"Software\Microsoft\VSTO\Security\Inclusion")).Select(entry => Value(entry, "Url")).OrderBy(url => url).ToArray();
+            Assert.Equal(Versions.Select(version => "file:///" + Path.Combine(dir, "app", version[0] + ".vsto")), urls);
+        }
     }
 }

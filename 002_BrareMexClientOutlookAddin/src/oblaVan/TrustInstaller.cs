@@ -566,9 +566,8 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
 
           try
           {
-            // This opens a second Software key beneath HKLM\SOFTWARE and ignores Wow6432Node, so
-            // the path differs from the User Settings branch.
-            RegistryKey vstoKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true).CreateSubKey("Software\\Microsoft\\VSTO\\Security\\Inclusion").CreateSubKey(System.Guid.NewGuid().ToString());
+            // This writes HKLM\SOFTWARE\Microsoft\VSTO\Security\Inclusion and ignores Wow6432Node.
+            RegistryKey vstoKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true).CreateSubKey("Microsoft\\VSTO\\Security\\Inclusion").CreateSubKey(System.Guid.NewGuid().ToString());
             vstoKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
             vstoKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
 

@@ -544,10 +544,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     }
                     try
                     {
-                        // The Software segment is repeated, so this inclusion key is created under
-                        // SOFTWARE\Software\... and is never redirected to Wow6432Node.
+                        // This inclusion key is created under SOFTWARE\Microsoft\VSTO\Security\Inclusion
+                        // and is never redirected to Wow6432Node.
                         RegistryKey vstoKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true)
-                          .CreateSubKey(@"Software\Microsoft\VSTO\Security\Inclusion")
+                          .CreateSubKey(@"Microsoft\VSTO\Security\Inclusion")
                           .CreateSubKey(Guid.NewGuid().ToString());
                         vstoKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
                         vstoKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
