@@ -181,17 +181,15 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         {
           clsRoot = clsRoot.OpenSubKey("Wow6432Node", true);
         }
-        // DeleteSubKeyTree throws if the legacy key is missing; that skips every later step in
-        // this block, including the extension value cleanup, and the error is only logged.
-        clsRoot.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+        // A missing legacy key is skipped, so the extension value cleanup below still runs.
+        clsRoot.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin", false);
         RegistryKey extRoot = clsRoot.CreateSubKey(@"Microsoft\Exchange\Client\Extensions");
-        // The later DeleteValue calls throw on the first missing value, so the values after it are
-        // left in place.
+        // A missing value is skipped, so the values after it are still deleted.
         extRoot.SetValue("Outlook Setup Extension", "4.0;Outxxx.dll;7;000000000000000;0000000000;OutXXX");
-        extRoot.DeleteValue("BrareMex™ Voice Client");
-        extRoot.DeleteValue("BrareMex™ Faxoptionen");
-        extRoot.DeleteValue("prirozaFAX Extensions");
-        extRoot.DeleteValue("AdressErweiterung");
+        extRoot.DeleteValue("BrareMex™ Voice Client", false);
+        extRoot.DeleteValue("BrareMex™ Faxoptionen", false);
+        extRoot.DeleteValue("prirozaFAX Extensions", false);
+        extRoot.DeleteValue("AdressErweiterung", false);
         Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): removed old extension keys");
       }
       catch (Exception e)

@@ -186,17 +186,16 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     sysRegKey = sysRegKey.OpenSubKey("Wow6432Node", true);
                 }
                 /* remove the old UI add-in */
-                sysRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+                sysRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin", false);
 
                 RegistryKey sysRegKeyExtensions = sysRegKey.CreateSubKey(@"Microsoft\Exchange\Client\Extensions");
                 // The setup extension value is written before the old extension values are
-                // deleted. DeleteValue throws when a value is missing, so the first absent name
-                // stops the remaining deletes.
+                // deleted. A missing value is skipped, so the remaining deletes still run.
                 sysRegKeyExtensions.SetValue("Outlook Setup Extension", "4.0;Outxxx.dll;7;000000000000000;0000000000;OutXXX");
-                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Voice Client");
-                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Faxoptionen");
-                sysRegKeyExtensions.DeleteValue(@"prirozaFAX Extensions");
-                sysRegKeyExtensions.DeleteValue(@"AdressErweiterung");
+                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Voice Client", false);
+                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Faxoptionen", false);
+                sysRegKeyExtensions.DeleteValue(@"prirozaFAX Extensions", false);
+                sysRegKeyExtensions.DeleteValue(@"AdressErweiterung", false);
 
                 Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): removed old extension keys");
             }
