@@ -150,6 +150,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           // The "|vstolocal" suffix makes the VSTO runtime load the add-in from the manifest
           // location instead of the ClickOnce cache.
           cuAddinkey.SetValue("Manifest", ManifestPath + "|vstolocal", RegistryValueKind.String);
+          cuAddinkey.Close();
         }
         catch (Exception e)
         {
@@ -169,6 +170,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         }
 
         Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): wrote to HKCU");
+        cuAddinRoot.Close();
       }
 
       // remove old extensions
@@ -297,6 +299,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         {
           RegistryKey cuAddinkey = cuAddinRoot.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
           cuAddinkey.DeleteSubKeyTree(AddInName);
+          cuAddinkey.Close();
         }
         catch (Exception e)
         {
@@ -313,6 +316,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         {
           Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): " + e.Message);
         }
+        cuAddinRoot.Close();
       }
     }
 
@@ -480,11 +484,15 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         // written, because that is where 32-bit Outlook reads HKLM.
         if (Settings.Is64Bit && !IsOutlook64)
         {
+          RegistryKey softwareKey = localMachineAppKey;
           localMachineAppKey = localMachineAppKey.OpenSubKey("Wow6432Node", true);
+          softwareKey.Close();
         }
+        RegistryKey viewKey = localMachineAppKey;
         // The Office 15 User Settings key is only opened, never created, so null here means that
         // tree is absent and the direct HKLM fallback below is used instead.
         localMachineAppKey = localMachineAppKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+        viewKey.Close();
         if (localMachineAppKey != null)
         {
           addInsKey = localMachineAppKey.OpenSubKey(addInName, true);
@@ -528,6 +536,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           addInKey = addInsKey.CreateSubKey(instKeyString);
           addInKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
           addInKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
+          addInKey.Close();
 
           instKeyString = "CREATE" + "\\" + GetApplicationPath("outlookaddindonotdisable");
           addInKey = addInsKey.CreateSubKey(instKeyString);
@@ -583,8 +592,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
       }
       finally
       {
-        // addInKey holds only the last created key; the ones created earlier were already closed
-        // or are no longer referenced.
+        // addInKey holds only the last created key; the ones created earlier were already closed.
         if (addInKey != null)
         {
           addInKey.Close();
@@ -614,12 +622,16 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         localMachineAppKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true);
         if (Settings.Is64Bit && !IsOutlook64)
         {
+          RegistryKey softwareKey = localMachineAppKey;
           localMachineAppKey = localMachineAppKey.OpenSubKey("Wow6432Node", true);
+          softwareKey.Close();
         }
+        RegistryKey viewKey = localMachineAppKey;
         // Unlike the register path, this result is not checked for null; if User Settings is
         // missing, the next call throws and the catch only logs it, while the HKLM Addins cleanup
         // below still runs.
         localMachineAppKey = localMachineAppKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+        viewKey.Close();
         addInsKey = localMachineAppKey.OpenSubKey(addInName, true);
 
         if (addInsKey == null)

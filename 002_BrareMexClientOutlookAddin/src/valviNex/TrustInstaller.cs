@@ -149,6 +149,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     // loaded.
                     addinKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                     addinKey.SetValue("Manifest", ManifestPath + "|vstolocal", RegistryValueKind.String);
+                    addinKey.Close();
                 }
                 catch (Exception e)
                 {
@@ -170,6 +171,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 }
 
                 Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): wrote to HKCU");
+                baseRegTestKeyCU.Close();
             }
 
             /* Old Keys for 'add in' and for outlook 'extensions' */
@@ -308,6 +310,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 {
                     Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): " + e.Message);
                 }
+                baseRegTestKeyCU.Close();
             }
         }
 
@@ -453,9 +456,12 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 RegistryKey sysRegKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
                 if (Settings.Is64Bit && !IsOutlook64)
                 {
+                    RegistryKey softwareKey = sysRegKey;
                     sysRegKey = sysRegKey.OpenSubKey("Wow6432Node", true);
+                    softwareKey.Close();
                 }
                 userSettingsKey = sysRegKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+                sysRegKey.Close();
                 // Without the Office 16 User Settings key, no per-user propagation is possible.
                 // The code falls back to writing the add-in directly under the machine Addins key.
                 if (userSettingsKey != null)
@@ -506,6 +512,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     // The inclusion entry pairs the manifest URL with this RSA public key. A
                     // manifest signed with a different key will not match this entry.
                     addinKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
+                    addinKey.Close();
 
                     /* add ourselves to the not disabled keys */
                     instruction = @"CREATE\" + GetApplicationPath("outlookaddindonotdisable");
@@ -594,9 +601,12 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 RegistryKey sysRegKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
                 if (Settings.Is64Bit && !IsOutlook64)
                 {
+                    RegistryKey softwareKey = sysRegKey;
                     sysRegKey = sysRegKey.OpenSubKey("Wow6432Node", true);
+                    softwareKey.Close();
                 }
                 userSettingsKey = sysRegKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+                sysRegKey.Close();
                 // Unlike register, a missing User Settings key is not checked here. The resulting
                 // exception is logged, and the machine-level cleanup below still runs.
                 createKey = userSettingsKey.OpenSubKey(addInName, true);
