@@ -150,6 +150,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           // The "|vstolocal" suffix makes the VSTO runtime load the add-in from the manifest
           // location instead of the ClickOnce cache.
           cuAddinkey.SetValue("Manifest", ManifestPath + "|vstolocal", RegistryValueKind.String);
+          cuAddinkey.Close();
         }
         catch (Exception e)
         {
@@ -169,6 +170,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         }
 
         Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): wrote to HKCU");
+        cuAddinRoot.Close();
       }
 
       // remove old extensions
@@ -181,17 +183,15 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         {
           clsRoot = clsRoot.OpenSubKey("Wow6432Node", true);
         }
-        // DeleteSubKeyTree throws if the legacy key is missing; that skips every later step in
-        // this block, including the extension value cleanup, and the error is only logged.
-        clsRoot.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+        // A missing legacy key is skipped, so the extension value cleanup below still runs.
+        clsRoot.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin", false);
         RegistryKey extRoot = clsRoot.CreateSubKey(@"Microsoft\Exchange\Client\Extensions");
-        // The later DeleteValue calls throw on the first missing value, so the values after it are
-        // left in place.
+        // A missing value is skipped, so the values after it are still deleted.
         extRoot.SetValue("Outlook Setup Extension", "4.0;Outxxx.dll;7;000000000000000;0000000000;OutXXX");
-        extRoot.DeleteValue("BrareMex™ Voice Client");
-        extRoot.DeleteValue("BrareMex™ Faxoptionen");
-        extRoot.DeleteValue("prirozaFAX Extensions");
-        extRoot.DeleteValue("AdressErweiterung");
+        extRoot.DeleteValue("BrareMex™ Voice Client", false);
+        extRoot.DeleteValue("BrareMex™ Faxoptionen", false);
+        extRoot.DeleteValue("prirozaFAX Extensions", false);
+        extRoot.DeleteValue("AdressErweiterung", false);
         Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): removed old extension keys");
       }
       catch (Exception e)
@@ -299,6 +299,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         {
           RegistryKey cuAddinkey = cuAddinRoot.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
           cuAddinkey.DeleteSubKeyTree(AddInName);
+          cuAddinkey.Close();
         }
         catch (Exception e)
         {
@@ -315,6 +316,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         {
           Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): " + e.Message);
         }
+        cuAddinRoot.Close();
       }
     }
 
@@ -482,11 +484,15 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         // written, because that is where 32-bit Outlook reads HKLM.
         if (Settings.Is64Bit && !IsOutlook64)
         {
+          RegistryKey softwareKey = localMachineAppKey;
           localMachineAppKey = localMachineAppKey.OpenSubKey("Wow6432Node", true);
+          softwareKey.Close();
         }
+        RegistryKey viewKey = localMachineAppKey;
         // The Office 15 User Settings key is only opened, never created, so null here means that
         // tree is absent and the direct HKLM fallback below is used instead.
         localMachineAppKey = localMachineAppKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+        viewKey.Close();
         if (localMachineAppKey != null)
         {
           addInsKey = localMachineAppKey.OpenSubKey(addInName, true);
@@ -530,6 +536,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           addInKey = addInsKey.CreateSubKey(instKeyString);
           addInKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
           addInKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
+          addInKey.Close();
 
           instKeyString = "CREATE" + "\\" + GetApplicationPath("outlookaddindonotdisable");
           addInKey = addInsKey.CreateSubKey(instKeyString);
@@ -566,9 +573,8 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
 
           try
           {
-            // This opens a second Software key beneath HKLM\SOFTWARE and ignores Wow6432Node, so
-            // the path differs from the User Settings branch.
-            RegistryKey vstoKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true).CreateSubKey("Software\\Microsoft\\VSTO\\Security\\Inclusion").CreateSubKey(System.Guid.NewGuid().ToString());
+            // This writes HKLM\SOFTWARE\Microsoft\VSTO\Security\Inclusion and ignores Wow6432Node.
+            RegistryKey vstoKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true).CreateSubKey("Microsoft\\VSTO\\Security\\Inclusion").CreateSubKey(System.Guid.NewGuid().ToString());
             vstoKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
             vstoKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
 
@@ -586,8 +592,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
       }
       finally
       {
-        // addInKey holds only the last created key; the ones created earlier were already closed
-        // or are no longer referenced.
+        // addInKey holds only the last created key; the ones created earlier were already closed.
         if (addInKey != null)
         {
           addInKey.Close();
@@ -617,12 +622,16 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         localMachineAppKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true);
         if (Settings.Is64Bit && !IsOutlook64)
         {
+          RegistryKey softwareKey = localMachineAppKey;
           localMachineAppKey = localMachineAppKey.OpenSubKey("Wow6432Node", true);
+          softwareKey.Close();
         }
+        RegistryKey viewKey = localMachineAppKey;
         // Unlike the register path, this result is not checked for null; if User Settings is
         // missing, the next call throws and the catch only logs it, while the HKLM Addins cleanup
         // below still runs.
         localMachineAppKey = localMachineAppKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+        viewKey.Close();
         addInsKey = localMachineAppKey.OpenSubKey(addInName, true);
 
         if (addInsKey == null)

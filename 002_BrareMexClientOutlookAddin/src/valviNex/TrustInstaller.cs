@@ -149,6 +149,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     // loaded.
                     addinKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                     addinKey.SetValue("Manifest", ManifestPath + "|vstolocal", RegistryValueKind.String);
+                    addinKey.Close();
                 }
                 catch (Exception e)
                 {
@@ -170,6 +171,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 }
 
                 Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): wrote to HKCU");
+                baseRegTestKeyCU.Close();
             }
 
             /* Old Keys for 'add in' and for outlook 'extensions' */
@@ -186,17 +188,16 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     sysRegKey = sysRegKey.OpenSubKey("Wow6432Node", true);
                 }
                 /* remove the old UI add-in */
-                sysRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin");
+                sysRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree("BrareMexCTI.OutlookAddin", false);
 
                 RegistryKey sysRegKeyExtensions = sysRegKey.CreateSubKey(@"Microsoft\Exchange\Client\Extensions");
                 // The setup extension value is written before the old extension values are
-                // deleted. DeleteValue throws when a value is missing, so the first absent name
-                // stops the remaining deletes.
+                // deleted. A missing value is skipped, so the remaining deletes still run.
                 sysRegKeyExtensions.SetValue("Outlook Setup Extension", "4.0;Outxxx.dll;7;000000000000000;0000000000;OutXXX");
-                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Voice Client");
-                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Faxoptionen");
-                sysRegKeyExtensions.DeleteValue(@"prirozaFAX Extensions");
-                sysRegKeyExtensions.DeleteValue(@"AdressErweiterung");
+                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Voice Client", false);
+                sysRegKeyExtensions.DeleteValue(@"BrareMex™ Faxoptionen", false);
+                sysRegKeyExtensions.DeleteValue(@"prirozaFAX Extensions", false);
+                sysRegKeyExtensions.DeleteValue(@"AdressErweiterung", false);
 
                 Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): removed old extension keys");
             }
@@ -309,6 +310,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 {
                     Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): " + e.Message);
                 }
+                baseRegTestKeyCU.Close();
             }
         }
 
@@ -454,9 +456,12 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 RegistryKey sysRegKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
                 if (Settings.Is64Bit && !IsOutlook64)
                 {
+                    RegistryKey softwareKey = sysRegKey;
                     sysRegKey = sysRegKey.OpenSubKey("Wow6432Node", true);
+                    softwareKey.Close();
                 }
                 userSettingsKey = sysRegKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+                sysRegKey.Close();
                 // Without the Office 16 User Settings key, no per-user propagation is possible.
                 // The code falls back to writing the add-in directly under the machine Addins key.
                 if (userSettingsKey != null)
@@ -507,6 +512,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     // The inclusion entry pairs the manifest URL with this RSA public key. A
                     // manifest signed with a different key will not match this entry.
                     addinKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
+                    addinKey.Close();
 
                     /* add ourselves to the not disabled keys */
                     instruction = @"CREATE\" + GetApplicationPath("outlookaddindonotdisable");
@@ -544,10 +550,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     }
                     try
                     {
-                        // The Software segment is repeated, so this inclusion key is created under
-                        // SOFTWARE\Software\... and is never redirected to Wow6432Node.
+                        // This inclusion key is created under SOFTWARE\Microsoft\VSTO\Security\Inclusion
+                        // and is never redirected to Wow6432Node.
                         RegistryKey vstoKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true)
-                          .CreateSubKey(@"Software\Microsoft\VSTO\Security\Inclusion")
+                          .CreateSubKey(@"Microsoft\VSTO\Security\Inclusion")
                           .CreateSubKey(Guid.NewGuid().ToString());
                         vstoKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
                         vstoKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
@@ -595,9 +601,12 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 RegistryKey sysRegKey = Registry.LocalMachine.OpenSubKey("SOFTWARE", true);
                 if (Settings.Is64Bit && !IsOutlook64)
                 {
+                    RegistryKey softwareKey = sysRegKey;
                     sysRegKey = sysRegKey.OpenSubKey("Wow6432Node", true);
+                    softwareKey.Close();
                 }
                 userSettingsKey = sysRegKey.OpenSubKey(GetApplicationPath("usersettings"), true);
+                sysRegKey.Close();
                 // Unlike register, a missing User Settings key is not checked here. The resulting
                 // exception is logged, and the machine-level cleanup below still runs.
                 createKey = userSettingsKey.OpenSubKey(addInName, true);
