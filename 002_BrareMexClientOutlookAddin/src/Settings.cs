@@ -1637,6 +1637,7 @@ namespace BrareMex.Client.OutlookAddin
                 if (rkNew != null)
                 {
                     oValue = rkNew.GetValue(sRegKeyName);
+                    rkNew.Close();
                     // Booleans are stored as the strings "0" and "1" by Save. Any other text, such
                     // as "true" or "yes", yields the caller's default rather than a parse.
                     if (defaultvalue is bool && oValue != null)
@@ -1665,6 +1666,7 @@ namespace BrareMex.Client.OutlookAddin
                         // A bool default becomes ToString() "True" or "False", fails both
                         // comparisons, and comes back unchanged as the default.
                         oValue = rkNew.GetValue(sRegKeyName, defaultvalue);// last param is default value returned if key is not present
+                        rkNew.Close();
                         if (defaultvalue is bool)
                         {
                             if (oValue.ToString().CompareTo("0") == 0)
@@ -1685,6 +1687,7 @@ namespace BrareMex.Client.OutlookAddin
                         if (rkNew != null)
                         {
                             oValue = rkNew.GetValue(sRegKeyName, defaultvalue);// last param is default value returned if key is not present
+                            rkNew.Close();
                             if (defaultvalue is bool)
                             {
                                 if (oValue.ToString().CompareTo("0") == 0)
@@ -1983,6 +1986,7 @@ namespace BrareMex.Client.OutlookAddin
                     }
                     this.FindEmailContactFolders = cwnew;
                 }
+                rkNew.Close();
 
                 // Setting m_bLoaded before raising the event means the handler's reads are served
                 // from the cache instead of starting another Load.
@@ -2078,6 +2082,7 @@ namespace BrareMex.Client.OutlookAddin
                         }
                     }
                 }
+                rkNew.Close();
                 if (OMClientAddin_Globals.g_log != null)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Info, "Save Settings - End");
@@ -2149,7 +2154,7 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     if (Settings.Is64Bit)
                     {
-                        sHklmAddrExt = @"SOFTWARE\Wow6432Node\Priroza\Priroza\AddrExt";
+                        sHklmAddrExt = @"SOFTWARE\Wow6432Node\Priroza\AddrExt";
                     }
                     rkHkcu64 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmAddrExt, true);
                 }
@@ -2175,6 +2180,7 @@ namespace BrareMex.Client.OutlookAddin
                     rkHkcu64.SetValue("SMSNumbers", ssmsvalues, RegistryValueKind.String);
                     rkHkcu64.SetValue("SmsPostfix", this.AddrExtSmsPostfix, RegistryValueKind.String);
                     rkHkcu64.SetValue("SmsPrefix", this.AddrExtSmsPrefix, RegistryValueKind.String);
+                    rkHkcu64.Close();
                 }
             } // try
             catch
@@ -2548,7 +2554,7 @@ namespace BrareMex.Client.OutlookAddin
                 RegistryKey rkHkcu64 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuAddrExt);
                 if (Settings.Is64Bit)
                 {
-                    sHklmAddrExt = @"SOFTWARE\Wow6432Node\Priroza\Priroza\AddrExt";
+                    sHklmAddrExt = @"SOFTWARE\Wow6432Node\Priroza\AddrExt";
                 }
                 if (rkHkcu64 == null)
                 {
@@ -2598,13 +2604,14 @@ namespace BrareMex.Client.OutlookAddin
                     {
                         this.AddrExtSmsPrefix = oValue.ToString();
                     }
+                    rkHkcu64.Close();
                 }
 
                 // Load Faxclient settings
                 RegistryKey rkHkcu64fmsrv = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuFaxclient);
                 if (Settings.Is64Bit)
                 {
-                    sHklmFaxclient = @"SOFTWARE\Wow6432Node\Priroza\Priroza\FaxClient";
+                    sHklmFaxclient = @"SOFTWARE\Wow6432Node\Priroza\FaxClient";
                 }
                 if (rkHkcu64fmsrv == null)
                 {
@@ -2615,12 +2622,14 @@ namespace BrareMex.Client.OutlookAddin
                     // If the HKCU FaxClient key exists but lacks "MuxerMailMode", the machine key
                     // is tried next.
                     object oValue = rkHkcu64fmsrv.GetValue("MuxerMailMode");
+                    rkHkcu64fmsrv.Close();
                     if (oValue == null)
                     {
                         rkHkcu64fmsrv = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmFaxclient);
                         if (rkHkcu64fmsrv != null)
                         {
                             oValue = rkHkcu64fmsrv.GetValue("MuxerMailMode");
+                            rkHkcu64fmsrv.Close();
                         }
                     }
                     if (oValue == null)

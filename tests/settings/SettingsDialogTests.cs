@@ -160,6 +160,24 @@ namespace BrareMex.Tests.Settings
             Assert.Equal(("2", "Y"), ((string)Get(fresh, "VoxMwiMode"), (string)Get(fresh, "VoxEnableCalendarReporting")));
         }
 
+        /// <summary>A 64-bit process whose user has no AddrExt and FaxClient keys reads the machine's, under Wow6432Node.</summary>
+        [Fact]
+        public void MachineAddressExtensionAndFaxClientKeysAreReadInA64BitProcess()
+        {
+            Assert.Equal(8, IntPtr.Size);
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Priroza\AddrExt", "FaxPrefix", "<FAX ");
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Priroza\FaxClient", "MuxerMailMode", "2");
+            try
+            {
+                object fresh = Activator.CreateInstance(Settings.GetType(), true);
+                Assert.Equal(("<FAX ", true), ((string)Get(fresh, "AddrExtFaxPrefix"), (bool)Get(fresh, "FaxPreviewBeforeSend")));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Wow6432Node\Priroza");
+            }
+        }
+
         [Fact]
         public void RefreshTellsOfAnEmptyServerNameAndOfAServerOutOfReach()
         {
