@@ -53,10 +53,12 @@ namespace BrareMex.Client.OutlookAddin
             }
 
             // CancelAsync only sets a request, and a running job stops at its next
-            // CancellationPending check. Both jobs are asked to stop before the new one starts; while
-            // the worker is still busy, the new job waits for its completion.
+            // CancellationPending check. Both jobs are asked to stop, and a waiting one is dropped,
+            // before the new one starts; while the worker is still busy, the new job waits for its
+            // completion.
             m_bwPlayVox.CancelAsync();
             m_bwToMyPhoneVox.CancelAsync();
+            m_oNextToMyPhoneItem = null;
             if (m_bwPlayVox.IsBusy)
                 m_oNextPlayItem = item;
             else
@@ -72,6 +74,7 @@ namespace BrareMex.Client.OutlookAddin
 
             m_bwPlayVox.CancelAsync();
             m_bwToMyPhoneVox.CancelAsync();
+            m_oNextPlayItem = null;
             if (m_bwToMyPhoneVox.IsBusy)
                 m_oNextToMyPhoneItem = item;
             else

@@ -54,9 +54,9 @@ namespace BrareMex.Tests.Voice
         {
             using (var user = new VoiceUser(Mails(VoiceMail, VoiceMail.Replace("14:05:00", "15:10:00"))))
             {
-                Assert.DoesNotContain("error", user.Run("select Inbox 1", "click Mail_btnPlayVoice", "select Inbox 2", "click Mail_btnPlayVoice",
-                    "click Mail_btnToMyPhone", "click Mail_btnToMyPhone"));
+                Assert.DoesNotContain("error", user.Run("select Inbox 1", "click Mail_btnPlayVoice", "select Inbox 2", "click Mail_btnPlayVoice"));
                 VoiceUser.WaitFor(() => user.Opened.Any(f => f.EndsWith("15_10_00ZVoiceMessage.wav")), "the opener for the second mail");
+                Assert.DoesNotContain("error", user.Run("click Mail_btnToMyPhone", "click Mail_btnToMyPhone"));
                 VoiceUser.WaitFor(() => user.Calls.Length > 0, "a call record");
             }
         }
