@@ -311,7 +311,7 @@ namespace BrareMex.Client.OutlookAddin
                             if (sVar.StartsWith("@@MAILADDRESS@@"))
                             {
                                 scRecipients.Add(sVar.Substring("@@MAILADDRESS@@".Length));
-                                if (sAttachments[i + 1].StartsWith("@@MAILNAME@@"))
+                                if (i + 1 < sAttachments.Length && sAttachments[i + 1].StartsWith("@@MAILNAME@@"))
                                 {
                                     scRecipientNames.Add(sAttachments[i + 1].Substring("@@MAILNAME@@".Length));
                                     i++;

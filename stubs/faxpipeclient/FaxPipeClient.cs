@@ -1,5 +1,5 @@
 // Stand-in for the print-to-fax driver's pipe client: sends one request (its command-line
-// arguments, each ended by ';', as the add-in reads the item after an address) over the add-in's pipe FaxOutlAddinPipeServer_<user name> and prints
+// arguments, each ended by ';') over the add-in's pipe FaxOutlAddinPipeServer_<user name> and prints
 // the reply ("ThreadOK", or "NOT OK" for an empty request).
 using System;
 using System.IO;

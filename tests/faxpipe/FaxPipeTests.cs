@@ -67,6 +67,15 @@ namespace BrareMex.Tests.FaxPipe
             }
         }
 
+        /// <summary>A request whose last item is a recipient, with no ';' after it, is sent to that recipient.</summary>
+        [Fact]
+        public void RequestEndingWithRecipientIsSent()
+        {
+            string subject = "Last " + Guid.NewGuid().ToString("N");
+            Assert.Equal("ThreadOK", Send($"1;{Attachment("fax.pdf")};@@SUBJECT@@{subject};@@MAILADDRESS@@FAX:0301234"));
+            Assert.Equal(new[] { "0301234 FAX 0301234" }, WaitFor(Outbox, subject).RecipientList.List.Select(r => r.Name + " " + ((AddressEntry)r).Type + " " + r.Address));
+        }
+
         /// <summary>With preview set, or with a recipient that doesn't resolve, the mail is shown, not sent.</summary>
         [Fact]
         public void PreviewOrUnresolvedRecipientShowsMailUnsent()
