@@ -208,6 +208,25 @@ namespace BrareMex.Tests.FaxSms
             Run("close");
         }
 
+        /// <summary>With the fax and SMS postfixes empty (prefixes only), a fax recipient is no SMS one: a long fax is
+        /// sent without the SMS question.</summary>
+        [Fact]
+        public void EmptyPostfixesLongFaxIsSentUnasked()
+        {
+            object[] old = { Setting("AddrExtFaxPostfix", ""), Setting("AddrExtSmsPostfix", "") };
+            try
+            {
+                Run("new", "set To Otto Kern[FAX:0895550011]", "check", "set Body " + new string('z', 200));
+                Assert.Contains("sent to the Outbox", RunAnswering("send", "MessageBoxForm", Press(DialogResult.No), out string box));
+                Assert.Null(box);
+            }
+            finally
+            {
+                Setting("AddrExtFaxPostfix", old[0]);
+                Setting("AddrExtSmsPostfix", old[1]);
+            }
+        }
+
         /// <summary>The SMS length check counts subject (plus 2) and body: exactly one part is sent without asking;
         /// one character more (a mail without subject) asks, and Yes sends.</summary>
         [Fact]

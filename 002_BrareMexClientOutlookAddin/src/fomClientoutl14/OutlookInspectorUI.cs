@@ -612,7 +612,8 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                             }
                             // For a resolved recipient this test uses the raw postfix and is
                             // case-sensitive. The name tests below lower-case both sides.
-                            if (oaae.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix))
+                            if (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) &&
+                                oaae.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix))
                             {
                                 bSms = true;
                             }
@@ -844,8 +845,8 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
 
                                         // This EndsWith is case-sensitive, unlike the name checks
                                         // further down.
-                                        if (oaee.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix) ||
-                                            oaee.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix))
+                                        if ((!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix) && oaee.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtFaxPostfix)) ||
+                                            (!String.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix) && oaee.Address.EndsWith(OMClientAddin_Globals.g_Settings.AddrExtSmsPostfix)))
                                             bIsFax = true;
 
                                         // In cloud mode, FAX/SMS entries drop their typed form.
