@@ -147,9 +147,9 @@ namespace Microsoft.Office.Interop.Outlook
         UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat);
     }
 
-    public interface UserProperty { object Value { get; set; } }
+    public interface UserProperty { object Value { get; set; } void Delete(); }
 
-    public interface PropertyAccessor { object GetProperty(string SchemaName); void SetProperty(string SchemaName, object Value); }
+    public interface PropertyAccessor { object GetProperty(string SchemaName); void SetProperty(string SchemaName, object Value); void DeleteProperty(string SchemaName); }
 
     public interface Selection { int Count { get; } object this[object Index] { get; } }
 

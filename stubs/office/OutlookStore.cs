@@ -410,7 +410,7 @@ namespace Microsoft.Office.Interop.Outlook
         }
         public UserProperty Add(string Name, OlUserPropertyType Type, object AddToFolderFields, object DisplayFormat)
         {
-            UserPropertyClass u = new UserPropertyClass(Name);
+            UserPropertyClass u = new UserPropertyClass(Name, List);
             List.Add(u);
             return u;
         }
@@ -418,9 +418,11 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class UserPropertyClass : UserProperty
     {
-        public UserPropertyClass(string name) { Name = name; }
+        readonly List<UserPropertyClass> m_owner;
+        public UserPropertyClass(string name, List<UserPropertyClass> owner) { Name = name; m_owner = owner; }
         public string Name { get; private set; }
         public object Value { get; set; }
+        public void Delete() { m_owner.Remove(this); }
     }
 
     /// <summary>Properties by schema name; GetProperty of one never set throws, as Outlook does.</summary>
@@ -436,6 +438,7 @@ namespace Microsoft.Office.Interop.Outlook
             return Values[SchemaName];
         }
         public void SetProperty(string SchemaName, object Value) { Values[SchemaName] = Value; }
+        public void DeleteProperty(string SchemaName) { Values.Remove(SchemaName); }
     }
 
     public class SelectionClass : Selection

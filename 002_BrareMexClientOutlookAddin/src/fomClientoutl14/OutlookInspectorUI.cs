@@ -82,7 +82,6 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
         string m_sPrevNewTo = null;
         string m_sPrevNewCC = null;
         string m_sPrevNewBCC = null;
-        private DateTime dtDefaultOutlookTime = DateTime.Now;
         private bool m_bCheckingNamesAllready = false;
         frmFaxOptions m_dlgFaxOptions;
 
@@ -690,14 +689,11 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                                     // sMsgSubj holds the Body. The 2 added for a non-empty subject
                                     // counts the separator between subject and body in the
                                     // estimate.
-                                    string sMsgBody = m_oMail.Subject;
-                                    string sMsgSubj = m_oMail.Body;
+                                    string sMsgBody = m_oMail.Subject ?? "";
+                                    string sMsgSubj = m_oMail.Body ?? "";
                                     long iLen = 0;
                                     if (!string.IsNullOrEmpty(sMsgBody))
                                         iLen += 2;
-                                    // Only the null-or-empty test guards this line. A null Subject
-                                    // or Body throws here, the empty catch below swallows it, and
-                                    // the loop goes on to the next recipient.
                                     iLen += sMsgBody.Length;
                                     iLen += sMsgSubj.Length;
                                     OMClientAddin_Globals.g_log.Log(Level.Info,
@@ -719,8 +715,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                                     // The first SMS recipient found decides the result for the
                                     // whole mail. Any of the three returns, or the break below,
                                     // ends the scan. Later recipients are never looked at.
-                                    if (iDiv >= OMClientAddin_Globals.g_Settings.SmsMaxParts &&
-                                        iRem > 0)
+                                    if (iDiv >= OMClientAddin_Globals.g_Settings.SmsMaxParts)
                                         return false;
                                     break;
                                 }
@@ -1550,8 +1545,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                     }
                     m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FResolution", m_dlgFaxOptions.optResFine.Checked.ToString());
 
-                    // If no later send time is chosen but one was stored, it is reset to the time
-                    // this object was created, not cleared.
+                    // If no later send time is chosen but one was stored, it is removed.
                     if (upAdd_FSendTime != null)
                     {
                         if (m_dlgFaxOptions.optSendTimeLater.Checked == true)
@@ -1561,8 +1555,8 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                         }
                         else
                         {
-                            upAdd_FSendTime.Value = dtDefaultOutlookTime.ToString(@"HH:mm dd.MM.yyyy");
-                            m_oMail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime", dtDefaultOutlookTime.ToString(@"HH:mm dd.MM.yyyy"));
+                            upAdd_FSendTime.Delete();
+                            m_oMail.PropertyAccessor.DeleteProperty("http://schemas.microsoft.com/mapi/string/{00020386-0000-0000-C000-000000000046}/X-Priroza-FSendTime");
                         }
                     }
                     else if (m_dlgFaxOptions.optSendTimeLater.Checked == true)
