@@ -508,7 +508,7 @@ namespace BrareMex.Client.OutlookAddin
                                 {
                                     if (scRecipients[i].StartsWith("FAX:"))
                                     {
-                                        if (!String.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix) && !String.IsNullOrWhiteSpace(sRecipientNumber))
+                                        if ((!String.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix)) && !String.IsNullOrWhiteSpace(sRecipientNumber))
                                         {
                                             sRecipientNumber = g_Settings.AddrExtFaxPrefix + sRecipientNumber + g_Settings.AddrExtFaxPostfix;
                                             sbTempRecipients.AppendFormat("{0}", sRecipientNumber);
@@ -520,7 +520,7 @@ namespace BrareMex.Client.OutlookAddin
                                     }
                                     else if (scRecipients[i].StartsWith("SMS:"))
                                     {
-                                        if (!String.IsNullOrEmpty(g_Settings.AddrExtSmsPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtSmsPostfix) && !String.IsNullOrWhiteSpace(sRecipientNumber))
+                                        if ((!String.IsNullOrEmpty(g_Settings.AddrExtSmsPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtSmsPostfix)) && !String.IsNullOrWhiteSpace(sRecipientNumber))
                                         {
                                             sRecipientNumber = g_Settings.AddrExtSmsPrefix + sRecipientNumber + g_Settings.AddrExtSmsPostfix;
                                             sbTempRecipients.AppendFormat("{0}", sRecipientNumber);
