@@ -194,7 +194,7 @@ namespace BrareMex.Client.OutlookAddin
 
                 try
                 {
-                    FileVersionInfo version = FileVersionInfo.GetVersionInfo(sPath);
+                    FileVersionInfo version = FileVersionInfo.GetVersionInfo(new Uri(sPath).LocalPath);
                     g_log.Log(Level.Info, String.Format("FileVersion: '{0}'", version.FileVersion));
                 }
                 catch
@@ -822,11 +822,11 @@ namespace BrareMex.Client.OutlookAddin
                                     {
                                         g_log.Log(Level.Debug, String.Format("FindEmailEntries: Query={0} in Folder {1}", sFieldValueQuery, curFolder));
 
-                                        ContactItem item = (ContactItem)itmsAddress.Find(sFieldValueQuery);
+                                        Object item = itmsAddress.Find(sFieldValueQuery);
                                         while (item != null)
                                         {
                                             worker.ReportProgress(0, item);
-                                            item = (ContactItem)itmsAddress.FindNext();    // Zum nächsten Kontakt wechseln    
+                                            item = itmsAddress.FindNext();    // Zum nächsten Kontakt wechseln    
                                         }
                                     }
                                 }
