@@ -194,7 +194,7 @@ namespace BrareMex.Client.OutlookAddin
 
                 try
                 {
-                    FileVersionInfo version = FileVersionInfo.GetVersionInfo(sPath);
+                    FileVersionInfo version = FileVersionInfo.GetVersionInfo(new Uri(sPath).LocalPath);
                     g_log.Log(Level.Info, String.Format("FileVersion: '{0}'", version.FileVersion));
                 }
                 catch
@@ -311,7 +311,7 @@ namespace BrareMex.Client.OutlookAddin
                             if (sVar.StartsWith("@@MAILADDRESS@@"))
                             {
                                 scRecipients.Add(sVar.Substring("@@MAILADDRESS@@".Length));
-                                if (sAttachments[i + 1].StartsWith("@@MAILNAME@@"))
+                                if (i + 1 < sAttachments.Length && sAttachments[i + 1].StartsWith("@@MAILNAME@@"))
                                 {
                                     scRecipientNames.Add(sAttachments[i + 1].Substring("@@MAILNAME@@".Length));
                                     i++;
@@ -508,7 +508,7 @@ namespace BrareMex.Client.OutlookAddin
                                 {
                                     if (scRecipients[i].StartsWith("FAX:"))
                                     {
-                                        if (!String.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix) && !String.IsNullOrWhiteSpace(sRecipientNumber))
+                                        if ((!String.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix)) && !String.IsNullOrWhiteSpace(sRecipientNumber))
                                         {
                                             sRecipientNumber = g_Settings.AddrExtFaxPrefix + sRecipientNumber + g_Settings.AddrExtFaxPostfix;
                                             sbTempRecipients.AppendFormat("{0}", sRecipientNumber);
@@ -520,7 +520,7 @@ namespace BrareMex.Client.OutlookAddin
                                     }
                                     else if (scRecipients[i].StartsWith("SMS:"))
                                     {
-                                        if (!String.IsNullOrEmpty(g_Settings.AddrExtSmsPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtSmsPostfix) && !String.IsNullOrWhiteSpace(sRecipientNumber))
+                                        if ((!String.IsNullOrEmpty(g_Settings.AddrExtSmsPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtSmsPostfix)) && !String.IsNullOrWhiteSpace(sRecipientNumber))
                                         {
                                             sRecipientNumber = g_Settings.AddrExtSmsPrefix + sRecipientNumber + g_Settings.AddrExtSmsPostfix;
                                             sbTempRecipients.AppendFormat("{0}", sRecipientNumber);
@@ -822,11 +822,11 @@ namespace BrareMex.Client.OutlookAddin
                                     {
                                         g_log.Log(Level.Debug, String.Format("FindEmailEntries: Query={0} in Folder {1}", sFieldValueQuery, curFolder));
 
-                                        ContactItem item = (ContactItem)itmsAddress.Find(sFieldValueQuery);
+                                        Object item = itmsAddress.Find(sFieldValueQuery);
                                         while (item != null)
                                         {
                                             worker.ReportProgress(0, item);
-                                            item = (ContactItem)itmsAddress.FindNext();    // Zum nächsten Kontakt wechseln    
+                                            item = itmsAddress.FindNext();    // Zum nächsten Kontakt wechseln    
                                         }
                                     }
                                 }
