@@ -732,6 +732,7 @@ namespace BrareMex.Client.OutlookAddin
                         foam_cswrapper.CsFoamDataUnit foamReceived = new foam_cswrapper.CsFoamDataUnit();
                         if (conns.sendData(ref foamData) == false)
                         {
+                            conns.disconnectFromServer();
                             OMClientAddin_Globals.g_log.Log(Level.Exception, string.Format("ToMyPhone: send data failed {0}", foam_cswrapper.CsFec.GetErrorString()));
                             throw new VoxException(
                                 OMClientAddin_Resources.ResourceManager.GetString("ToMyPhone"),

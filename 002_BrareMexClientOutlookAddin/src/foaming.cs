@@ -236,6 +236,7 @@ namespace BrareMex.Client.OutlookAddin {
             // Result defaults to 1, so a reply without a Result field also counts as a failure.
             if (sendData.getULong(FMS_MSG_RESULT, 1U, ref error, 0) != 0U)
             {
+                ctrlSock.disconnectFromServer();
                 if (OMClientAddin_Globals.g_log != null)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception, $"CreateFoamInitStrings - Error {sendData.getString(FMS_MSG_ERRTEXT, "Error", ref error, 0)}");
@@ -608,6 +609,7 @@ namespace BrareMex.Client.OutlookAddin {
                             OMClientAddin_Globals.g_log.Log(Level.Exception, "GetUserInfo: can't send UserId request");
                         }
                     }
+                    iSocket.disconnectFromServer();
                 }
                 else
                 {
@@ -646,6 +648,7 @@ namespace BrareMex.Client.OutlookAddin {
                             var otherData = new CsFoamDataUnit();
                             if (vSocket.receiveDataTimeout(ref otherData, 10))
                             {
+                                vSocket.disconnectFromServer();
                                 int error = 0;
                                 int result = 0;
                                 if (OMClientAddin_Globals.g_log != null)
@@ -692,6 +695,7 @@ namespace BrareMex.Client.OutlookAddin {
                                 OMClientAddin_Globals.g_log.Log(Level.Exception, "GetUserInfo: can't send SetUserInfo request");
                             }
                         }
+                        vSocket.disconnectFromServer();
                     }
                     else
                     {
@@ -841,6 +845,7 @@ namespace BrareMex.Client.OutlookAddin {
                         var inputData = new CsFoamDataUnit();
                         if (vSocket.receiveDataTimeout(ref inputData, 10))
                         {
+                            vSocket.disconnectFromServer();
                             int error = 0;
                             int result = 0;
                             if (OMClientAddin_Globals.g_log != null)
@@ -873,6 +878,7 @@ namespace BrareMex.Client.OutlookAddin {
                             OMClientAddin_Globals.g_log.Log(Level.Exception, "SetUserInfo: can't send SetMSXUserProps request");
                         }
                     }
+                    vSocket.disconnectFromServer();
                 }
                 else
                 {
@@ -928,6 +934,7 @@ namespace BrareMex.Client.OutlookAddin {
             CsFoamDataUnit fDataRsp = new CsFoamDataUnit();
             if (GetConfigurationFile(ref cSocket, ref fDataRsp, "voiceclient"))
             {
+                cSocket.disconnectFromServer();
                 Dictionary<string, Dictionary<string, string>> cfg = new Dictionary<string, Dictionary<string, string>>();
                 if (OMClientAddin_Globals.g_log != null)
                 {
@@ -970,6 +977,7 @@ namespace BrareMex.Client.OutlookAddin {
             }
             else
             {
+                cSocket.disconnectFromServer();
                 if (OMClientAddin_Globals.g_log != null)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Exception, $"GetFmsrvCfgSets: Can't get Configuration File voiceclient.cfg {CsFec.GetErrorString()}\n");
@@ -1353,6 +1361,7 @@ namespace BrareMex.Client.OutlookAddin {
                                     }
                                     lstLetterHeads.AddRange(letterheads);
                                 }
+                                cSocket.disconnectFromServer();
                                 return true;
                             }
                         }
@@ -1372,6 +1381,7 @@ namespace BrareMex.Client.OutlookAddin {
                         }
                     }
                 }
+                cSocket.disconnectFromServer();
             }
             else
             {
