@@ -1095,22 +1095,22 @@ namespace BrareMex.Client.OutlookAddin {
                         continue;
                     }
                     // The display name is taken from "Name", then "name", then the directory name.
-                    // Two projects with the same display name make Dictionary.Add throw.
+                    // Of two projects with the same display name, the one listed last is kept.
                     if (dicVoiceProps.TryGetValue(FMS_CMPLST_NAME, out sItem))
                     {
-                        dicProjects.Add(sItem, project);
+                        dicProjects[sItem] = project;
                         // lstProjects is filled but never returned. Only dicProjects leaves the
                         // method.
                         lstProjects.Add(sItem);
                     }
                     else if (dicVoiceProps.TryGetValue(FOAM_CFG_NAME, out sItem))
                     {
-                        dicProjects.Add(sItem, project);
+                        dicProjects[sItem] = project;
                         lstProjects.Add(sItem);
                     }
                     else
                     {
-                        dicProjects.Add(project, project);
+                        dicProjects[project] = project;
                         lstProjects.Add(project);
                     }
                 }
