@@ -1,5 +1,5 @@
 // Stand-in for the print-to-fax driver's pipe client: sends one request (its command-line
-// arguments, each ended by ';') over the add-in's pipe FaxOutlAddinPipeServer_<user name> and prints
+// arguments joined by ';') over the add-in's pipe FaxOutlAddinPipeServer_<user name> and prints
 // the reply ("ThreadOK", or "NOT OK" for an empty request).
 using System;
 using System.IO;
@@ -38,7 +38,7 @@ namespace FaxPipeClient
 
         public static int Main(string[] args)
         {
-            string sReply = Send(string.Concat(Array.ConvertAll(args, a => a + ";")));
+            string sReply = Send(string.Join(";", args));
             Console.WriteLine(sReply);
             return sReply == "ThreadOK" ? 0 : 1;
         }
