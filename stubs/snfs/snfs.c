@@ -1,5 +1,5 @@
 /* Stand-in for the native snfs client library and its file server together, written from the
- * calls of 001_snfscswrapper/src/CsSnfsClient.cs. Nothing goes over the network: a mount of
+ * calls of snfs_cswrapper/src/CsSnfsClient.cs. Nothing goes over the network: a mount of
  * "[host:port]/<export>" serves the folder $SNFS_EXPORTS/<export>, a mount of a local path
  * serves that path. Aliases are process-wide; paths are "<alias>/<rel>", "[host:port]/<export>/<rel>"
  * or plain host paths. Errors: snfs_errno() is the calling thread's last error code. */
