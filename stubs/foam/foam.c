@@ -1,7 +1,7 @@
 /* Stand-in for the native foam library (libfoam32.so; libfoam.so is a shim that loads the same one):
  * data units with typed, indexed members and sub-units, their text forms, and connections that carry
  * them over TCP ("tcp/<port>/<host>") or files ("file/<path>"). Written from the calls, comments and
- * FecErr codes of 003_foamcswrapper. Wire and file format are this library's own text form (mode 2),
+ * FecErr codes of foam_cswrapper. Wire and file format are this library's own text form (mode 2),
  * sent as a 4-byte length plus the text; a length of 0 is a client break.
  * A listener calls its callback once per accepted connection on a thread of its own and closes that
  * connection when the callback returns. All units live in one table under one lock. */
