@@ -28,7 +28,7 @@ namespace BrareMex.Tests.Installer
         {
             // the add-in and the assemblies beside it, in a folder of this test
             Directory.CreateDirectory(Path.Combine(dir, "app"));
-            foreach (string dll in Directory.GetFiles(Output("002_BrareMexClientOutlookAddin"), "*.dll"))
+            foreach (string dll in Directory.GetFiles(Output("BrareMex.Client.OutlookAddin"), "*.dll"))
             {
                 File.Copy(dll, Path.Combine(dir, "app", Path.GetFileName(dll)));
             }
