@@ -343,31 +343,31 @@ namespace snfs_cswrapper
         };
 
         [DllImport("snfs32", EntryPoint = "snfs_stat", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-        private static extern int snfs32_stat(IntPtr pthspec, ref str_snfs_stat status);
+        private static extern int snfs32_stat(IntPtr pathspec, ref str_snfs_stat status);
 
         [DllImport("snfs", EntryPoint = "snfs_stat", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-        private static extern int snfs64_stat(IntPtr pthspec, ref str_snfs_stat status);
+        private static extern int snfs64_stat(IntPtr pathspec, ref str_snfs_stat status);
 
-        internal static int snfs_stat(IntPtr pthspec, ref str_snfs_stat status)
+        internal static int snfs_stat(IntPtr pathspec, ref str_snfs_stat status)
         {
             if (Is64Bit)
-                return snfs64_stat(pthspec, ref status);
-            return snfs32_stat(pthspec, ref status);
+                return snfs64_stat(pathspec, ref status);
+            return snfs32_stat(pathspec, ref status);
         }
 
         // ------------------------------------------------------------------------------------------------------
 
         [DllImport("snfs32", EntryPoint = "snfs_stat_timeout", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-        private static extern int snfs32_stat_timeout(IntPtr pthspec, ref str_snfs_stat status, uint to_msec);
+        private static extern int snfs32_stat_timeout(IntPtr pathspec, ref str_snfs_stat status, uint to_msec);
 
         [DllImport("snfs", EntryPoint = "snfs_stat_timeout", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-        private static extern int snfs64_stat_timeout(IntPtr pthspec, ref str_snfs_stat status, uint to_msec);
+        private static extern int snfs64_stat_timeout(IntPtr pathspec, ref str_snfs_stat status, uint to_msec);
 
-        internal static int snfs_stat_timeout(IntPtr pthspec, ref str_snfs_stat status, uint to_msec)
+        internal static int snfs_stat_timeout(IntPtr pathspec, ref str_snfs_stat status, uint to_msec)
         {
             if (Is64Bit)
-                return snfs64_stat_timeout(pthspec, ref status, to_msec);
-            return snfs32_stat_timeout(pthspec, ref status, to_msec);
+                return snfs64_stat_timeout(pathspec, ref status, to_msec);
+            return snfs32_stat_timeout(pathspec, ref status, to_msec);
         }
 
         // ------------------------------------------------------------------------------------------------------
@@ -1101,13 +1101,13 @@ namespace snfs_cswrapper
                 return false;
 
             // seek to the end of the file
-            if (snfs_fseek(pFilePointer, 0, 2) == 0)
+            if (snfs_fseek(pFilePointer, 0, (int)SeekOrigin.End) == 0)
             {
                 arg_lLength = snfs_ftello(pFilePointer);
                 bResult = true;
 
                 // seek to the beginning of the file
-                snfs_fseek(pFilePointer, 0, 0);
+                snfs_fseek(pFilePointer, 0, (int)SeekOrigin.Begin);
             }
             else
             {
@@ -1305,12 +1305,8 @@ namespace snfs_cswrapper
 	        snfs_closedir(pDir);
 
             // create seperated arrays for files and directories
-            arg_sDirectories = new string[directories.Count];
-
             // On success both arrays are non-null, and they are empty when no entry qualified.
             arg_sDirectories = (string[])directories.ToArray(typeof(string));
-            arg_sFiles = new string[files.Count];
-
             arg_sFiles = (string[])files.ToArray(typeof(string));
             return true;
         }

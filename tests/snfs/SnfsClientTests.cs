@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BrareMex.Tests.Snfs
 {
-    /// <summary>Jobs S1-S6 of CsSnfsClient against the snfs stand-in (stubs/snfs).</summary>
+    /// <summary>CsSnfsClient against the snfs stand-in (stubs/snfs).</summary>
     public class SnfsClientTests : IDisposable
     {
         private static readonly object exportsLock = new object();
