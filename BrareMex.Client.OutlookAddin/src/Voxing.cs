@@ -383,8 +383,7 @@ namespace BrareMex.Client.OutlookAddin
                             // for.
                             if (sAttName.ToLower().Contains("voicemessage") == true && IsVoiceAudioFile(sAttName) == true) // VoiceMessage.mp3|.wav
                             {
-                                string strFullAttPath = voxPath;
-                                strFullAttPath = strFullAttPath + "\\" + sMsgPrefix + sAttName;
+                                string strFullAttPath = voxPath + "\\" + sMsgPrefix + sAttName;
                                 OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("PlayMessage: save Attachment '{0}' as '{1}'", sAttName, strFullAttPath));
                                 // Deleting an earlier copy first means the File.Exists check after
                                 // SaveAsFile reflects this save and not a leftover file of the
@@ -565,13 +564,13 @@ namespace BrareMex.Client.OutlookAddin
                         "Error", null);
                 }
 
-                string strCallerNumber = OMClientAddin_Globals.g_Settings.VoxNumber;
+                string strVoiceboxNumber = OMClientAddin_Globals.g_Settings.VoxNumber;
                 // With VoxNumber empty, VoxPhoneNumber serves as the voicebox number. If only
                 // VoxPhoneNumber is set, it becomes both VoiceAddress and PhoneNumber.
                 if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxNumber) == true)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Warning, "ToMyPhone: No VoxNumber given\n");
-                    strCallerNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
+                    strVoiceboxNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
                     if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxPhoneNumber) == true)
                     {
                         OMClientAddin_Globals.g_log.Log(Level.Exception, "ToMyPhone: No PhoneNumber given\n");
@@ -582,13 +581,13 @@ namespace BrareMex.Client.OutlookAddin
                     }
                 }
 
-                string strJumpNumber = OMClientAddin_Globals.g_Settings.VoxToMyPhone;
+                string strToMyPhoneNumber = OMClientAddin_Globals.g_Settings.VoxToMyPhone;
                 // The destination falls back to VoxPhoneNumber the same way. The two errors name
                 // different numbers, so the user sees which one is missing.
                 if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxToMyPhone) == true)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Warning, "ToMyPhone: No ToMyPhoneNumber given\n");
-                    strJumpNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
+                    strToMyPhoneNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
                     if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxPhoneNumber) == true)
                     {
                         OMClientAddin_Globals.g_log.Log(Level.Exception, "ToMyPhone: No PhoneNumber given\n");
@@ -613,7 +612,7 @@ namespace BrareMex.Client.OutlookAddin
                     // CreateHeaderBlockC
                     DateTime dateTimeToSend = mailItem.SentOn;
 
-                    string strCallerNumberOrig = string.Empty;
+                    string strCallerNumber = string.Empty;
                     try
                     {
                         object infoPropertyvalue = mailItem.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001E");
@@ -639,7 +638,7 @@ namespace BrareMex.Client.OutlookAddin
                                         if (string.IsNullOrWhiteSpace(allInfoItems[2]) == false)
                                         {
                                             OMClientAddin_Globals.g_log.Log(Level.Debug, "X-Priroza-Information CallerNumber found");
-                                            strCallerNumberOrig = allInfoItems[2];
+                                            strCallerNumber = allInfoItems[2];
                                         }
                                     }
                                     break;
@@ -658,9 +657,9 @@ namespace BrareMex.Client.OutlookAddin
                     foamData.setString("VoiceConn", OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp, 0);
                     foamData.setString("ClientFunction", "PlaySingleMessage", 0);
 
-                    foamData.setString("VoiceAddress", strCallerNumber, 0); // Voicebox number
-                    foamData.setString("PhoneNumber", strJumpNumber, 0); // To My Phone number
-                    foamData.setString("CallerNumber", strCallerNumberOrig, 0); // caller number from the information header
+                    foamData.setString("VoiceAddress", strVoiceboxNumber, 0); // Voicebox number
+                    foamData.setString("PhoneNumber", strToMyPhoneNumber, 0); // To My Phone number
+                    foamData.setString("CallerNumber", strCallerNumber, 0); // caller number from the information header
                     // Enabled only when the setting is exactly "Y". "y" or "Yes" count as
                     // disabled.
                     foamData.setBool("EnableCallerNumberReporting", (OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting == "Y"), 0); // Voicebox allow outgoing's to see cid
@@ -695,8 +694,7 @@ namespace BrareMex.Client.OutlookAddin
                         // and the break below keeps it to one file.
                         if (sAttName.ToLower().Contains("voicemessage") == true) // VoiceMessage.mp3|.wav
                         {
-                            string strFullAttPath = sAttPath;
-                            strFullAttPath = strFullAttPath + "\\" + sMsgPrefix + sAttName;
+                            string strFullAttPath = sAttPath + "\\" + sMsgPrefix + sAttName;
                             OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("ToMyPhone: save Attachment '{0}' as '{1}'", sAttName, strFullAttPath));
                             // Deleting an earlier copy first means the File.Exists check after
                             // SaveAsFile reflects this save and not a leftover file of the same
