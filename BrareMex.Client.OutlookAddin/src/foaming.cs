@@ -402,26 +402,26 @@ namespace BrareMex.Client.OutlookAddin {
                             // missing from the file arrives here as "" rather than null.
                             if (cfgSets.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out compSet))
                             {
-                                string sInfoComp;
-                                if (compSet.TryGetValue("InfoComp", out sInfoComp))
+                                string sComp;
+                                if (compSet.TryGetValue("InfoComp", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sComp;
                                 }
                                 else
                                 {
                                     OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
                                 }
-                                if (compSet.TryGetValue("VoiceComp", out sInfoComp))
+                                if (compSet.TryGetValue("VoiceComp", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sComp;
                                 }
                                 else
                                 {
                                     OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
                                 }
-                                if (compSet.TryGetValue("VoiceGW", out sInfoComp))
+                                if (compSet.TryGetValue("VoiceGW", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sComp;
                                 }
                                 else
                                 {
@@ -733,26 +733,26 @@ namespace BrareMex.Client.OutlookAddin {
                             Dictionary<string, string> compSet = null;
                             if (cfgSets.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out compSet))
                             {
-                                string sInfoComp;
-                                if (compSet.TryGetValue("InfoComp", out sInfoComp))
+                                string sComp;
+                                if (compSet.TryGetValue("InfoComp", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sComp;
                                 }
                                 else
                                 {
                                     OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
                                 }
-                                if (compSet.TryGetValue("VoiceComp", out sInfoComp))
+                                if (compSet.TryGetValue("VoiceComp", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sComp;
                                 }
                                 else
                                 {
                                     OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
                                 }
-                                if (compSet.TryGetValue("VoiceGW", out sInfoComp))
+                                if (compSet.TryGetValue("VoiceGW", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sComp;
                                 }
                                 else
                                 {
@@ -952,23 +952,23 @@ namespace BrareMex.Client.OutlookAddin {
                     // skipped.
                     if (found_type == FOAM_DATA_TYPE.FoamTypeDataUnit)
                     {
-                        var sSubUnit = new CsFoamDataUnit(fData.getSubUnit(lpsz_elem_nam, 0));
-                        if (sSubUnit.isData())
+                        var subUnit = new CsFoamDataUnit(fData.getSubUnit(lpsz_elem_nam, 0));
+                        if (subUnit.isData())
                         {
-                            Dictionary<string, string> sItem = new Dictionary<string, string>();
-                            sItem.Add("StoreComp", sSubUnit.getString("StoreComp", "", ref error, 0));
-                            sItem.Add("VoiceComp", sSubUnit.getString("VoiceComp", "", ref error, 0));
-                            sItem.Add("VoiceGW", sSubUnit.getString("VoiceGW", "", ref error, 0));
-                            sItem.Add("CtiComp", sSubUnit.getString("CtiComp", "", ref error, 0));
-                            sItem.Add("InfoComp", sSubUnit.getString("InfoComp", "", ref error, 0));
-                            sItem.Add("FifoComp", sSubUnit.getString("FifoComp", "", ref error, 0));
-                            sItem.Add("FaxNfyComp", sSubUnit.getString("FaxNfyComp", "", ref error, 0));
-                            sItem.Add("FaxSndComp", sSubUnit.getString("FaxSndComp", "", ref error, 0));
-                            sItem.Add("SmsNfyComp", sSubUnit.getString("SmsNfyComp", "", ref error, 0));
-                            sItem.Add("DialStoreComp", sSubUnit.getString("DialStoreComp", "", ref error, 0));
+                            Dictionary<string, string> cfgSet = new Dictionary<string, string>();
+                            cfgSet.Add("StoreComp", subUnit.getString("StoreComp", "", ref error, 0));
+                            cfgSet.Add("VoiceComp", subUnit.getString("VoiceComp", "", ref error, 0));
+                            cfgSet.Add("VoiceGW", subUnit.getString("VoiceGW", "", ref error, 0));
+                            cfgSet.Add("CtiComp", subUnit.getString("CtiComp", "", ref error, 0));
+                            cfgSet.Add("InfoComp", subUnit.getString("InfoComp", "", ref error, 0));
+                            cfgSet.Add("FifoComp", subUnit.getString("FifoComp", "", ref error, 0));
+                            cfgSet.Add("FaxNfyComp", subUnit.getString("FaxNfyComp", "", ref error, 0));
+                            cfgSet.Add("FaxSndComp", subUnit.getString("FaxSndComp", "", ref error, 0));
+                            cfgSet.Add("SmsNfyComp", subUnit.getString("SmsNfyComp", "", ref error, 0));
+                            cfgSet.Add("DialStoreComp", subUnit.getString("DialStoreComp", "", ref error, 0));
                             // Set names come from element names in the file. A repeated name would
                             // make Dictionary.Add throw, and the exception is not caught here.
-                            cfg.Add(lpsz_elem_nam, sItem);
+                            cfg.Add(lpsz_elem_nam, cfgSet);
                         }
                     }
                     found_type = fData.getNextElement(ref lpsz_elem_nam, ref l_index);
@@ -1096,14 +1096,14 @@ namespace BrareMex.Client.OutlookAddin {
                     }
                     // The display name is taken from "Name", then "name", then the directory name.
                     // Of two projects with the same display name, the one listed last is kept.
-                    if (dicVoiceProps.TryGetValue(FMS_CMPLST_NAME, out sItem))
+                    if (dicVoiceProps.TryGetValue("Name", out sItem))
                     {
                         dicProjects[sItem] = project;
                         // lstProjects is filled but never returned. Only dicProjects leaves the
                         // method.
                         lstProjects.Add(sItem);
                     }
-                    else if (dicVoiceProps.TryGetValue(FOAM_CFG_NAME, out sItem))
+                    else if (dicVoiceProps.TryGetValue("name", out sItem))
                     {
                         dicProjects[sItem] = project;
                         lstProjects.Add(sItem);
@@ -1202,7 +1202,7 @@ namespace BrareMex.Client.OutlookAddin {
                     {
                         continue;
                     }
-                    if (dicVoiceProps.TryGetValue(FMS_CMPLST_NAME, out sItem))
+                    if (dicVoiceProps.TryGetValue("Name", out sItem))
                     {
                         dicAudios.Add(sItem, project);
                         lstAudios.Add(sItem);
@@ -1244,26 +1244,26 @@ namespace BrareMex.Client.OutlookAddin {
                             Dictionary<string, string> compSet = null;
                             if (cfgSets.TryGetValue(OMClientAddin_Globals.g_Settings.FmsrvCfgSet, out compSet))
                             {
-                                string sInfoComp;
-                                if (compSet.TryGetValue("InfoComp", out sInfoComp))
+                                string sComp;
+                                if (compSet.TryGetValue("InfoComp", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvInfoComp = sComp;
                                 }
                                 else
                                 {
                                     OMClientAddin_Globals.g_Settings.FmsrvInfoComp = null;
                                 }
-                                if (compSet.TryGetValue("VoiceComp", out sInfoComp))
+                                if (compSet.TryGetValue("VoiceComp", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = sComp;
                                 }
                                 else
                                 {
                                     OMClientAddin_Globals.g_Settings.FmsrvVoiceComp = null;
                                 }
-                                if (compSet.TryGetValue("VoiceGW", out sInfoComp))
+                                if (compSet.TryGetValue("VoiceGW", out sComp))
                                 {
-                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sInfoComp;
+                                    OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp = sComp;
                                 }
                                 else
                                 {
