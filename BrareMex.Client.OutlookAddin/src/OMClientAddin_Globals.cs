@@ -115,7 +115,7 @@ namespace BrareMex.Client.OutlookAddin
                 if (g_Settings == null)
                     g_Settings = new Settings();
                 g_Settings.Load();
-                String test = g_Settings.LogLevel.ToString();
+                g_Settings.LogLevel.ToString();
             }
             catch (ConfigurationException ex)
             {
@@ -134,7 +134,6 @@ namespace BrareMex.Client.OutlookAddin
                             if (sExePath.StartsWith("file:///"))
                                 sExePath = sExePath.Substring(8);
 
-                            String sExeDirPath = sExePath.Substring(0, sExePath.LastIndexOf(@"/")); //Folder
                             String sExeConfigPath = sExePath + ".config";                     //EXE-config-Datei
                             FileInfo fiExeConfigPath = new FileInfo(sExeConfigPath);
                             if (fiExeConfigPath.Exists)
@@ -144,7 +143,6 @@ namespace BrareMex.Client.OutlookAddin
                         }
                         else if (sExePath.Contains(@"\"))
                         {
-                            String sExeDirPath = sExePath.Substring(0, sExePath.LastIndexOf(@"\")); //Folder
                             String sExeConfigPath = sExePath + ".config";                     //EXE-config-Datei
                             if (File.Exists(sExeConfigPath))
                             {
@@ -154,7 +152,7 @@ namespace BrareMex.Client.OutlookAddin
                     }
 
                     Settings.Default.Reload();
-                    String test = g_Settings.LogLevel.ToString();
+                    g_Settings.LogLevel.ToString();
                 }
                 catch (ConfigurationException ex2)
                 {
@@ -164,8 +162,7 @@ namespace BrareMex.Client.OutlookAddin
                         File.Delete(sConfigPath);
 
                         //... einmal korrumpiert => komplette FETs-Insel ist unbrauchbar => alten KomplettProzess töten ...
-                        Process curProces = Process.GetCurrentProcess();
-                        curProces.Kill();
+                        Process.GetCurrentProcess().Kill();
                     }
                 }
                 catch (System.Exception ex2)
@@ -276,7 +273,7 @@ namespace BrareMex.Client.OutlookAddin
                     return;
                 }
 
-                String[] sAttachments = arg_readtext.ToString().Split(';');
+                String[] sParams = arg_readtext.ToString().Split(';');
 
                 StringCollection scAttachments = new StringCollection();
                 StringCollection scRecipients = new StringCollection();
@@ -289,9 +286,9 @@ namespace BrareMex.Client.OutlookAddin
 
                 try
                 {
-                    for (Int32 i = 0; i < sAttachments.Length; i++)
+                    for (Int32 i = 0; i < sParams.Length; i++)
                     {
-                        String sVar = sAttachments[i];
+                        String sVar = sParams[i];
                         if (!String.IsNullOrEmpty(sVar))
                         {
                             if (i == 0)
@@ -302,7 +299,7 @@ namespace BrareMex.Client.OutlookAddin
                                     i = 1;
                                     for (; i < iLines + 1; i++)
                                     {
-                                        scAttachments.Add(sAttachments[i]);
+                                        scAttachments.Add(sParams[i]);
                                     }
                                     i--;
                                 }
@@ -311,9 +308,9 @@ namespace BrareMex.Client.OutlookAddin
                             if (sVar.StartsWith("@@MAILADDRESS@@"))
                             {
                                 scRecipients.Add(sVar.Substring("@@MAILADDRESS@@".Length));
-                                if (i + 1 < sAttachments.Length && sAttachments[i + 1].StartsWith("@@MAILNAME@@"))
+                                if (i + 1 < sParams.Length && sParams[i + 1].StartsWith("@@MAILNAME@@"))
                                 {
-                                    scRecipientNames.Add(sAttachments[i + 1].Substring("@@MAILNAME@@".Length));
+                                    scRecipientNames.Add(sParams[i + 1].Substring("@@MAILNAME@@".Length));
                                     i++;
                                 }
                                 else
@@ -422,7 +419,7 @@ namespace BrareMex.Client.OutlookAddin
 
                                 if (!String.IsNullOrEmpty(scRecipientNames[i]))
                                 {
-                                    Regex regex9dash = new Regex(@"[^\d\+]");
+                                    Regex regexNotDigitOrPlus = new Regex(@"[^\d\+]");
                                     if (scRecipients[i].StartsWith("FAX:"))
                                     {
                                         if (!String.IsNullOrEmpty(g_Settings.AddrExtFaxPrefix) || !String.IsNullOrEmpty(g_Settings.AddrExtFaxPostfix))
@@ -433,7 +430,7 @@ namespace BrareMex.Client.OutlookAddin
                                             }
                                             else if (!String.IsNullOrWhiteSpace(sRecipientNumber))
                                             {
-                                                sRecipientNumber = g_Settings.AddrExtFaxPrefix + regex9dash.Replace(sRecipientNumber, "") + g_Settings.AddrExtFaxPostfix;
+                                                sRecipientNumber = g_Settings.AddrExtFaxPrefix + regexNotDigitOrPlus.Replace(sRecipientNumber, "") + g_Settings.AddrExtFaxPostfix;
                                             }
 
                                             if (sRecipientNumber.Contains("@"))
@@ -463,7 +460,7 @@ namespace BrareMex.Client.OutlookAddin
                                             }
                                             else if (!String.IsNullOrWhiteSpace(sRecipientNumber))
                                             {
-                                                sRecipientNumber = g_Settings.AddrExtSmsPrefix + regex9dash.Replace(sRecipientNumber, "") + g_Settings.AddrExtSmsPostfix;
+                                                sRecipientNumber = g_Settings.AddrExtSmsPrefix + regexNotDigitOrPlus.Replace(sRecipientNumber, "") + g_Settings.AddrExtSmsPostfix;
                                             }
 
                                             if (sRecipientNumber.Contains("@"))
@@ -708,10 +705,10 @@ namespace BrareMex.Client.OutlookAddin
                             if (eMail.Recipients.ResolveAll() && !bPreview)
                                 ((_MailItem)eMail).Send();
                             else
-                                ((_MailItem)eMail).Display(false);
+                                eMail.Display(false);
                         }
                         else
-                            ((_MailItem)eMail).Display(false);
+                            eMail.Display(false);
                     }
                     catch (System.Exception e)
                     {
@@ -1032,13 +1029,10 @@ namespace BrareMex.Client.OutlookAddin
                 if (Voxing.IsVoiceMessage(Forward))
                 {
                     MailItem curValue = Forward as MailItem;
-                    String sMsgClass = curValue.MessageClass;
 
                     g_log.Log(Level.Verbose, String.Format("VoiceMessage_Forward"));
 
-                    sMsgClass = "IPM.NOTE.FFVOICE";
-
-                    curValue.MessageClass = sMsgClass;
+                    curValue.MessageClass = "IPM.NOTE.FFVOICE";
                 }
             }
         }
