@@ -1816,13 +1816,13 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     sHklmKeyClientProgram = @"HKEY_LOCAL_MACHINE\Software\Wow6432Node\Priroza\fomclient\program";
                 }
-                object oValue1 = null;
+                object oMaxLen = null;
                 try
                 {
-                    oValue1 = Microsoft.Win32.Registry.GetValue(Settings.sHkcuKeyClientProgram, "numgrabmaxlen", null);
-                    if (oValue1 == null)
+                    oMaxLen = Microsoft.Win32.Registry.GetValue(Settings.sHkcuKeyClientProgram, "numgrabmaxlen", null);
+                    if (oMaxLen == null)
                     {
-                        oValue1 = Microsoft.Win32.Registry.GetValue(this.sHklmKeyClientProgram, "numgrabmaxlen", null);
+                        oMaxLen = Microsoft.Win32.Registry.GetValue(this.sHklmKeyClientProgram, "numgrabmaxlen", null);
                     }
                 } // try
                 catch
@@ -1832,21 +1832,21 @@ namespace BrareMex.Client.OutlookAddin
                 // A missing "numgrabmaxlen" resets NumbersMaxLen to 20 on every Load, replacing
                 // any value cached from the addin key. A non-numeric string throws in
                 // Convert.ToInt32, and the outer catch then aborts the Load.
-                if (oValue1 == null)
+                if (oMaxLen == null)
                 {
                     this.NumbersMaxLen = 20;
                 }
                 else
                 {
-                    this.NumbersMaxLen = System.Convert.ToInt32(oValue1);
+                    this.NumbersMaxLen = System.Convert.ToInt32(oMaxLen);
                 }
-                object oValue2 = null;
+                object oMinLen = null;
                 try
                 {
-                    oValue2 = Microsoft.Win32.Registry.GetValue(Settings.sHkcuKeyClientProgram, "numgrabminlen", null);
-                    if (oValue2 == null)
+                    oMinLen = Microsoft.Win32.Registry.GetValue(Settings.sHkcuKeyClientProgram, "numgrabminlen", null);
+                    if (oMinLen == null)
                     {
-                        oValue2 = Microsoft.Win32.Registry.GetValue(this.sHklmKeyClientProgram, "numgrabminlen", null);
+                        oMinLen = Microsoft.Win32.Registry.GetValue(this.sHklmKeyClientProgram, "numgrabminlen", null);
                     }
                 } // try
                 catch
@@ -1854,13 +1854,13 @@ namespace BrareMex.Client.OutlookAddin
 
                 } // catch
                 // The same rule applies to the minimum length, with 6 as the default.
-                if (oValue2 == null)
+                if (oMinLen == null)
                 {
                     this.NumbersMinLen = 6;
                 }
                 else
                 {
-                    this.NumbersMinLen = System.Convert.ToInt32(oValue2);
+                    this.NumbersMinLen = System.Convert.ToInt32(oMinLen);
                 }
                 
                 // ReadFaxSettings runs before ReadVoxSettings. ReadVoxSettings switches
@@ -2149,22 +2149,22 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 // Opened writable. The HKLM fallback is tried only when the HKCU key is absent,
                 // and it normally needs rights to write machine-wide keys.
-                RegistryKey rkHkcu64 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuAddrExt, true);
-                if (rkHkcu64 == null)
+                RegistryKey rkAddrExt = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuAddrExt, true);
+                if (rkAddrExt == null)
                 {
                     if (Settings.Is64Bit)
                     {
                         sHklmAddrExt = @"SOFTWARE\Wow6432Node\Priroza\AddrExt";
                     }
-                    rkHkcu64 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmAddrExt, true);
+                    rkAddrExt = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmAddrExt, true);
                 }
-                if (rkHkcu64 != null)
+                if (rkAddrExt != null)
                 {
                     // The DWORD follows AddrExtSmsEnabled only. ReadFaxSettings later sets both
                     // the SMS and fax flags from this one value.
-                    rkHkcu64.SetValue("AddrExtAktiv", this.AddrExtSmsEnabled ? 1 : 0, RegistryValueKind.DWord);
-                    rkHkcu64.SetValue("FaxPostfix", this.AddrExtFaxPostfix, RegistryValueKind.String);
-                    rkHkcu64.SetValue("FaxPrefix", this.AddrExtFaxPrefix, RegistryValueKind.String);
+                    rkAddrExt.SetValue("AddrExtAktiv", this.AddrExtSmsEnabled ? 1 : 0, RegistryValueKind.DWord);
+                    rkAddrExt.SetValue("FaxPostfix", this.AddrExtFaxPostfix, RegistryValueKind.String);
+                    rkAddrExt.SetValue("FaxPrefix", this.AddrExtFaxPrefix, RegistryValueKind.String);
                     // For example, items "015" and "016" are written as "015,016". Empty items add
                     // nothing to the join, but a leading empty item would suppress the separator
                     // before the next item.
@@ -2177,10 +2177,10 @@ namespace BrareMex.Client.OutlookAddin
                         }
                         ssmsvalues += item;
                     }
-                    rkHkcu64.SetValue("SMSNumbers", ssmsvalues, RegistryValueKind.String);
-                    rkHkcu64.SetValue("SmsPostfix", this.AddrExtSmsPostfix, RegistryValueKind.String);
-                    rkHkcu64.SetValue("SmsPrefix", this.AddrExtSmsPrefix, RegistryValueKind.String);
-                    rkHkcu64.Close();
+                    rkAddrExt.SetValue("SMSNumbers", ssmsvalues, RegistryValueKind.String);
+                    rkAddrExt.SetValue("SmsPostfix", this.AddrExtSmsPostfix, RegistryValueKind.String);
+                    rkAddrExt.SetValue("SmsPrefix", this.AddrExtSmsPrefix, RegistryValueKind.String);
+                    rkAddrExt.Close();
                 }
             } // try
             catch
@@ -2551,39 +2551,39 @@ namespace BrareMex.Client.OutlookAddin
                 #endregion Load FmsrvSettings
 
                 // Load Addrext settings
-                RegistryKey rkHkcu64 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuAddrExt);
+                RegistryKey rkAddrExt = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuAddrExt);
                 if (Settings.Is64Bit)
                 {
                     sHklmAddrExt = @"SOFTWARE\Wow6432Node\Priroza\AddrExt";
                 }
-                if (rkHkcu64 == null)
+                if (rkAddrExt == null)
                 {
-                    rkHkcu64 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmAddrExt);
+                    rkAddrExt = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmAddrExt);
                 }
-                if (rkHkcu64 != null)
+                if (rkAddrExt != null)
                 {
                     // GetValue falls back to 1 when the value is absent, so both markers default
                     // to enabled. One value drives both the SMS and the fax flag. For example, 0
                     // turns both off and 2 turns both on.
-                    object oValue = rkHkcu64.GetValue("AddrExtAktiv", 1);
+                    object oValue = rkAddrExt.GetValue("AddrExtAktiv", 1);
                     if (oValue != null)
                     {
                         this.AddrExtSmsEnabled = Convert.ToInt32(oValue) > 0;
                         this.AddrExtFaxEnabled = Convert.ToInt32(oValue) > 0;
                     }
-                    oValue = rkHkcu64.GetValue("FaxPostfix", "]");
+                    oValue = rkAddrExt.GetValue("FaxPostfix", "]");
                     if (oValue != null)
                     {
                         this.AddrExtFaxPostfix = oValue.ToString();
                     }
-                    oValue = rkHkcu64.GetValue("FaxPrefix", "[FAX:");
+                    oValue = rkAddrExt.GetValue("FaxPrefix", "[FAX:");
                     if (oValue != null)
                     {
                         this.AddrExtFaxPrefix = oValue.ToString();
                     }
                     // When "SMSNumbers" is absent, the supplied comma list is used. A present
                     // value replaces the whole list, empty items included.
-                    oValue = rkHkcu64.GetValue("SMSNumbers", "+4915,+4916,+4917,004915,004916,004917,015,016,017");
+                    oValue = rkAddrExt.GetValue("SMSNumbers", "+4915,+4916,+4917,004915,004916,004917,015,016,017");
                     if (oValue != null)
                     {
                         // A new collection is stored first. Each AddrExtSmsStarts read then
@@ -2594,42 +2594,42 @@ namespace BrareMex.Client.OutlookAddin
                             this.AddrExtSmsStarts.Add(item);
                         }
                     }
-                    oValue = rkHkcu64.GetValue("SmsPostfix", "]");
+                    oValue = rkAddrExt.GetValue("SmsPostfix", "]");
                     if (oValue != null)
                     {
                         this.AddrExtSmsPostfix = oValue.ToString();
                     }
-                    oValue = rkHkcu64.GetValue("SmsPrefix", "[SMS:");
+                    oValue = rkAddrExt.GetValue("SmsPrefix", "[SMS:");
                     if (oValue != null)
                     {
                         this.AddrExtSmsPrefix = oValue.ToString();
                     }
-                    rkHkcu64.Close();
+                    rkAddrExt.Close();
                 }
 
                 // Load Faxclient settings
-                RegistryKey rkHkcu64fmsrv = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuFaxclient);
+                RegistryKey rkFaxClient = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Settings.sHkcuFaxclient);
                 if (Settings.Is64Bit)
                 {
                     sHklmFaxclient = @"SOFTWARE\Wow6432Node\Priroza\FaxClient";
                 }
-                if (rkHkcu64fmsrv == null)
+                if (rkFaxClient == null)
                 {
-                    rkHkcu64fmsrv = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmFaxclient);
+                    rkFaxClient = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmFaxclient);
                 }
-                if (rkHkcu64fmsrv != null)
+                if (rkFaxClient != null)
                 {
                     // If the HKCU FaxClient key exists but lacks "MuxerMailMode", the machine key
                     // is tried next.
-                    object oValue = rkHkcu64fmsrv.GetValue("MuxerMailMode");
-                    rkHkcu64fmsrv.Close();
+                    object oValue = rkFaxClient.GetValue("MuxerMailMode");
+                    rkFaxClient.Close();
                     if (oValue == null)
                     {
-                        rkHkcu64fmsrv = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmFaxclient);
-                        if (rkHkcu64fmsrv != null)
+                        rkFaxClient = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(this.sHklmFaxclient);
+                        if (rkFaxClient != null)
                         {
-                            oValue = rkHkcu64fmsrv.GetValue("MuxerMailMode");
-                            rkHkcu64fmsrv.Close();
+                            oValue = rkFaxClient.GetValue("MuxerMailMode");
+                            rkFaxClient.Close();
                         }
                     }
                     if (oValue == null)
