@@ -20,7 +20,7 @@ namespace BrareMex.Client.OutlookAddin
             get { return m_sNumber; }
             set { m_sNumber = value; }
         }
-        public bool Seperator
+        public bool Separator
         {
             get { return m_bSeparator; }
             set { m_bSeparator = value; }
@@ -28,7 +28,7 @@ namespace BrareMex.Client.OutlookAddin
 
         /// <summary>
         /// Constructors without a name set it to string.Empty, not null. Constructors without the
-        /// flag set Seperator to false.
+        /// flag set Separator to false.
         /// </summary>
         public CallButtonDesc(string arg_sNumber, string arg_sName)
         {

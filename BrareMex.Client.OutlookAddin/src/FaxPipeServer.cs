@@ -161,13 +161,13 @@ namespace BrareMex.Client.OutlookAddin
                             pipe.OnPipeRead(pipe, pipeServer, sTextRead);
                         else
                         {
-                            string sOK = "NOT OK";
+                            string sReply = "NOT OK";
                             if (pipeServer.CanWrite)
                             {
                                 if(pipe.m_bUnicodeEncoding)
-                                    pipeServer.Write(Encoding.Unicode.GetBytes(sOK), 0, Encoding.Unicode.GetByteCount(sOK));
+                                    pipeServer.Write(Encoding.Unicode.GetBytes(sReply), 0, Encoding.Unicode.GetByteCount(sReply));
                                 else
-                                    pipeServer.Write(Encoding.Default.GetBytes(sOK), 0, Encoding.Default.GetByteCount(sOK));
+                                    pipeServer.Write(Encoding.Default.GetBytes(sReply), 0, Encoding.Default.GetByteCount(sReply));
                             }
                         }
 

@@ -124,14 +124,14 @@ namespace BrareMex.Client.OutlookAddin
 
             for (; i < iAll; ++i)
             {
-                char cCurrentChar = (char)arrChars.GetValue(i);
+                char cCurrentChar = arrChars[i];
 
                 // 'i' is kept only as the first buffer character directly before a digit, and it
                 // is not counted in the length.
                 if (cCurrentChar == 'i' || cCurrentChar == 'I')
                 {
                     // 'i' is a number in some systems. But it is typically the first letter of a word
-                    if (i < iAll - 1 && sNumBuf == string.Empty && char.IsDigit((char)arrChars.GetValue(i + 1)))
+                    if (i < iAll - 1 && sNumBuf == string.Empty && char.IsDigit(arrChars[i + 1]))
                         sNumBuf += cCurrentChar.ToString();
                     continue;
                 }
@@ -147,7 +147,7 @@ namespace BrareMex.Client.OutlookAddin
                 {
                     // '+' is accepted once per number and never as the last character. It must
                     // open the number or precede a digit, and the blank before it is trimmed.
-                    if (i < iAll - 1 && !sNumBuf.Contains(cCurrentChar.ToString()) && (sNumBuf.Trim() == string.Empty || char.IsDigit((char)arrChars.GetValue(i + 1))))
+                    if (i < iAll - 1 && !sNumBuf.Contains(cCurrentChar.ToString()) && (sNumBuf.Trim() == string.Empty || char.IsDigit(arrChars[i + 1])))
                     {
                         sNumBuf = sNumBuf.Trim();
                         sNumBuf += cCurrentChar.ToString();
@@ -166,7 +166,7 @@ namespace BrareMex.Client.OutlookAddin
                 // separator is dropped.
                 if (cCurrentChar == '-' || cCurrentChar == '\\' || cCurrentChar == '/' || cCurrentChar == '–' || cCurrentChar == 150 || cCurrentChar == '.')
                 {
-                    if (i < iAll - 1 && sNumBuf.Trim() != string.Empty && char.IsDigit((char)arrChars.GetValue(i + 1)))
+                    if (i < iAll - 1 && sNumBuf.Trim() != string.Empty && char.IsDigit(arrChars[i + 1]))
                         sNumBuf += cCurrentChar.ToString();
                     continue;
                 }
