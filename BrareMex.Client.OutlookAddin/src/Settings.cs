@@ -1898,15 +1898,15 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 else
                 {
-                    System.Collections.Specialized.StringCollection cwnew = new System.Collections.Specialized.StringCollection();
+                    System.Collections.Specialized.StringCollection scNew = new System.Collections.Specialized.StringCollection();
                     // Split keeps empty entries. For example, "A,,B" becomes three items, "A", ""
                     // and "B", and "" becomes one empty item.
-                    string[] sH = oValue.ToString().Split(new char[] {','});
-                    foreach (var item in sH)
+                    string[] sItems = oValue.ToString().Split(new char[] {','});
+                    foreach (var item in sItems)
                     {
-                        cwnew.Add(item);
+                        scNew.Add(item);
                     }
-                    this.FindNumberInContactColumns = cwnew;
+                    this.FindNumberInContactColumns = scNew;
                 }
                 oValue = rkNew.GetValue("FindNumberInAddrBookColumns");
                 if (oValue == null)
@@ -1915,13 +1915,13 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 else
                 {
-                    System.Collections.Specialized.StringCollection cwnew = new System.Collections.Specialized.StringCollection();
-                    string[] sH = oValue.ToString().Split(new char[] {','});
-                    foreach (var item in sH)
+                    System.Collections.Specialized.StringCollection scNew = new System.Collections.Specialized.StringCollection();
+                    string[] sItems = oValue.ToString().Split(new char[] {','});
+                    foreach (var item in sItems)
                     {
-                        cwnew.Add(item);
+                        scNew.Add(item);
                     }
-                    this.FindNumberInAddrBookColumns = cwnew;
+                    this.FindNumberInAddrBookColumns = scNew;
                 }
                 oValue = rkNew.GetValue("FindEmailInAddrBookColumns");
                 if (oValue == null)
@@ -1930,13 +1930,13 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 else
                 {
-                    System.Collections.Specialized.StringCollection cwnew = new System.Collections.Specialized.StringCollection();
-                    string[] sH = oValue.ToString().Split(new char[] {','});
-                    foreach (var item in sH)
+                    System.Collections.Specialized.StringCollection scNew = new System.Collections.Specialized.StringCollection();
+                    string[] sItems = oValue.ToString().Split(new char[] {','});
+                    foreach (var item in sItems)
                     {
-                        cwnew.Add(item);
+                        scNew.Add(item);
                     }
-                    this.FindEmailInAddrBookColumns = cwnew;
+                    this.FindEmailInAddrBookColumns = scNew;
                 }
                 oValue = rkNew.GetValue("FindEmailInContactColumns");
                 if (oValue == null)
@@ -1945,13 +1945,13 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 else
                 {
-                    System.Collections.Specialized.StringCollection cwnew = new System.Collections.Specialized.StringCollection();
-                    string[] sH = oValue.ToString().Split(new char[] {','});
-                    foreach (var item in sH)
+                    System.Collections.Specialized.StringCollection scNew = new System.Collections.Specialized.StringCollection();
+                    string[] sItems = oValue.ToString().Split(new char[] {','});
+                    foreach (var item in sItems)
                     {
-                        cwnew.Add(item);
+                        scNew.Add(item);
                     }
-                    this.FindEmailInContactColumns = cwnew;
+                    this.FindEmailInContactColumns = scNew;
                 }
                 oValue = rkNew.GetValue("FindNumberContactFolders");
                 if (oValue == null)
@@ -1962,13 +1962,13 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 else
                 {
-                    System.Collections.Specialized.StringCollection cwnew = new System.Collections.Specialized.StringCollection();
-                    string[] sH = oValue.ToString().Split(new char[] {','});
-                    foreach (var item in sH)
+                    System.Collections.Specialized.StringCollection scNew = new System.Collections.Specialized.StringCollection();
+                    string[] sItems = oValue.ToString().Split(new char[] {','});
+                    foreach (var item in sItems)
                     {
-                        cwnew.Add(item);
+                        scNew.Add(item);
                     }
-                    this.FindNumberContactFolders = cwnew;
+                    this.FindNumberContactFolders = scNew;
                 }
                 oValue = rkNew.GetValue("FindEmailContactFolders");
                 if (oValue == null)
@@ -1977,14 +1977,14 @@ namespace BrareMex.Client.OutlookAddin
                 }
                 else
                 {
-                    System.Collections.Specialized.StringCollection cwnew = new System.Collections.Specialized.StringCollection();
+                    System.Collections.Specialized.StringCollection scNew = new System.Collections.Specialized.StringCollection();
                     // An empty list is saved as "", which names no folder (no filter).
-                    string[] sH = oValue.ToString().Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (var item in sH)
+                    string[] sItems = oValue.ToString().Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
+                    foreach (var item in sItems)
                     {
-                        cwnew.Add(item);
+                        scNew.Add(item);
                     }
-                    this.FindEmailContactFolders = cwnew;
+                    this.FindEmailContactFolders = scNew;
                 }
                 rkNew.Close();
 
@@ -2069,11 +2069,11 @@ namespace BrareMex.Client.OutlookAddin
                             rkNew.SetValue(kvp.Key, ((int)kvp.Value).ToString());
                         else if (kvp.Value is System.Collections.Specialized.StringCollection)
                         {
-                            string[] sokeys = new string[(kvp.Value as StringCollection).Count];
-                            (kvp.Value as StringCollection).CopyTo(sokeys, 0);
+                            string[] sItems = new string[(kvp.Value as StringCollection).Count];
+                            (kvp.Value as StringCollection).CopyTo(sItems, 0);
                             // Items that contain a comma cannot be told apart from separate items
                             // on reload.
-                            string sval = string.Join(",", sokeys);
+                            string sval = string.Join(",", sItems);
                             rkNew.SetValue(kvp.Key, sval);
                         }
                         else
