@@ -260,7 +260,6 @@ namespace BrareMex.Client.OutlookAddin
                 }
 
                 string sMessageClass = mailItem.MessageClass;
-                string sSubject = mailItem.Subject;
                 if (string.IsNullOrEmpty(sMessageClass) == false)
                 {
                     if (sMessageClass.ToUpper().CompareTo("IPM.NOTE.FFVOICE") == 0)

@@ -942,9 +942,9 @@ namespace BrareMex.Client.OutlookAddin {
                 }
                 // The file's contents are in the "data" sub-unit of the response.
                 CsFoamDataUnit fData = new CsFoamDataUnit(fDataRsp.getSubUnit(FOAM_CFG_DATA, 0));
-                string lpsz_elem_nam = null;
-                IntPtr l_index = IntPtr.Zero;
-                FOAM_DATA_TYPE found_type = fData.getFirstElement(ref lpsz_elem_nam, ref l_index);
+                string sElemName = null;
+                IntPtr hEnum = IntPtr.Zero;
+                FOAM_DATA_TYPE found_type = fData.getFirstElement(ref sElemName, ref hEnum);
                 int error = 0;
                 while (found_type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
@@ -952,7 +952,7 @@ namespace BrareMex.Client.OutlookAddin {
                     // skipped.
                     if (found_type == FOAM_DATA_TYPE.FoamTypeDataUnit)
                     {
-                        var subUnit = new CsFoamDataUnit(fData.getSubUnit(lpsz_elem_nam, 0));
+                        var subUnit = new CsFoamDataUnit(fData.getSubUnit(sElemName, 0));
                         if (subUnit.isData())
                         {
                             Dictionary<string, string> cfgSet = new Dictionary<string, string>();
@@ -968,10 +968,10 @@ namespace BrareMex.Client.OutlookAddin {
                             cfgSet.Add("DialStoreComp", subUnit.getString("DialStoreComp", "", ref error, 0));
                             // Set names come from element names in the file. A repeated name would
                             // make Dictionary.Add throw, and the exception is not caught here.
-                            cfg.Add(lpsz_elem_nam, cfgSet);
+                            cfg.Add(sElemName, cfgSet);
                         }
                     }
-                    found_type = fData.getNextElement(ref lpsz_elem_nam, ref l_index);
+                    found_type = fData.getNextElement(ref sElemName, ref hEnum);
                 }
                 return cfg;
             }
