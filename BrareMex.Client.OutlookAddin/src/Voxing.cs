@@ -743,11 +743,11 @@ namespace BrareMex.Client.OutlookAddin
                         conns.receiveDataTimeout(ref foamReceived, 10);
                         conns.disconnectFromServer();
 
-                        int iIndex = 0;
+                        int iError = 0;
                         if (foamReceived.isData() == true)
                         {
                             // struct ClientGatewayHeaderC
-                            int iGatewayPlayErrorCode = foamReceived.getLong("PlaySingleMessage", 1, ref iIndex, 0);
+                            int iGatewayPlayErrorCode = foamReceived.getLong("PlaySingleMessage", 1, ref iError, 0);
                             bool bSetMailRead = true;
                             // A non-zero play code or status is raised at Error level, so the mail
                             // stays unread. The mail is marked read only when both values are
@@ -763,7 +763,7 @@ namespace BrareMex.Client.OutlookAddin
                             }
                             else
                             {
-                                int iStatus = foamReceived.getLong("Status", 1, ref iIndex, 0); // == 0 : success
+                                int iStatus = foamReceived.getLong("Status", 1, ref iError, 0); // == 0 : success
                                 if (iStatus != 0)
                                 {
                                     bSetMailRead = false;
