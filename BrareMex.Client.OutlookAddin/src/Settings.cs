@@ -285,39 +285,39 @@ namespace BrareMex.Client.OutlookAddin
         {
             get
             {
-                Microsoft.Office.Core.MsoBarPosition ot = Microsoft.Office.Core.MsoBarPosition.msoBarTop;
+                Microsoft.Office.Core.MsoBarPosition position = Microsoft.Office.Core.MsoBarPosition.msoBarTop;
                 switch (this["ExplorerTbPosition", "msoBarTop"].ToString())
                 {
                     case "0":
                     case "msoBarLeft":
-                        ot = Microsoft.Office.Core.MsoBarPosition.msoBarLeft;
+                        position = Microsoft.Office.Core.MsoBarPosition.msoBarLeft;
                         break;
                     case "1":
                     case "msoBarTop":
-                        ot = Microsoft.Office.Core.MsoBarPosition.msoBarTop;
+                        position = Microsoft.Office.Core.MsoBarPosition.msoBarTop;
                         break;
                     case "2":
                     case "msoBarRight":
-                        ot = Microsoft.Office.Core.MsoBarPosition.msoBarRight;
+                        position = Microsoft.Office.Core.MsoBarPosition.msoBarRight;
                         break;
                     case "3":
                     case "msoBarBottom":
-                        ot = Microsoft.Office.Core.MsoBarPosition.msoBarBottom;
+                        position = Microsoft.Office.Core.MsoBarPosition.msoBarBottom;
                         break;
                     case "4":
                     case "msoBarFloating":
-                        ot = Microsoft.Office.Core.MsoBarPosition.msoBarFloating;
+                        position = Microsoft.Office.Core.MsoBarPosition.msoBarFloating;
                         break;
                     case "5":
                     case "msoBarPopup":
-                        ot = Microsoft.Office.Core.MsoBarPosition.msoBarPopup;
+                        position = Microsoft.Office.Core.MsoBarPosition.msoBarPopup;
                         break;
                     case "6":
                     case "msoBarMenuBar":
-                        ot = Microsoft.Office.Core.MsoBarPosition.msoBarMenuBar;
+                        position = Microsoft.Office.Core.MsoBarPosition.msoBarMenuBar;
                         break;
                 } // switch (this["ExplorerTbPosition", "msoBarTop"].ToString())
-                return ot;
+                return position;
             }
             set
             {
