@@ -126,7 +126,7 @@ namespace BrareMex.Client.OutlookAddin
                         {
                             // A single Read of up to 1256 bytes is made per connection.
                             byte[] readBuffer = new byte[1256];
-                            int iByteRead = pipeServer.Read(readBuffer, 0, 1256);
+                            int iByteRead = pipeServer.Read(readBuffer, 0, readBuffer.Length);
 
                             if (iByteRead > 0)
                             {
