@@ -126,7 +126,7 @@ namespace BrareMex.Client.OutlookAddin
                         {
                             // A single Read of up to 1256 bytes is made per connection.
                             byte[] readBuffer = new byte[1256];
-                            int iByteRead = pipeServer.Read(readBuffer, 0, 1256);
+                            int iByteRead = pipeServer.Read(readBuffer, 0, readBuffer.Length);
 
                             if (iByteRead > 0)
                             {
@@ -161,13 +161,13 @@ namespace BrareMex.Client.OutlookAddin
                             pipe.OnPipeRead(pipe, pipeServer, sTextRead);
                         else
                         {
-                            string sOK = "NOT OK";
+                            string sReply = "NOT OK";
                             if (pipeServer.CanWrite)
                             {
                                 if(pipe.m_bUnicodeEncoding)
-                                    pipeServer.Write(Encoding.Unicode.GetBytes(sOK), 0, Encoding.Unicode.GetByteCount(sOK));
+                                    pipeServer.Write(Encoding.Unicode.GetBytes(sReply), 0, Encoding.Unicode.GetByteCount(sReply));
                                 else
-                                    pipeServer.Write(Encoding.Default.GetBytes(sOK), 0, Encoding.Default.GetByteCount(sOK));
+                                    pipeServer.Write(Encoding.Default.GetBytes(sReply), 0, Encoding.Default.GetByteCount(sReply));
                             }
                         }
 

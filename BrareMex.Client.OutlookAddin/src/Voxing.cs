@@ -260,7 +260,6 @@ namespace BrareMex.Client.OutlookAddin
                 }
 
                 string sMessageClass = mailItem.MessageClass;
-                string sSubject = mailItem.Subject;
                 if (string.IsNullOrEmpty(sMessageClass) == false)
                 {
                     if (sMessageClass.ToUpper().CompareTo("IPM.NOTE.FFVOICE") == 0)
@@ -383,8 +382,7 @@ namespace BrareMex.Client.OutlookAddin
                             // for.
                             if (sAttName.ToLower().Contains("voicemessage") == true && IsVoiceAudioFile(sAttName) == true) // VoiceMessage.mp3|.wav
                             {
-                                string strFullAttPath = voxPath;
-                                strFullAttPath = strFullAttPath + "\\" + sMsgPrefix + sAttName;
+                                string strFullAttPath = voxPath + "\\" + sMsgPrefix + sAttName;
                                 OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("PlayMessage: save Attachment '{0}' as '{1}'", sAttName, strFullAttPath));
                                 // Deleting an earlier copy first means the File.Exists check after
                                 // SaveAsFile reflects this save and not a leftover file of the
@@ -565,13 +563,13 @@ namespace BrareMex.Client.OutlookAddin
                         "Error", null);
                 }
 
-                string strCallerNumber = OMClientAddin_Globals.g_Settings.VoxNumber;
+                string strVoiceboxNumber = OMClientAddin_Globals.g_Settings.VoxNumber;
                 // With VoxNumber empty, VoxPhoneNumber serves as the voicebox number. If only
                 // VoxPhoneNumber is set, it becomes both VoiceAddress and PhoneNumber.
                 if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxNumber) == true)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Warning, "ToMyPhone: No VoxNumber given\n");
-                    strCallerNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
+                    strVoiceboxNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
                     if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxPhoneNumber) == true)
                     {
                         OMClientAddin_Globals.g_log.Log(Level.Exception, "ToMyPhone: No PhoneNumber given\n");
@@ -582,13 +580,13 @@ namespace BrareMex.Client.OutlookAddin
                     }
                 }
 
-                string strJumpNumber = OMClientAddin_Globals.g_Settings.VoxToMyPhone;
+                string strToMyPhoneNumber = OMClientAddin_Globals.g_Settings.VoxToMyPhone;
                 // The destination falls back to VoxPhoneNumber the same way. The two errors name
                 // different numbers, so the user sees which one is missing.
                 if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxToMyPhone) == true)
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Warning, "ToMyPhone: No ToMyPhoneNumber given\n");
-                    strJumpNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
+                    strToMyPhoneNumber = OMClientAddin_Globals.g_Settings.VoxPhoneNumber;
                     if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.VoxPhoneNumber) == true)
                     {
                         OMClientAddin_Globals.g_log.Log(Level.Exception, "ToMyPhone: No PhoneNumber given\n");
@@ -613,7 +611,7 @@ namespace BrareMex.Client.OutlookAddin
                     // CreateHeaderBlockC
                     DateTime dateTimeToSend = mailItem.SentOn;
 
-                    string strCallerNumberOrig = string.Empty;
+                    string strCallerNumber = string.Empty;
                     try
                     {
                         object infoPropertyvalue = mailItem.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001E");
@@ -639,7 +637,7 @@ namespace BrareMex.Client.OutlookAddin
                                         if (string.IsNullOrWhiteSpace(allInfoItems[2]) == false)
                                         {
                                             OMClientAddin_Globals.g_log.Log(Level.Debug, "X-Priroza-Information CallerNumber found");
-                                            strCallerNumberOrig = allInfoItems[2];
+                                            strCallerNumber = allInfoItems[2];
                                         }
                                     }
                                     break;
@@ -658,9 +656,9 @@ namespace BrareMex.Client.OutlookAddin
                     foamData.setString("VoiceConn", OMClientAddin_Globals.g_Settings.FmsrvVoiceGwComp, 0);
                     foamData.setString("ClientFunction", "PlaySingleMessage", 0);
 
-                    foamData.setString("VoiceAddress", strCallerNumber, 0); // Voicebox number
-                    foamData.setString("PhoneNumber", strJumpNumber, 0); // To My Phone number
-                    foamData.setString("CallerNumber", strCallerNumberOrig, 0); // caller number from the information header
+                    foamData.setString("VoiceAddress", strVoiceboxNumber, 0); // Voicebox number
+                    foamData.setString("PhoneNumber", strToMyPhoneNumber, 0); // To My Phone number
+                    foamData.setString("CallerNumber", strCallerNumber, 0); // caller number from the information header
                     // Enabled only when the setting is exactly "Y". "y" or "Yes" count as
                     // disabled.
                     foamData.setBool("EnableCallerNumberReporting", (OMClientAddin_Globals.g_Settings.VoxCallerNumberReporting == "Y"), 0); // Voicebox allow outgoing's to see cid
@@ -695,8 +693,7 @@ namespace BrareMex.Client.OutlookAddin
                         // and the break below keeps it to one file.
                         if (sAttName.ToLower().Contains("voicemessage") == true) // VoiceMessage.mp3|.wav
                         {
-                            string strFullAttPath = sAttPath;
-                            strFullAttPath = strFullAttPath + "\\" + sMsgPrefix + sAttName;
+                            string strFullAttPath = sAttPath + "\\" + sMsgPrefix + sAttName;
                             OMClientAddin_Globals.g_log.Log(Level.Debug, string.Format("ToMyPhone: save Attachment '{0}' as '{1}'", sAttName, strFullAttPath));
                             // Deleting an earlier copy first means the File.Exists check after
                             // SaveAsFile reflects this save and not a leftover file of the same
@@ -746,11 +743,11 @@ namespace BrareMex.Client.OutlookAddin
                         conns.receiveDataTimeout(ref foamReceived, 10);
                         conns.disconnectFromServer();
 
-                        int iIndex = 0;
+                        int iError = 0;
                         if (foamReceived.isData() == true)
                         {
                             // struct ClientGatewayHeaderC
-                            int iGatewayPlayErrorCode = foamReceived.getLong("PlaySingleMessage", 1, ref iIndex, 0);
+                            int iGatewayPlayErrorCode = foamReceived.getLong("PlaySingleMessage", 1, ref iError, 0);
                             bool bSetMailRead = true;
                             // A non-zero play code or status is raised at Error level, so the mail
                             // stays unread. The mail is marked read only when both values are
@@ -766,7 +763,7 @@ namespace BrareMex.Client.OutlookAddin
                             }
                             else
                             {
-                                int iStatus = foamReceived.getLong("Status", 1, ref iIndex, 0); // == 0 : success
+                                int iStatus = foamReceived.getLong("Status", 1, ref iError, 0); // == 0 : success
                                 if (iStatus != 0)
                                 {
                                     bSetMailRead = false;
