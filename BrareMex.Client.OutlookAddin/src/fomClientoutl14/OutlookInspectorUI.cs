@@ -685,17 +685,16 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                                     }
                                 if (bSms)
                                 {
-                                    // The names are swapped: sMsgBody holds the Subject and
-                                    // sMsgSubj holds the Body. The 2 added for a non-empty subject
+                                    // The 2 added for a non-empty subject
                                     // counts the separator between subject and body in the
                                     // estimate.
-                                    string sMsgBody = m_oMail.Subject ?? "";
-                                    string sMsgSubj = m_oMail.Body ?? "";
+                                    string sMsgSubj = m_oMail.Subject ?? "";
+                                    string sMsgBody = m_oMail.Body ?? "";
                                     long iLen = 0;
-                                    if (!string.IsNullOrEmpty(sMsgBody))
+                                    if (!string.IsNullOrEmpty(sMsgSubj))
                                         iLen += 2;
-                                    iLen += sMsgBody.Length;
                                     iLen += sMsgSubj.Length;
+                                    iLen += sMsgBody.Length;
                                     OMClientAddin_Globals.g_log.Log(Level.Info,
                                                                     String.Format("OutlookInspector Mail_CheckSend: sms length is approximately {0} characters",
                                                                                   iLen));
