@@ -199,7 +199,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                 case "btnFaxOptions":
                     {
                         OutlookInspectorUI OutlookUi = GetInspector(control);
-                        OMClientAddin_Globals.g_log.Log(Level.Info, string.Format($"OutlookInspectorRibbonCompose btnFaxOptions_Click()"));
+                        OMClientAddin_Globals.g_log.Log(Level.Info, "OutlookInspectorRibbonCompose btnFaxOptions_Click()");
                         // When no wrapper is registered for this inspector, one is created and
                         // added to g_lstOutlInspectors with its close and invalidate handlers.
                         // Later calls to FindOutlookInspector then find it, and the close handler
@@ -845,7 +845,6 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
         {
             if (control.Context is Oli.Explorer)
             {
-                var CurrentExplorer = (Oli.Explorer)control.Context;
                 return true;
             }
             return true;

@@ -358,9 +358,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14 {
                 }
             }
 
-            long full = InspectThis(e.Argument, worker, e);
-
-            e.Result = (object)full;
+            e.Result = InspectThis(e.Argument, worker, e);
         }
 
         /// <summary>
@@ -371,8 +369,6 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14 {
             if (item == null) {
                 return 1;
             }
-
-            long len = 0;
 
             if (worker != null && worker.CancellationPending) {
                 e.Cancel = true;
@@ -388,7 +384,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14 {
                 }
             }
 
-            return len;
+            return 0;
         }
         #endregion
 

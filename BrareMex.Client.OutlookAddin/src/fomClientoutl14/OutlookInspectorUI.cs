@@ -329,12 +329,11 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                 return 1;
             OMClientAddin_Globals.g_log.Log(Level.Verbose, "OutlookInspector InspectThis()");
 
-            long ret = 0;
             // Check for cancel
             if (worker.CancellationPending == true)
             {
                 e.Cancel = true;
-                return ret;
+                return 0;
             }
 
             #region scan for addresses and phone numbers
@@ -350,7 +349,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
             }
             #endregion scan for addresses and phone numbers
 
-            return ret;
+            return 0;
         }
 
         #endregion
@@ -587,8 +586,6 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
 
                         if (oRecipient.Resolved)
                         {
-                            var xx = String.Format("{0}[{1}:{2}]", oRecipient.Name, oaae.Type, oRecipient.Address);
-
                             switch (oaae.Type)
                             {
                                 case "EX":
@@ -746,8 +743,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
                 if (string.IsNullOrEmpty(OMClientAddin_Globals.g_Settings.FaxNumber))
                 {
                     OMClientAddin_Globals.g_log.Log(Level.Warning,
-                                                    String.Format("OutlookInspector Mail_BeforeCheckNames: User has no Faxaddress ",
-                                                                  System.Environment.NewLine));
+                                                    "OutlookInspector Mail_BeforeCheckNames: User has no Faxaddress ");
                 }
 
                 OMClientAddin_Globals.g_log.Log(Level.Debug, "OutlookInspector Mail_BeforeCheckNames start");
@@ -1282,7 +1278,7 @@ namespace BrareMex.Client.OutlookAddin.fomClientoutl14
         internal void FaxOptions_Click()
         {
             OMClientAddin_Globals.g_log.Log(Level.Info,
-                                            String.Format("OutlookInspector FaxOptions_Click()"));
+                                            "OutlookInspector FaxOptions_Click()");
             if (!this.m_bIsFaxMessage)
                 Mail_BeforeCheckNames();
 
