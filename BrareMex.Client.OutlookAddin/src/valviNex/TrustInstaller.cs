@@ -138,11 +138,11 @@ namespace BrareMex.Client.OutlookAddin.valviNex
             {
                 // Per-user mode writes only for the user running setup. The "|vstolocal" suffix on
                 // Manifest makes the add-in load from this folder instead of a cached copy.
-                RegistryKey baseRegTestKeyCU = Registry.CurrentUser.CreateSubKey("Software");
+                RegistryKey currentRegKey = Registry.CurrentUser.CreateSubKey("Software");
 
                 try
                 {
-                    RegistryKey addinKey = baseRegTestKeyCU.CreateSubKey(@"Microsoft\Office\Outlook\Addins").CreateSubKey( AddinName );
+                    RegistryKey addinKey = currentRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins").CreateSubKey( AddinName );
                     addinKey.SetValue("Description", appSettings.OutlookCaption + " Addin in Outlook 16", RegistryValueKind.String);
                     addinKey.SetValue("FriendlyName", appSettings.OutlookCaption, RegistryValueKind.String);
                     // LoadBehavior 3 means the add-in is loaded at startup and is currently
@@ -160,7 +160,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 {
                     // A value of 1 under DoNotDisableAddinList keeps Outlook from disabling the
                     // add-in for slow startup.
-                    baseRegTestKeyCU.CreateSubKey(@"Microsoft\Office\16.0\Outlook\")
+                    currentRegKey.CreateSubKey(@"Microsoft\Office\16.0\Outlook\")
                       .CreateSubKey("Resiliency")
                       .CreateSubKey("DoNotDisableAddinList")
                       .SetValue(AddinName, 1, RegistryValueKind.DWord);
@@ -171,7 +171,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 }
 
                 Context.LogMessage("RegisterOutlookAddin(" + arg_bAllUsers + "): wrote to HKCU");
-                baseRegTestKeyCU.Close();
+                currentRegKey.Close();
             }
 
             /* Old Keys for 'add in' and for outlook 'extensions' */
@@ -287,11 +287,11 @@ namespace BrareMex.Client.OutlookAddin.valviNex
             }
             else
             {
-                RegistryKey baseRegTestKeyCU = Registry.CurrentUser.CreateSubKey("Software");
+                RegistryKey currentRegKey = Registry.CurrentUser.CreateSubKey("Software");
 
                 try
                 {
-                    baseRegTestKeyCU.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree(AddinName);
+                    currentRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins").DeleteSubKeyTree(AddinName);
                 }
                 catch (Exception e)
                 {
@@ -299,7 +299,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 }
                 try
                 {
-                    baseRegTestKeyCU.CreateSubKey(@"Microsoft\Office\16.0\Outlook\")
+                    currentRegKey.CreateSubKey(@"Microsoft\Office\16.0\Outlook\")
                       .CreateSubKey("Resiliency")
                       .CreateSubKey("DoNotDisableAddinList")
                       .DeleteValue(AddinName);
@@ -310,7 +310,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 {
                     Context.LogMessage("UnregisterOutlookAddin(" + arg_bAllUsers + "): " + e.Message);
                 }
-                baseRegTestKeyCU.Close();
+                currentRegKey.Close();
             }
         }
 
@@ -448,7 +448,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
             Context.LogMessage("DoFancyGlobalRegisterAddIn16(" + addInName + "," + vstoPath + "," + dllPath + "): start");
 
             RegistryKey userSettingsKey = null;
-            RegistryKey createKey = null;
+            RegistryKey instructionKey = null;
             RegistryKey addinKey = null;
 
             try
@@ -466,10 +466,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 // The code falls back to writing the add-in directly under the machine Addins key.
                 if (userSettingsKey != null)
                 {
-                    createKey = userSettingsKey.OpenSubKey(addInName, true);
-                    if (createKey == null)
+                    instructionKey = userSettingsKey.OpenSubKey(addInName, true);
+                    if (instructionKey == null)
                     {
-                        createKey = userSettingsKey.CreateSubKey(addInName);
+                        instructionKey = userSettingsKey.CreateSubKey(addInName);
                     }
                     else
                     {
@@ -478,7 +478,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                             // A leftover DELETE instruction from an earlier uninstall would be
                             // replayed alongside the new CREATE one and remove the add-in again,
                             // so it is dropped before the CREATE instructions are written.
-                            createKey.DeleteSubKeyTree("DELETE");
+                            instructionKey.DeleteSubKeyTree("DELETE");
                         }
                         catch (ArgumentException)
                         {
@@ -492,10 +492,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     // doubled backslash from the trailing separator in the returned path is kept
                     // as written.
                     String instruction = @"CREATE\" + GetApplicationPath("outlook") + @"\" + addInName;
-                    addinKey = createKey.CreateSubKey(instruction);
+                    addinKey = instructionKey.CreateSubKey(instruction);
                     // Count is raised after every change to the instruction set. It is stored per
                     // add-in key, and the same counter is raised on both register and unregister.
-                    IncrementCounter(createKey);
+                    IncrementCounter(instructionKey);
                     Settings appSettings = new Settings();
 
                     addinKey.SetValue("Description", appSettings.OutlookCaption + " Addin in Outlook 16", RegistryValueKind.String);
@@ -507,7 +507,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                     // A new GUID is used for each install, so repeated installs add more inclusion
                     // entries rather than overwriting one. Uninstall never removes these entries.
                     instruction = @"CREATE\" + GetApplicationPath("vsto") + @"\" + Guid.NewGuid().ToString();
-                    addinKey = createKey.CreateSubKey(instruction);
+                    addinKey = instructionKey.CreateSubKey(instruction);
                     addinKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
                     // The inclusion entry pairs the manifest URL with this RSA public key. A
                     // manifest signed with a different key will not match this entry.
@@ -516,7 +516,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
 
                     /* add ourselves to the not disabled keys */
                     instruction = @"CREATE\" + GetApplicationPath("outlookaddindonotdisable");
-                    addinKey = createKey.CreateSubKey(instruction);
+                    addinKey = instructionKey.CreateSubKey(instruction);
                     addinKey.SetValue(addInName, 1, RegistryValueKind.DWord);
                 }
                 else
@@ -530,8 +530,8 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                         {
                             machineRegKey = machineRegKey.OpenSubKey("Wow6432Node", true);
                         }
-                        RegistryKey baseRegTestKeyCU = machineRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
-                        RegistryKey addinKey1 = baseRegTestKeyCU.CreateSubKey(addInName);
+                        RegistryKey machineAddinsKey = machineRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+                        RegistryKey addinKey1 = machineAddinsKey.CreateSubKey(addInName);
 
                         Settings appSettings = new Settings();
                         addinKey1.SetValue("Description", appSettings.OutlookCaption + " Addin in Outlook 16", RegistryValueKind.String);
@@ -539,7 +539,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                         addinKey1.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                         addinKey1.SetValue("Manifest", vstoPath + "|vstolocal", RegistryValueKind.String);
                         addinKey1.Close();
-                        baseRegTestKeyCU.Close();
+                        machineAddinsKey.Close();
                         machineRegKey.Close();
 
                         Context.LogMessage("DoFancyGlobalRegisterAddIn16(" + addInName + "): wrote to HKLM/Outlook/Addin");
@@ -577,9 +577,9 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 {
                     addinKey.Close();
                 }
-                if (createKey != null)
+                if (instructionKey != null)
                 {
-                    createKey.Close();
+                    instructionKey.Close();
                 }
                 if (userSettingsKey != null)
                 {
@@ -593,7 +593,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
             Context.LogMessage("DoFancyGlobalUnRegisterAddIn16(" + addInName + "): start");
 
             RegistryKey userSettingsKey = null;
-            RegistryKey createKey = null;
+            RegistryKey instructionKey = null;
             RegistryKey addinKey = null;
 
             try
@@ -609,10 +609,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 sysRegKey.Close();
                 // Unlike register, a missing User Settings key is not checked here. The resulting
                 // exception is logged, and the machine-level cleanup below still runs.
-                createKey = userSettingsKey.OpenSubKey(addInName, true);
-                if (createKey == null)
+                instructionKey = userSettingsKey.OpenSubKey(addInName, true);
+                if (instructionKey == null)
                 {
-                    createKey = userSettingsKey.CreateSubKey(addInName);
+                    instructionKey = userSettingsKey.CreateSubKey(addInName);
                 }
                 else
                 {
@@ -621,7 +621,7 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                         // The mirror case: a CREATE instruction left from install would re-add the
                         // add-in for users, so it is removed before the DELETE instruction is
                         // written.
-                        createKey.DeleteSubKeyTree("CREATE");
+                        instructionKey.DeleteSubKeyTree("CREATE");
                     }
                     catch (ArgumentException)
                     {
@@ -630,10 +630,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 }
 
                 String instruction = @"DELETE\" + GetApplicationPath("outlook") + @"\" + addInName;
-                addinKey = createKey.CreateSubKey(instruction);
+                addinKey = instructionKey.CreateSubKey(instruction);
                 // Unregister raises the counter too, not lowers it, so the new DELETE instruction
                 // counts as a fresh change.
-                IncrementCounter(createKey);
+                IncrementCounter(instructionKey);
             }
             catch (Exception e)
             {
@@ -645,9 +645,9 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 {
                     addinKey.Close();
                 }
-                if (createKey != null)
+                if (instructionKey != null)
                 {
-                    createKey.Close();
+                    instructionKey.Close();
                 }
                 if (userSettingsKey != null)
                 {
@@ -664,10 +664,10 @@ namespace BrareMex.Client.OutlookAddin.valviNex
                 {
                     machineRegKey = machineRegKey.OpenSubKey("Wow6432Node", true);
                 }
-                RegistryKey baseRegTestKeyCU = machineRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
+                RegistryKey machineAddinsKey = machineRegKey.CreateSubKey(@"Microsoft\Office\Outlook\Addins");
                 // DeleteSubKey throws if the add-in key is absent, for example after a propagated
                 // install. The exception is only logged.
-                baseRegTestKeyCU.DeleteSubKey(addInName);
+                machineAddinsKey.DeleteSubKey(addInName);
                 Context.LogMessage("DoFancyGlobalUnRegisterAddIn16(" + addInName + "): deleted from HKLM/Outlook/Addin");
             }
             catch (Exception e)
