@@ -474,7 +474,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
     {
       Context.LogMessage("DoFancyGlobalRegisterAddIn15(" + addInName + "," + vstoPath + "," + dllPath + "): start");
       RegistryKey localMachineAppKey = null;
-      RegistryKey addInsKey = null;
+      RegistryKey instructionKey = null;
       RegistryKey addInKey = null;
 
       try
@@ -495,10 +495,10 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         viewKey.Close();
         if (localMachineAppKey != null)
         {
-          addInsKey = localMachineAppKey.OpenSubKey(addInName, true);
-          if (addInsKey == null)
+          instructionKey = localMachineAppKey.OpenSubKey(addInName, true);
+          if (instructionKey == null)
           {
-            addInsKey = localMachineAppKey.CreateSubKey(addInName);
+            instructionKey = localMachineAppKey.CreateSubKey(addInName);
           }
           else
           {
@@ -507,7 +507,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
               // Deleting the pending DELETE tree first means a reinstall after an uninstall that
               // has not yet replayed will not remove the fresh registration; a missing DELETE key
               // raises ArgumentException, which is ignored.
-              addInsKey.DeleteSubKeyTree("DELETE");
+              instructionKey.DeleteSubKeyTree("DELETE");
             }
             catch (ArgumentException)
             {
@@ -517,10 +517,10 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           // CREATE\Software\Microsoft\Office\Outlook\Addins\\oblaVan; the doubled backslash comes
           // from the trailing slash in the mapped path.
           string instKeyString = "CREATE" + "\\" + GetApplicationPath("outlook") + "\\" + addInName;
-          addInKey = addInsKey.CreateSubKey(instKeyString);
+          addInKey = instructionKey.CreateSubKey(instKeyString);
           // Writing a new Count value signals that the instruction set under this key has changed;
           // the counter is raised after the CREATE key exists so the new count always covers it.
-          IncrementCounter(addInsKey);
+          IncrementCounter(instructionKey);
 
           Settings oSettings = new Settings();
           addInKey.SetValue("Description", oSettings.OutlookCaption + " Addin in Outlook 15", RegistryValueKind.String);
@@ -533,13 +533,13 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           // Each registration writes a new GUID-named inclusion entry, so repeated installs add
           // entries instead of replacing one.
           instKeyString = "CREATE" + "\\" + GetApplicationPath("vsto") + "\\" + System.Guid.NewGuid().ToString();
-          addInKey = addInsKey.CreateSubKey(instKeyString);
+          addInKey = instructionKey.CreateSubKey(instKeyString);
           addInKey.SetValue("Url", "file:///" + vstoPath.Replace("\\", "/"), RegistryValueKind.String);
           addInKey.SetValue("PublicKey", RSA_PublicKey, RegistryValueKind.String);
           addInKey.Close();
 
           instKeyString = "CREATE" + "\\" + GetApplicationPath("outlookaddindonotdisable");
-          addInKey = addInsKey.CreateSubKey(instKeyString);
+          addInKey = instructionKey.CreateSubKey(instKeyString);
           addInKey.SetValue(addInName, 1, RegistryValueKind.DWord);
         }
         else
@@ -598,9 +598,9 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           addInKey.Close();
         }
 
-        if (addInsKey != null)
+        if (instructionKey != null)
         {
-          addInsKey.Close();
+          instructionKey.Close();
         }
 
         if (localMachineAppKey != null)
@@ -614,7 +614,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
     {
       Context.LogMessage("DoFancyGlobalUnRegisterAddIn15(" + addInName + "): start");
       RegistryKey localMachineAppKey = null;
-      RegistryKey addInsKey = null;
+      RegistryKey instructionKey = null;
       RegistryKey addInKey = null;
 
       try
@@ -632,11 +632,11 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         // below still runs.
         localMachineAppKey = localMachineAppKey.OpenSubKey(GetApplicationPath("usersettings"), true);
         viewKey.Close();
-        addInsKey = localMachineAppKey.OpenSubKey(addInName, true);
+        instructionKey = localMachineAppKey.OpenSubKey(addInName, true);
 
-        if (addInsKey == null)
+        if (instructionKey == null)
         {
-          addInsKey = localMachineAppKey.CreateSubKey(addInName);
+          instructionKey = localMachineAppKey.CreateSubKey(addInName);
         }
         else
         {
@@ -645,7 +645,7 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
             // Deleting the pending CREATE tree first means a machine that has not yet replayed an
             // install instruction will not create the add-in and then delete it; a missing CREATE
             // key raises ArgumentException, which is ignored.
-            addInsKey.DeleteSubKeyTree("CREATE");
+            instructionKey.DeleteSubKeyTree("CREATE");
           }
           catch (ArgumentException)
           {
@@ -653,10 +653,10 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
         }
 
         string instKeyString = "DELETE" + "\\" + GetApplicationPath("outlook") + "\\" + addInName;
-        addInKey = addInsKey.CreateSubKey(instKeyString);
+        addInKey = instructionKey.CreateSubKey(instKeyString);
         // Uninstall also raises Count rather than lowering it, so the DELETE instruction is seen
         // as a new change.
-        IncrementCounter(addInsKey);
+        IncrementCounter(instructionKey);
       }
       catch (Exception e)
       {
@@ -669,9 +669,9 @@ namespace BrareMex.Client.OutlookAddin.oblaVan
           addInKey.Close();
         }
 
-        if (addInsKey != null)
+        if (instructionKey != null)
         {
-          addInsKey.Close();
+          instructionKey.Close();
         }
 
         if (localMachineAppKey != null)
