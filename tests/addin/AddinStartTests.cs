@@ -7,7 +7,7 @@ namespace BrareMex.Tests.Addin
 {
     public class AddinStartTests
     {
-        /// <summary>Job A1: the README's start command loads the add-in through OMClientAddin, prints the ribbon XML
+        /// <summary>The README's start command loads the add-in through OMClientAddin, prints the ribbon XML
         /// per window type, writes the log and shuts down cleanly.</summary>
         [Fact]
         public void HostStartsAddinPrintsRibbonsWritesLogAndShutsDown()

@@ -10,7 +10,7 @@ using static BrareMex.Tests.Addin.AddinHost;
 
 namespace BrareMex.Tests.FaxPipe
 {
-    /// <summary>Job A8: the print-to-fax driver (its stand-in client, stubs/faxpipeclient) hands a request to the
+    /// <summary>The print-to-fax driver (its stand-in client, stubs/faxpipeclient) hands a request to the
     /// add-in started in the Outlook stand-in, over the pipe InitGlobalStuff opens.</summary>
     [Collection("addin")]
     public class FaxPipeTests

@@ -12,7 +12,7 @@ using static BrareMex.Tests.Addin.AddinHost;
 
 namespace BrareMex.Tests.FaxSms
 {
-    /// <summary>Jobs A5-A7, the add-in driven in the Outlook stand-in (tests/addin/AddinHost.cs) as a user would:
+    /// <summary>Fax and SMS: the add-in driven in the Outlook stand-in (tests/addin/AddinHost.cs) as a user would:
     /// number search and the fax/SMS menus, rewriting recipients and the SMS length check, the fax options dialog.
     /// Each test adds its own folders and items to the store. The add-in's settings are its defaults (fax and SMS
     /// address extensions "[FAX:...]", "[SMS:...]", SmsMaxParts 1), except where a test sets one for its run.</summary>
@@ -84,7 +84,7 @@ namespace BrareMex.Tests.FaxSms
             return old;
         }
 
-        /// <summary>Job A5: the explorer's Find numbers button on a received mail searches the contacts folders the
+        /// <summary>The explorer's Find numbers button on a received mail searches the contacts folders the
         /// settings list (here one below Contacts) for its sender (found by name and by address, listed once); the
         /// contact's mobile, pager and radio numbers fill the SMS menus, its fax numbers the fax menus (ribbon and
         /// context menu); an entry opens a new mail to the number with the fax prefix and postfix. With auto find on,
@@ -174,7 +174,7 @@ namespace BrareMex.Tests.FaxSms
             }
         }
 
-        /// <summary>Job A6: entering recipients in a new mail with a subject rewrites typed numbers into SMS and fax
+        /// <summary>Entering recipients in a new mail with a subject rewrites typed numbers into SMS and fax
         /// addresses (PropertyChange "To"); sending a text longer than one SMS part asks, and No cancels the
         /// send.</summary>
         [Fact]
@@ -240,7 +240,7 @@ namespace BrareMex.Tests.FaxSms
             }
         }
 
-        /// <summary>Job A7: Fax options in a fax draft opens with the mail's stored options; "&lt;get from server&gt;"
+        /// <summary>Fax options in a fax draft opens with the mail's stored options; "&lt;get from server&gt;"
         /// fills the cover pages and letterheads from the messaging server (stand-in); OK writes the user properties
         /// and the X-Priroza properties and saves the mail.</summary>
         [Fact]

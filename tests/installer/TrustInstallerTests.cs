@@ -8,7 +8,7 @@ using Xunit;
 namespace BrareMex.Tests.Installer
 {
     /// <summary>
-    /// Job A10: the add-in's installer classes (oblaVan for Office 15, valviNex for Office 16) as the installutil
+    /// The add-in's installer classes (oblaVan for Office 15, valviNex for Office 16) as the installutil
     /// stand-in runs them on the built add-in. Each test runs it with a registry of its own: Mono keeps HKLM under
     /// MONO_REGISTRY_PATH and HKCU under $HOME/.mono/registry, a folder per key (lower case) with a values.xml.
     /// </summary>

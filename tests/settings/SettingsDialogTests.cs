@@ -17,7 +17,7 @@ using Xunit;
 namespace BrareMex.Tests.Settings
 {
     /// <summary>
-    /// Job A2: the explorer's settings button in the Outlook stand-in opens frmAddinSettings against the messaging
+    /// The explorer's settings button in the Outlook stand-in opens frmAddinSettings against the messaging
     /// server stand-in (stubs/fmsrv) on data made per test. Each test opens the dialog as the first opening of a
     /// session (a new form) and gives the add-in's settings cache back afterwards.
     /// </summary>

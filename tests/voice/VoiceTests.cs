@@ -6,7 +6,7 @@ using Xunit;
 namespace BrareMex.Tests.Voice
 {
     /// <summary>
-    /// Jobs A3 (Play), A4 (To my phone) and A9 (forwarding keeps IPM.NOTE.FFVOICE) through the ribbon of the Outlook
+    /// Play, To my phone and forwarding (which keeps IPM.NOTE.FFVOICE) through the ribbon of the Outlook
     /// stand-in, then the rules they rest on. One class: its tests run one after another, so a message box on the
     /// display belongs to the running test.
     /// </summary>
@@ -27,7 +27,7 @@ namespace BrareMex.Tests.Voice
             return title;
         }
 
-        /// <summary>A3: the explorer's button, the inspector's button and the attachment menu save the attachment to
+        /// <summary>Play: the explorer's button, the inspector's button and the attachment menu save the attachment to
         /// tempvox and start the opener with it.</summary>
         [Fact]
         public void PlayStartsTheOpenerWithTheSavedMessage()
@@ -61,7 +61,7 @@ namespace BrareMex.Tests.Voice
             }
         }
 
-        /// <summary>A4: from the same three places the server gets the call with the user's numbers, the caller from
+        /// <summary>To my phone: from the same three places the server gets the call with the user's numbers, the caller from
         /// the information header and the audio; the mail turns read and is saved.</summary>
         [Fact]
         public void ToMyPhoneLeavesTheCallAtTheServerAndMarksTheMailRead()
@@ -86,7 +86,7 @@ namespace BrareMex.Tests.Voice
             }
         }
 
-        /// <summary>A9: the forward of a voice mail keeps the class IPM.NOTE.FFVOICE; a plain mail's forward stays IPM.Note.
+        /// <summary>The forward of a voice mail keeps the class IPM.NOTE.FFVOICE; a plain mail's forward stays IPM.Note.
         /// The inspector shows the voice buttons for the voice mail only.</summary>
         [Fact]
         public void ForwardOfAVoiceMailKeepsItsClass()
