@@ -1501,7 +1501,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeBool:
                             i32 = FoamArraySelectBool(
                                 ref (x32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ",
@@ -1511,7 +1511,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeChar:
                             i32 = FoamArraySelectChar(
                                 ref (szUnmanaged), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1521,7 +1521,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeUChar:
                             i32 = FoamArraySelectUChar(
                                 ref (a8), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sz = a8.ToString();
@@ -1531,7 +1531,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeShort:
                             i32 = FoamArraySelectShort(
                                 ref (s16), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ", s16.ToString());
@@ -1540,7 +1540,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeUShort:
                             i32 = FoamArraySelectUShort(
                                 ref (u16), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ", u16.ToString());
@@ -1549,7 +1549,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeLong:
                             i32 = FoamArraySelectLong(
                                 ref (x32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ", x32.ToString());
@@ -1558,7 +1558,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeULong:
                             i32 = FoamArraySelectULong(
                                 ref (u32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ", u32.ToString());
@@ -1567,7 +1567,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
                             i32 = FoamArraySelectLongLong(
                                 ref (x64), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ", x64.ToString());
@@ -1576,7 +1576,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
                             i32 = FoamArraySelectULongLong(
                                 ref (u64), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ", u64.ToString());
@@ -1585,7 +1585,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeFloat:
                             i32 = FoamArraySelectFloat(
                                 ref (f32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 System.Console.Write("{0} ", f32);
@@ -1594,7 +1594,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeDouble:
                             i32 = FoamArraySelectDouble(
                                 ref (d64),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
@@ -1604,7 +1604,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeString:
                             i32 = FoamArraySelectString(
                                 ref (szUnmanaged),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
@@ -1616,7 +1616,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
                             i32 = FoamArraySelectStringCrypt(
                                 ref (szUnmanaged),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
@@ -1649,7 +1649,7 @@ namespace foam_cswrapper
                             // The sub-unit handle is selected from the parent and only read here;
                             // it is never freed by the dump.
                             hSubData = FoamArraySelectSubUnit(name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (isData(hSubData))
                             { // digg
                                 EnumDataUnit(hSubData, arg_iIndent + 1);
@@ -1777,14 +1777,14 @@ namespace foam_cswrapper
                     switch (arg_Type)
                     {
                         case FOAM_DATA_TYPE.FoamTypeBool:
-                            i32 = FoamArraySelectBool(ref (x32), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectBool(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", x32.ToString().ToUpper());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeChar:
-                            i32 = FoamArraySelectChar(ref (szUnmanaged), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectChar(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1792,7 +1792,7 @@ namespace foam_cswrapper
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUChar:
-                            i32 = FoamArraySelectUChar(ref (a8), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectUChar(ref (a8), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sz = a8.ToString();
@@ -1800,49 +1800,49 @@ namespace foam_cswrapper
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeShort:
-                            i32 = FoamArraySelectShort(ref (s16), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectShort(ref (s16), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", s16);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUShort:
-                            i32 = FoamArraySelectUShort(ref (u16), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectUShort(ref (u16), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", u16);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLong:
-                            i32 = FoamArraySelectLong(ref (x32), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectLong(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", x32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULong:
-                            i32 = FoamArraySelectULong(ref (u32), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectULong(ref (u32), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", u32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
-                            i32 = FoamArraySelectLongLong(ref (x64), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectLongLong(ref (x64), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", x64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
-                            i32 = FoamArraySelectULongLong(ref (u64), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectULongLong(ref (u64), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", u64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            i32 = FoamArraySelectFloat(ref (f32), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectFloat(ref (f32), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
                                 sb.AppendFormat("{0} ", f32);
@@ -1851,7 +1851,7 @@ namespace foam_cswrapper
                         case FOAM_DATA_TYPE.FoamTypeDouble:
                             i32 = FoamArraySelectDouble(
                                 ref (d64),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {
@@ -1859,7 +1859,7 @@ namespace foam_cswrapper
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
-                            i32 = FoamArraySelectString(ref (szUnmanaged), name, (int)iIndex,arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectString(ref (szUnmanaged), name, iIndex,arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {	// dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1867,7 +1867,7 @@ namespace foam_cswrapper
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
-                            i32 = FoamArraySelectStringCrypt(ref (szUnmanaged), name, (int)iIndex, arg_hData, NULLDataUnit);
+                            i32 = FoamArraySelectStringCrypt(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
                             if (i32 > 0)
                             {	// dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1897,7 +1897,7 @@ namespace foam_cswrapper
                             {
                                 sb.AppendLine();
                             }
-                            hSubData = FoamArraySelectSubUnit(name, (int)iIndex, arg_hData, NULLDataUnit);
+                            hSubData = FoamArraySelectSubUnit(name, iIndex, arg_hData, NULLDataUnit);
                             if (isData(hSubData))
                             {	// digg
                                 // The sub-unit is dumped into its own empty buffer first and then
