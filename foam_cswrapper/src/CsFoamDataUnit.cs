@@ -1970,7 +1970,7 @@ namespace foam_cswrapper
             try
             {
                 type = FoamGetFirstElement(arg_hData, ref name, ref hHandle);
-                while (type != 0)
+                while (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
                     // Copied at once, before the next FoamGetNextElement call overwrites name.
                     String s = Marshal.PtrToStringAnsi(name); // otherwise encoding mess
@@ -2007,7 +2007,7 @@ namespace foam_cswrapper
                 // Same walk as EnumDataUnit, except each member is appended to arg_sBuf instead of
                 // going to the console.
                 type = FoamGetFirstElement(arg_hData, ref name, ref hHandle);
-                while (type != 0)
+                while (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
                     String s = Marshal.PtrToStringAnsi(name); // otherwise encoding mess
 
@@ -6299,7 +6299,7 @@ namespace foam_cswrapper
                 FOAM_DATA_TYPE type = arg_roSource.getFirstElement(
                     ref (sMemberName), ref (hEnum));
 
-                while (type != 0)
+                while (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
                     if (!copyElementFrom(ref (arg_roSource), sMemberName))
                     {
@@ -6321,14 +6321,14 @@ namespace foam_cswrapper
                 FOAM_DATA_TYPE type = arg_roSource.getElementType(
                     strippedarg_sMemberName);
 
-                if (type != 0)
+                if (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {	// 0 = FoamTypeInvalid
                     bool isOk = true;
 
                     FOAM_DATA_TYPE arg_type = getElementType(
                         strippedarg_sMemberName);
 
-                    if (arg_type != 0 && arg_type != type)
+                    if (arg_type != FOAM_DATA_TYPE.FoamTypeInvalid && arg_type != type)
                     {	// INVALID_TYPE &
                         // do not change type flag of a
                         // member so remove it, here
@@ -6472,7 +6472,7 @@ namespace foam_cswrapper
                                                     ref (hEnum));
                                             // Stops at the first member that fails to merge and
                                             // reports false.
-                                            while (subtype != 0 && isOk)
+                                            while (subtype != FOAM_DATA_TYPE.FoamTypeInvalid && isOk)
                                             { // recursive call to copyElementFrom member by member
                                                 isOk = subTarget.copyElementFrom(ref (subSource),
                                                         sMemberName, -1);

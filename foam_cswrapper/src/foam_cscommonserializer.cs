@@ -171,7 +171,7 @@ namespace foam_cswrapper
             {
                 // Values whose integer value is above 19 are stored as FoamTypeInvalid. Values
                 // below zero pass through unchanged.
-                m_fdtFoamType = ((int)value > 19) ? 
+                m_fdtFoamType = (value > FOAM_DATA_TYPE.FoamTypeMax) ? 
                     FOAM_DATA_TYPE.FoamTypeInvalid : value;
             }
         }
