@@ -1303,8 +1303,7 @@ namespace foam_cswrapper
 
             if (this.isData())
             {
-                IntPtr sz = System.IntPtr.Zero;
-                sz = Foam2String(m_hData, mode);
+                IntPtr sz = Foam2String(m_hData, mode);
                 if (sz != System.IntPtr.Zero)
                 {	// convert from unmanaged string
                     // !!Caution!! does only work with C-Strings
@@ -3432,7 +3431,6 @@ namespace foam_cswrapper
                 // A member with no readable index 0 gives arg_sDefault, not an empty array.
                 if (index > 0)
                 {
-                    returnValue = new string[innerArray.Count];
                     returnValue = (string[])innerArray.ToArray(typeof(string));
                 }
                 else
@@ -3518,7 +3516,6 @@ namespace foam_cswrapper
 
                 if (index > 0)
                 {
-                    returnValue = new string[innerArray.Count];
                     returnValue = (string[])innerArray.ToArray(typeof(string));
                 }
                 else
@@ -3934,7 +3931,6 @@ namespace foam_cswrapper
                     index++;
                 }
 
-                returnValue = new string[innerArray.Count];
                 returnValue = (string[])innerArray.ToArray(typeof(string));
             }
             catch (Exception e)
@@ -4006,7 +4002,6 @@ namespace foam_cswrapper
                     index++;
                 }
 
-                returnValue = new string[innerArray.Count];
                 returnValue = (string[])innerArray.ToArray(typeof(string));
             }
             catch (Exception e)
@@ -6313,7 +6308,6 @@ namespace foam_cswrapper
 
             // else...
             arg_iFuzzyIndex = arg_iIndex;
-            strippedarg_sMemberName = null;
             if ((strippedarg_sMemberName =
                 getCorrectMemberName(arg_sMemberName,
                 arg_iFuzzyIndex, ref (arg_iFuzzyIndex))) != null)

@@ -670,8 +670,7 @@ namespace foam_cswrapper
             // the method returns silently, with no error reported to the caller.
             if (oClient.isOk())
             {
-                bool bOk = oClient.isOk();
-                if (bOk && arg_oData.isData())
+                if (arg_oData.isData())
                 {
                     oClient.sendData(ref arg_oData);
                 }
