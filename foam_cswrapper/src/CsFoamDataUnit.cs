@@ -1266,20 +1266,20 @@ namespace foam_cswrapper
                 // Each search starts from a fresh cursor; getNextIndex continues from whatever
                 // this handle holds.
                 IntPtr hHandle = NULLEnumHandle;
-                int a = getFirstIndex(strippedarg_sMemberName, ref(hHandle));
+                int iIndex = getFirstIndex(strippedarg_sMemberName, ref(hHandle));
                 // The walk stops at the wanted index or at the end marker -1. It does not assume
                 // contiguous indices, so a member holding only indices 0 and 5 reports 5 as set
                 // and 3 as not set.
-                while (a != -1 && a != i)
+                while (iIndex != -1 && iIndex != i)
                 {
-                    a = getNextIndex(strippedarg_sMemberName, ref(hHandle));
+                    iIndex = getNextIndex(strippedarg_sMemberName, ref(hHandle));
                 }
                 if (strippedarg_sMemberName !=
                     arg_sMemberName)
                 {
                     strippedarg_sMemberName = null;
                 }
-                if (a == i)
+                if (iIndex == i)
                 {
                     isOk = true;
                 }
@@ -3581,23 +3581,23 @@ namespace foam_cswrapper
             try
             {
                 returnValue = new string[getMemberCount(arg_sName)];
-                int index = 0;
+                int rc = 0;
                 arg_piErrStore = 0;
                 for (int i = 0; i < returnValue.Length; i++)
                 {
                     IntPtr storage = IntPtr.Zero;
                     IntPtr hString =
                         Marshal.StringToHGlobalAnsi(arg_sName);
-                    index = FoamArraySelectString(ref storage, hString, i, 
+                    rc = FoamArraySelectString(ref storage, hString, i, 
                                                     m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(hString);
-                    if (index == 0)
+                    if (rc == 0)
                     {
                         return (arg_sDefault);
                     }
                     else
                     {
-                        arg_piErrStore = index;
+                        arg_piErrStore = rc;
                         returnValue[i] =
                             Marshal.PtrToStringAnsi(storage);
                     }
@@ -3668,22 +3668,22 @@ namespace foam_cswrapper
             {
                 // UTF-8 counterpart of getStringArray2, with the same all-or-default rule.
                 returnValue = new string[getMemberCount(arg_sName)];
-                int index = 0;
+                int rc = 0;
                 arg_piErrStore = 0;
                 for (int i = 0; i < returnValue.Length; i++)
                 {
                     IntPtr storage = IntPtr.Zero;
                     IntPtr hString =
                         Marshal.StringToHGlobalAnsi(arg_sName);
-                    index = FoamArraySelectString(ref storage, hString, i, m_hData, NULLDataUnit);
+                    rc = FoamArraySelectString(ref storage, hString, i, m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(hString);
-                    if (index == 0)
+                    if (rc == 0)
                     {
                         return (arg_sDefault);
                     }
                     else
                     {
-                        arg_piErrStore = index;
+                        arg_piErrStore = rc;
                         returnValue[i] =
                             Utf8Ptr2String(storage);
                     }
@@ -4523,8 +4523,8 @@ namespace foam_cswrapper
             {
                 // The temporary wrapper takes the handle with AutoDelete false, so neither it nor
                 // its finalizer frees this unit's data after the send.
-                CsFoamDataUnit oImpCompatRoot = new CsFoamDataUnit(m_hData);
-                bReturn = oCon.sendData(ref (oImpCompatRoot));
+                CsFoamDataUnit oData = new CsFoamDataUnit(m_hData);
+                bReturn = oCon.sendData(ref (oData));
                 oCon.disconnectFromServer();
             }
 
@@ -6319,10 +6319,10 @@ namespace foam_cswrapper
                 {	// 0 = FoamTypeInvalid
                     bool isOk = true;
 
-                    FOAM_DATA_TYPE arg_type = getElementType(
+                    FOAM_DATA_TYPE targetType = getElementType(
                         strippedarg_sMemberName);
 
-                    if (arg_type != FOAM_DATA_TYPE.FoamTypeInvalid && arg_type != type)
+                    if (targetType != FOAM_DATA_TYPE.FoamTypeInvalid && targetType != type)
                     {	// INVALID_TYPE &
                         // do not change type flag of a
                         // member so remove it, here
@@ -6335,16 +6335,16 @@ namespace foam_cswrapper
                     if (arg_iFuzzyIndex == -1)
                     {
                         IntPtr hEnum = NULLEnumHandle;
-                        int a = arg_roSource.getFirstIndex(
+                        int iIndex = arg_roSource.getFirstIndex(
                             strippedarg_sMemberName, ref (hEnum));
 
-                        while (a != -1 && isOk)
+                        while (iIndex != -1 && isOk)
                         {
                             // use recursive call here for access
                             // to array indices
                             isOk = copyElementFrom(ref (arg_roSource),
-                                strippedarg_sMemberName, a);
-                            a = arg_roSource.getNextIndex(
+                                strippedarg_sMemberName, iIndex);
+                            iIndex = arg_roSource.getNextIndex(
                                 strippedarg_sMemberName, ref (hEnum));
                         }
                     }
