@@ -1251,13 +1251,13 @@ namespace foam_cswrapper
             // getCorrectMemberName first, and a null result (for example an empty name) returns
             // false at once.
             int i = -1;
-            int arg_iFuzzyIndex = arg_iIndex;
+            int iMemberIndex = arg_iIndex;
             bool isOk = false;
-            string strippedarg_sMemberName = null;
-            if ((strippedarg_sMemberName =
-                getCorrectMemberName(arg_sMemberName, arg_iFuzzyIndex, ref(arg_iFuzzyIndex))) != null)
+            string sStrippedName = null;
+            if ((sStrippedName =
+                getCorrectMemberName(arg_sMemberName, iMemberIndex, ref(iMemberIndex))) != null)
             {
-                i = arg_iFuzzyIndex;
+                i = iMemberIndex;
                 // -1 is mapped to index 0 for the search.
                 if (i == -1)
                 {
@@ -1266,18 +1266,18 @@ namespace foam_cswrapper
                 // Each search starts from a fresh cursor; getNextIndex continues from whatever
                 // this handle holds.
                 IntPtr hHandle = NULLEnumHandle;
-                int iIndex = getFirstIndex(strippedarg_sMemberName, ref(hHandle));
+                int iIndex = getFirstIndex(sStrippedName, ref(hHandle));
                 // The walk stops at the wanted index or at the end marker -1. It does not assume
                 // contiguous indices, so a member holding only indices 0 and 5 reports 5 as set
                 // and 3 as not set.
                 while (iIndex != -1 && iIndex != i)
                 {
-                    iIndex = getNextIndex(strippedarg_sMemberName, ref(hHandle));
+                    iIndex = getNextIndex(sStrippedName, ref(hHandle));
                 }
-                if (strippedarg_sMemberName !=
+                if (sStrippedName !=
                     arg_sMemberName)
                 {
-                    strippedarg_sMemberName = null;
+                    sStrippedName = null;
                 }
                 if (iIndex == i)
                 {
@@ -4447,12 +4447,12 @@ namespace foam_cswrapper
             // through, so "m1" with index 3 yields "m1" and 3. arg_riCorrectIndexStorage is
             // written only when a name is returned. The name must not be null, because .Length is
             // read first.
-            string strippedarg_sMemberName;
+            string sStrippedName;
 
             if (arg_sFuzzyMemberName.Length > 0)
             {
                 int iTest;
-                strippedarg_sMemberName = arg_sFuzzyMemberName;
+                sStrippedName = arg_sFuzzyMemberName;
                 if (arg_sFuzzyMemberName.LastIndexOf(
                     ']') == arg_sFuzzyMemberName.Length - 1)
                 {
@@ -4466,7 +4466,7 @@ namespace foam_cswrapper
                             // once the name is marshalled, so the library sees "List" for
                             // "List[2]". It also makes the result compare unequal to the input
                             // string, and the callers compare against it.
-                            strippedarg_sMemberName = arg_sFuzzyMemberName.
+                            sStrippedName = arg_sFuzzyMemberName.
                                 Substring(0, iTest) + '\0';
                             if (arg_iFuzzyIndex == -1)
                             {
@@ -4488,7 +4488,7 @@ namespace foam_cswrapper
                 arg_riCorrectIndexStorage =
                     arg_iFuzzyIndex;
 
-                return (strippedarg_sMemberName);
+                return (sStrippedName);
             }
             return (null);
         }
@@ -6281,8 +6281,8 @@ namespace foam_cswrapper
         copyElementFrom(ref CsFoamDataUnit arg_roSource,
             String arg_sMemberName, int arg_iIndex = 0)
         {
-            int arg_iFuzzyIndex;
-            string strippedarg_sMemberName;
+            int iMemberIndex;
+            string sStrippedName;
 
             // A null member name copies every member of the source. Each one goes through the
             // two-argument overload, which copies all of its indices. The copy stops at the first
@@ -6307,45 +6307,45 @@ namespace foam_cswrapper
             }
 
             // else...
-            arg_iFuzzyIndex = arg_iIndex;
-            if ((strippedarg_sMemberName =
+            iMemberIndex = arg_iIndex;
+            if ((sStrippedName =
                 getCorrectMemberName(arg_sMemberName,
-                arg_iFuzzyIndex, ref (arg_iFuzzyIndex))) != null)
+                iMemberIndex, ref (iMemberIndex))) != null)
             {
                 FOAM_DATA_TYPE type = arg_roSource.getElementType(
-                    strippedarg_sMemberName);
+                    sStrippedName);
 
                 if (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {	// 0 = FoamTypeInvalid
                     bool isOk = true;
 
                     FOAM_DATA_TYPE targetType = getElementType(
-                        strippedarg_sMemberName);
+                        sStrippedName);
 
                     if (targetType != FOAM_DATA_TYPE.FoamTypeInvalid && targetType != type)
                     {	// INVALID_TYPE &
                         // do not change type flag of a
                         // member so remove it, here
-                        removeElement(strippedarg_sMemberName, -1);
+                        removeElement(sStrippedName, -1);
                     }
 
                     // -1 means all indices. The source indices are enumerated, and each one is
                     // copied by a recursive call with that index. The loop stops at the first
                     // failed index.
-                    if (arg_iFuzzyIndex == -1)
+                    if (iMemberIndex == -1)
                     {
                         IntPtr hEnum = NULLEnumHandle;
                         int iIndex = arg_roSource.getFirstIndex(
-                            strippedarg_sMemberName, ref (hEnum));
+                            sStrippedName, ref (hEnum));
 
                         while (iIndex != -1 && isOk)
                         {
                             // use recursive call here for access
                             // to array indices
                             isOk = copyElementFrom(ref (arg_roSource),
-                                strippedarg_sMemberName, iIndex);
+                                sStrippedName, iIndex);
                             iIndex = arg_roSource.getNextIndex(
-                                strippedarg_sMemberName, ref (hEnum));
+                                sStrippedName, ref (hEnum));
                         }
                     }
                     else
@@ -6361,79 +6361,79 @@ namespace foam_cswrapper
                         {
                             case FOAM_DATA_TYPE.FoamTypeBool:
                                 {
-                                    setBool(strippedarg_sMemberName,
-                                        arg_roSource.getBool(strippedarg_sMemberName,
-                                        false, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setBool(sStrippedName,
+                                        arg_roSource.getBool(sStrippedName,
+                                        false, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeChar:
                                 {
-                                    setChar(strippedarg_sMemberName,
-                                        arg_roSource.getChar(strippedarg_sMemberName,
-                                        ' ', ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setChar(sStrippedName,
+                                        arg_roSource.getChar(sStrippedName,
+                                        ' ', ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeShort:
                                 {
-                                    setShort(strippedarg_sMemberName,
-                                        arg_roSource.getShort(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setShort(sStrippedName,
+                                        arg_roSource.getShort(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeUShort:
                                 {
-                                    setUShort(strippedarg_sMemberName,
-                                        arg_roSource.getUShort(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setUShort(sStrippedName,
+                                        arg_roSource.getUShort(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeLong:
                                 {
-                                    setLong(strippedarg_sMemberName,
-                                        arg_roSource.getLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setLong(sStrippedName,
+                                        arg_roSource.getLong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeULong:
                                 {
-                                    setULong(strippedarg_sMemberName,
-                                        arg_roSource.getULong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setULong(sStrippedName,
+                                        arg_roSource.getULong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeLongLong:
                                 {
-                                    setLongLong(strippedarg_sMemberName,
-                                        arg_roSource.getLongLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setLongLong(sStrippedName,
+                                        arg_roSource.getLongLong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeULongLong:
                                 {
-                                    setULongLong(strippedarg_sMemberName,
-                                        arg_roSource.getULongLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setULongLong(sStrippedName,
+                                        arg_roSource.getULongLong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeFloat:
                                 {
-                                    setFloat(strippedarg_sMemberName,
-                                        arg_roSource.getFloat(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setFloat(sStrippedName,
+                                        arg_roSource.getFloat(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeDouble:
                                 {
-                                    setDouble(strippedarg_sMemberName,
-                                        arg_roSource.getDouble(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setDouble(sStrippedName,
+                                        arg_roSource.getDouble(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeString:
                                 {
-                                    setString(strippedarg_sMemberName,
-                                        arg_roSource.getString(strippedarg_sMemberName,
-                                        null, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setString(sStrippedName,
+                                        arg_roSource.getString(sStrippedName,
+                                        null, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             // A struct element is inserted as a whole unit when the target has
@@ -6445,17 +6445,17 @@ namespace foam_cswrapper
                                     // Both wrappers are built with AutoDelete false, so disposing
                                     // or finalizing them frees nothing in either unit.
                                     CsFoamDataUnit subSource = new
-                                        CsFoamDataUnit(arg_roSource.getSubUnit(strippedarg_sMemberName,
-                                                                                arg_iFuzzyIndex ));
+                                        CsFoamDataUnit(arg_roSource.getSubUnit(sStrippedName,
+                                                                                iMemberIndex ));
                                     if (subSource.isData())
                                     {	// parent has subunit member
                                         CsFoamDataUnit subTarget = new
-                                            CsFoamDataUnit(getSubUnit(strippedarg_sMemberName,
-                                                                    arg_iFuzzyIndex));
+                                            CsFoamDataUnit(getSubUnit(sStrippedName,
+                                                                    iMemberIndex));
                                         if (!subTarget.isData())
                                         {
                                         // create sub unit and copy complete buffer into it
-                                            insertElementAsSubUnit(ref (subSource), strippedarg_sMemberName, arg_iFuzzyIndex);
+                                            insertElementAsSubUnit(ref (subSource), sStrippedName, iMemberIndex);
                                         }
                                         else
                                         {	// both sub units exist
@@ -6489,9 +6489,9 @@ namespace foam_cswrapper
                         } // switch (type)
                     }
 
-                    if (strippedarg_sMemberName != arg_sMemberName)
+                    if (sStrippedName != arg_sMemberName)
                     {
-                        strippedarg_sMemberName = null;
+                        sStrippedName = null;
                     }
                     return (isOk); // member successfully copied from source to target
                 } // if (type != FoamTypeInvalid) // 0 = FoamTypeInvalid
