@@ -323,10 +323,10 @@ namespace foam_cswrapper // CsFec
                 FecErrInf Err = FecGetErr();
 
                 // Err is passed to the native side by value to look up its text.
-                IntPtr x = FecGetErrText(Err);
+                IntPtr pErrText = FecGetErrText(Err);
                 // PtrToStringAnsi returns null when the native side returns a null pointer, so buf
                 // can become null.
-                buf = Marshal.PtrToStringAnsi(x);
+                buf = Marshal.PtrToStringAnsi(pErrText);
             // Returns the error record so the caller gets both the code and the text from one
             // query.
             return Err;

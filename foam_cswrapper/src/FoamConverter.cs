@@ -143,7 +143,6 @@ namespace foam_cswrapper
             UInt64 ullValue = 0;
             Double dblValue = 0;
             float sngValue = 0;
-            IntPtr ptrValue = IntPtr.Zero;
 
             String sNameLocal = arg_sName;
 
@@ -245,7 +244,6 @@ namespace foam_cswrapper
         /// </summary>
         private void EnumFoamSer(FOAMSerializer arg_oFoamSer, ref CsFoamDataUnit arg_oData)
         {
-            String sName = string.Empty;
             try
             {
                 foreach (SerFoamData oSerFoamData in arg_oFoamSer.Data)
@@ -262,8 +260,6 @@ namespace foam_cswrapper
         }
         private void EnumSerFoamDataArray(String arg_sName, FOAM_DATA_TYPE arg_Type, Int32 arg_iIndex, Object arg_oValue, ref CsFoamDataUnit arg_oData)
         {
-            CsFoamDataUnit oDataSub = new CsFoamDataUnit();
-
             String sNameLocal = arg_sName;
             Int32 iIndex = arg_iIndex;
             try
@@ -543,9 +539,6 @@ namespace foam_cswrapper
         private void ParseXML2Data(XmlDocument arg_xdXmlDoc, XmlElement arg_xnXmlElem,
                                    ref CsFoamDataUnit arg_oData)
         {
-            String sValue;
-            
-
             XmlNode xmlNode;
             while (arg_xnXmlElem != null)
             {
@@ -558,7 +551,6 @@ namespace foam_cswrapper
                 String sTag = arg_xnXmlElem.Name;
                 xmlNode = arg_xnXmlElem.Attributes.GetNamedItem("xsi:type");
                 String sType = (xmlNode != null ? xmlNode.Value : "");
-                sValue = arg_xnXmlElem.Value;
                 // Only an element named "anyType" with xsi:type "FoamData" becomes an entry at
                 // this level. The attribute is looked up by its literal prefixed name, so another
                 // prefix for the same namespace does not match.
@@ -637,17 +629,12 @@ namespace foam_cswrapper
         private void ParseXML(XmlDocument arg_xdXmlDoc, XmlElement arg_xnXmlElem, 
                               ref String arg_sDestination, ref CsFoamDataUnit arg_oData)
         {
-            String sValue;
-
             // Scans only the root element and its siblings, normally just the root. Connection and
             // Data tags are matched by exact, case-sensitive name. A later Connection tag
             // overwrites the destination set by an earlier one.
             while (arg_xnXmlElem != null)
             {
                 String sTag = arg_xnXmlElem.Name;
-                XmlNode xmlNode = arg_xnXmlElem.Attributes.GetNamedItem("xsi:type");
-                String sType = (xmlNode != null ? xmlNode.Value : "");
-                sValue = arg_xnXmlElem.Value;
                 if (sTag == "Connection")
                 {
                     ParseXML2Connection(arg_xnXmlElem, ref arg_sDestination);
