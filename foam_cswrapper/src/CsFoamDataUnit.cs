@@ -1414,7 +1414,7 @@ namespace foam_cswrapper
             IntPtr hHandle, hSubData;
             string typeName;
             int iIndex;
-            Int32 i32 = 0;
+            Int32 rc = 0;
             string sz = null;
             Int16 s16 = 0;
             UInt16 u16 = 0;
@@ -1498,114 +1498,114 @@ namespace foam_cswrapper
                     switch (arg_Type)
                     {
                         case FOAM_DATA_TYPE.FoamTypeBool:
-                            i32 = FoamArraySelectBool(
+                            rc = FoamArraySelectBool(
                                 ref (x32), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ",
                                     x32.ToString().ToUpper());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeChar:
-                            i32 = FoamArraySelectChar(
+                            rc = FoamArraySelectChar(
                                 ref (szUnmanaged), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 System.Console.Write("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUChar:
-                            i32 = FoamArraySelectUChar(
+                            rc = FoamArraySelectUChar(
                                 ref (a8), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 sz = a8.ToString();
                                 System.Console.Write("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeShort:
-                            i32 = FoamArraySelectShort(
+                            rc = FoamArraySelectShort(
                                 ref (s16), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", s16.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUShort:
-                            i32 = FoamArraySelectUShort(
+                            rc = FoamArraySelectUShort(
                                 ref (u16), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", u16.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLong:
-                            i32 = FoamArraySelectLong(
+                            rc = FoamArraySelectLong(
                                 ref (x32), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", x32.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULong:
-                            i32 = FoamArraySelectULong(
+                            rc = FoamArraySelectULong(
                                 ref (u32), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", u32.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
-                            i32 = FoamArraySelectLongLong(
+                            rc = FoamArraySelectLongLong(
                                 ref (x64), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", x64.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
-                            i32 = FoamArraySelectULongLong(
+                            rc = FoamArraySelectULongLong(
                                 ref (u64), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", u64.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            i32 = FoamArraySelectFloat(
+                            rc = FoamArraySelectFloat(
                                 ref (f32), name,
                                 iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", f32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            i32 = FoamArraySelectDouble(
+                            rc = FoamArraySelectDouble(
                                 ref (d64),
                                 name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", d64.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
-                            i32 = FoamArraySelectString(
+                            rc = FoamArraySelectString(
                                 ref (szUnmanaged),
                                 name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 // dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1613,11 +1613,11 @@ namespace foam_cswrapper
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
-                            i32 = FoamArraySelectStringCrypt(
+                            rc = FoamArraySelectStringCrypt(
                                 ref (szUnmanaged),
                                 name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 // dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1697,7 +1697,7 @@ namespace foam_cswrapper
             IntPtr hHandle, hSubData;
             string typeName;
             int iIndex;
-            Int32 i32 = 0;
+            Int32 rc = 0;
             string sz = null;
             Int16 s16 = 0;
             UInt16 u16 = 0;
@@ -1776,98 +1776,98 @@ namespace foam_cswrapper
                     switch (arg_Type)
                     {
                         case FOAM_DATA_TYPE.FoamTypeBool:
-                            i32 = FoamArraySelectBool(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectBool(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", x32.ToString().ToUpper());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeChar:
-                            i32 = FoamArraySelectChar(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectChar(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 sb.AppendFormat("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUChar:
-                            i32 = FoamArraySelectUChar(ref (a8), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectUChar(ref (a8), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sz = a8.ToString();
                                 sb.AppendFormat("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeShort:
-                            i32 = FoamArraySelectShort(ref (s16), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectShort(ref (s16), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", s16);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUShort:
-                            i32 = FoamArraySelectUShort(ref (u16), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectUShort(ref (u16), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", u16);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLong:
-                            i32 = FoamArraySelectLong(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectLong(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", x32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULong:
-                            i32 = FoamArraySelectULong(ref (u32), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectULong(ref (u32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", u32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
-                            i32 = FoamArraySelectLongLong(ref (x64), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectLongLong(ref (x64), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", x64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
-                            i32 = FoamArraySelectULongLong(ref (u64), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectULongLong(ref (u64), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", u64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            i32 = FoamArraySelectFloat(ref (f32), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectFloat(ref (f32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", f32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            i32 = FoamArraySelectDouble(
+                            rc = FoamArraySelectDouble(
                                 ref (d64),
                                 name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", d64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
-                            i32 = FoamArraySelectString(ref (szUnmanaged), name, iIndex,arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectString(ref (szUnmanaged), name, iIndex,arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {	// dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 sb.AppendFormat("\"{0}\" ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
-                            i32 = FoamArraySelectStringCrypt(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectStringCrypt(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {	// dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 sb.AppendFormat("\"{0}\" ", sz);
