@@ -1251,13 +1251,13 @@ namespace foam_cswrapper
             // getCorrectMemberName first, and a null result (for example an empty name) returns
             // false at once.
             int i = -1;
-            int arg_iFuzzyIndex = arg_iIndex;
+            int iMemberIndex = arg_iIndex;
             bool isOk = false;
-            string strippedarg_sMemberName = null;
-            if ((strippedarg_sMemberName =
-                getCorrectMemberName(arg_sMemberName, arg_iFuzzyIndex, ref(arg_iFuzzyIndex))) != null)
+            string sStrippedName = null;
+            if ((sStrippedName =
+                getCorrectMemberName(arg_sMemberName, iMemberIndex, ref(iMemberIndex))) != null)
             {
-                i = arg_iFuzzyIndex;
+                i = iMemberIndex;
                 // -1 is mapped to index 0 for the search.
                 if (i == -1)
                 {
@@ -1266,20 +1266,20 @@ namespace foam_cswrapper
                 // Each search starts from a fresh cursor; getNextIndex continues from whatever
                 // this handle holds.
                 IntPtr hHandle = NULLEnumHandle;
-                int a = getFirstIndex(strippedarg_sMemberName, ref(hHandle));
+                int iIndex = getFirstIndex(sStrippedName, ref(hHandle));
                 // The walk stops at the wanted index or at the end marker -1. It does not assume
                 // contiguous indices, so a member holding only indices 0 and 5 reports 5 as set
                 // and 3 as not set.
-                while (a != -1 && a != i)
+                while (iIndex != -1 && iIndex != i)
                 {
-                    a = getNextIndex(strippedarg_sMemberName, ref(hHandle));
+                    iIndex = getNextIndex(sStrippedName, ref(hHandle));
                 }
-                if (strippedarg_sMemberName !=
+                if (sStrippedName !=
                     arg_sMemberName)
                 {
-                    strippedarg_sMemberName = null;
+                    sStrippedName = null;
                 }
-                if (a == i)
+                if (iIndex == i)
                 {
                     isOk = true;
                 }
@@ -1303,8 +1303,7 @@ namespace foam_cswrapper
 
             if (this.isData())
             {
-                IntPtr sz = System.IntPtr.Zero;
-                sz = Foam2String(m_hData, mode);
+                IntPtr sz = Foam2String(m_hData, mode);
                 if (sz != System.IntPtr.Zero)
                 {	// convert from unmanaged string
                     // !!Caution!! does only work with C-Strings
@@ -1415,7 +1414,7 @@ namespace foam_cswrapper
             IntPtr hHandle, hSubData;
             string typeName;
             int iIndex;
-            Int32 i32 = 0;
+            Int32 rc = 0;
             string sz = null;
             Int16 s16 = 0;
             UInt16 u16 = 0;
@@ -1499,114 +1498,114 @@ namespace foam_cswrapper
                     switch (arg_Type)
                     {
                         case FOAM_DATA_TYPE.FoamTypeBool:
-                            i32 = FoamArraySelectBool(
+                            rc = FoamArraySelectBool(
                                 ref (x32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ",
                                     x32.ToString().ToUpper());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeChar:
-                            i32 = FoamArraySelectChar(
+                            rc = FoamArraySelectChar(
                                 ref (szUnmanaged), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 System.Console.Write("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUChar:
-                            i32 = FoamArraySelectUChar(
+                            rc = FoamArraySelectUChar(
                                 ref (a8), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sz = a8.ToString();
                                 System.Console.Write("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeShort:
-                            i32 = FoamArraySelectShort(
+                            rc = FoamArraySelectShort(
                                 ref (s16), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", s16.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUShort:
-                            i32 = FoamArraySelectUShort(
+                            rc = FoamArraySelectUShort(
                                 ref (u16), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", u16.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLong:
-                            i32 = FoamArraySelectLong(
+                            rc = FoamArraySelectLong(
                                 ref (x32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", x32.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULong:
-                            i32 = FoamArraySelectULong(
+                            rc = FoamArraySelectULong(
                                 ref (u32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", u32.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
-                            i32 = FoamArraySelectLongLong(
+                            rc = FoamArraySelectLongLong(
                                 ref (x64), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", x64.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
-                            i32 = FoamArraySelectULongLong(
+                            rc = FoamArraySelectULongLong(
                                 ref (u64), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", u64.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            i32 = FoamArraySelectFloat(
+                            rc = FoamArraySelectFloat(
                                 ref (f32), name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                                iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", f32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            i32 = FoamArraySelectDouble(
+                            rc = FoamArraySelectDouble(
                                 ref (d64),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 System.Console.Write("{0} ", d64.ToString());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
-                            i32 = FoamArraySelectString(
+                            rc = FoamArraySelectString(
                                 ref (szUnmanaged),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 // dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1614,11 +1613,11 @@ namespace foam_cswrapper
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
-                            i32 = FoamArraySelectStringCrypt(
+                            rc = FoamArraySelectStringCrypt(
                                 ref (szUnmanaged),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 // dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
@@ -1649,7 +1648,7 @@ namespace foam_cswrapper
                             // The sub-unit handle is selected from the parent and only read here;
                             // it is never freed by the dump.
                             hSubData = FoamArraySelectSubUnit(name,
-                                (int)iIndex, arg_hData, NULLDataUnit);
+                                iIndex, arg_hData, NULLDataUnit);
                             if (isData(hSubData))
                             { // digg
                                 EnumDataUnit(hSubData, arg_iIndent + 1);
@@ -1698,7 +1697,7 @@ namespace foam_cswrapper
             IntPtr hHandle, hSubData;
             string typeName;
             int iIndex;
-            Int32 i32 = 0;
+            Int32 rc = 0;
             string sz = null;
             Int16 s16 = 0;
             UInt16 u16 = 0;
@@ -1777,98 +1776,98 @@ namespace foam_cswrapper
                     switch (arg_Type)
                     {
                         case FOAM_DATA_TYPE.FoamTypeBool:
-                            i32 = FoamArraySelectBool(ref (x32), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectBool(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", x32.ToString().ToUpper());
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeChar:
-                            i32 = FoamArraySelectChar(ref (szUnmanaged), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectChar(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 sb.AppendFormat("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUChar:
-                            i32 = FoamArraySelectUChar(ref (a8), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectUChar(ref (a8), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sz = a8.ToString();
                                 sb.AppendFormat("{0} ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeShort:
-                            i32 = FoamArraySelectShort(ref (s16), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectShort(ref (s16), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", s16);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeUShort:
-                            i32 = FoamArraySelectUShort(ref (u16), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectUShort(ref (u16), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", u16);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLong:
-                            i32 = FoamArraySelectLong(ref (x32), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectLong(ref (x32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", x32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULong:
-                            i32 = FoamArraySelectULong(ref (u32), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectULong(ref (u32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", u32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeLongLong:
-                            i32 = FoamArraySelectLongLong(ref (x64), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectLongLong(ref (x64), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", x64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeULongLong:
-                            i32 = FoamArraySelectULongLong(ref (u64), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectULongLong(ref (u64), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", u64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeFloat:
-                            i32 = FoamArraySelectFloat(ref (f32), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectFloat(ref (f32), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", f32);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeDouble:
-                            i32 = FoamArraySelectDouble(
+                            rc = FoamArraySelectDouble(
                                 ref (d64),
-                                name, (int)iIndex,
+                                name, iIndex,
                                 arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            if (rc > 0)
                             {
                                 sb.AppendFormat("{0} ", d64);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeString:
-                            i32 = FoamArraySelectString(ref (szUnmanaged), name, (int)iIndex,arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectString(ref (szUnmanaged), name, iIndex,arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {	// dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 sb.AppendFormat("\"{0}\" ", sz);
                             }
                             break;
                         case FOAM_DATA_TYPE.FoamTypeStringCrypt:
-                            i32 = FoamArraySelectStringCrypt(ref (szUnmanaged), name, (int)iIndex, arg_hData, NULLDataUnit);
-                            if (i32 > 0)
+                            rc = FoamArraySelectStringCrypt(ref (szUnmanaged), name, iIndex, arg_hData, NULLDataUnit);
+                            if (rc > 0)
                             {	// dump as ASCII:
                                 sz = Marshal.PtrToStringAnsi(szUnmanaged);
                                 sb.AppendFormat("\"{0}\" ", sz);
@@ -1897,7 +1896,7 @@ namespace foam_cswrapper
                             {
                                 sb.AppendLine();
                             }
-                            hSubData = FoamArraySelectSubUnit(name, (int)iIndex, arg_hData, NULLDataUnit);
+                            hSubData = FoamArraySelectSubUnit(name, iIndex, arg_hData, NULLDataUnit);
                             if (isData(hSubData))
                             {	// digg
                                 // The sub-unit is dumped into its own empty buffer first and then
@@ -1970,7 +1969,7 @@ namespace foam_cswrapper
             try
             {
                 type = FoamGetFirstElement(arg_hData, ref name, ref hHandle);
-                while (type != 0)
+                while (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
                     // Copied at once, before the next FoamGetNextElement call overwrites name.
                     String s = Marshal.PtrToStringAnsi(name); // otherwise encoding mess
@@ -2007,7 +2006,7 @@ namespace foam_cswrapper
                 // Same walk as EnumDataUnit, except each member is appended to arg_sBuf instead of
                 // going to the console.
                 type = FoamGetFirstElement(arg_hData, ref name, ref hHandle);
-                while (type != 0)
+                while (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
                     String s = Marshal.PtrToStringAnsi(name); // otherwise encoding mess
 
@@ -3432,7 +3431,6 @@ namespace foam_cswrapper
                 // A member with no readable index 0 gives arg_sDefault, not an empty array.
                 if (index > 0)
                 {
-                    returnValue = new string[innerArray.Count];
                     returnValue = (string[])innerArray.ToArray(typeof(string));
                 }
                 else
@@ -3518,7 +3516,6 @@ namespace foam_cswrapper
 
                 if (index > 0)
                 {
-                    returnValue = new string[innerArray.Count];
                     returnValue = (string[])innerArray.ToArray(typeof(string));
                 }
                 else
@@ -3584,23 +3581,23 @@ namespace foam_cswrapper
             try
             {
                 returnValue = new string[getMemberCount(arg_sName)];
-                int index = 0;
+                int rc = 0;
                 arg_piErrStore = 0;
                 for (int i = 0; i < returnValue.Length; i++)
                 {
                     IntPtr storage = IntPtr.Zero;
                     IntPtr hString =
                         Marshal.StringToHGlobalAnsi(arg_sName);
-                    index = FoamArraySelectString(ref storage, hString, i, 
+                    rc = FoamArraySelectString(ref storage, hString, i, 
                                                     m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(hString);
-                    if (index == 0)
+                    if (rc == 0)
                     {
                         return (arg_sDefault);
                     }
                     else
                     {
-                        arg_piErrStore = index;
+                        arg_piErrStore = rc;
                         returnValue[i] =
                             Marshal.PtrToStringAnsi(storage);
                     }
@@ -3671,22 +3668,22 @@ namespace foam_cswrapper
             {
                 // UTF-8 counterpart of getStringArray2, with the same all-or-default rule.
                 returnValue = new string[getMemberCount(arg_sName)];
-                int index = 0;
+                int rc = 0;
                 arg_piErrStore = 0;
                 for (int i = 0; i < returnValue.Length; i++)
                 {
                     IntPtr storage = IntPtr.Zero;
                     IntPtr hString =
                         Marshal.StringToHGlobalAnsi(arg_sName);
-                    index = FoamArraySelectString(ref storage, hString, i, m_hData, NULLDataUnit);
+                    rc = FoamArraySelectString(ref storage, hString, i, m_hData, NULLDataUnit);
                     Marshal.FreeHGlobal(hString);
-                    if (index == 0)
+                    if (rc == 0)
                     {
                         return (arg_sDefault);
                     }
                     else
                     {
-                        arg_piErrStore = index;
+                        arg_piErrStore = rc;
                         returnValue[i] =
                             Utf8Ptr2String(storage);
                     }
@@ -3934,7 +3931,6 @@ namespace foam_cswrapper
                     index++;
                 }
 
-                returnValue = new string[innerArray.Count];
                 returnValue = (string[])innerArray.ToArray(typeof(string));
             }
             catch (Exception e)
@@ -4006,7 +4002,6 @@ namespace foam_cswrapper
                     index++;
                 }
 
-                returnValue = new string[innerArray.Count];
                 returnValue = (string[])innerArray.ToArray(typeof(string));
             }
             catch (Exception e)
@@ -4452,12 +4447,12 @@ namespace foam_cswrapper
             // through, so "m1" with index 3 yields "m1" and 3. arg_riCorrectIndexStorage is
             // written only when a name is returned. The name must not be null, because .Length is
             // read first.
-            string strippedarg_sMemberName;
+            string sStrippedName;
 
             if (arg_sFuzzyMemberName.Length > 0)
             {
                 int iTest;
-                strippedarg_sMemberName = arg_sFuzzyMemberName;
+                sStrippedName = arg_sFuzzyMemberName;
                 if (arg_sFuzzyMemberName.LastIndexOf(
                     ']') == arg_sFuzzyMemberName.Length - 1)
                 {
@@ -4471,7 +4466,7 @@ namespace foam_cswrapper
                             // once the name is marshalled, so the library sees "List" for
                             // "List[2]". It also makes the result compare unequal to the input
                             // string, and the callers compare against it.
-                            strippedarg_sMemberName = arg_sFuzzyMemberName.
+                            sStrippedName = arg_sFuzzyMemberName.
                                 Substring(0, iTest) + '\0';
                             if (arg_iFuzzyIndex == -1)
                             {
@@ -4493,7 +4488,7 @@ namespace foam_cswrapper
                 arg_riCorrectIndexStorage =
                     arg_iFuzzyIndex;
 
-                return (strippedarg_sMemberName);
+                return (sStrippedName);
             }
             return (null);
         }
@@ -4528,8 +4523,8 @@ namespace foam_cswrapper
             {
                 // The temporary wrapper takes the handle with AutoDelete false, so neither it nor
                 // its finalizer frees this unit's data after the send.
-                CsFoamDataUnit oImpCompatRoot = new CsFoamDataUnit(m_hData);
-                bReturn = oCon.sendData(ref (oImpCompatRoot));
+                CsFoamDataUnit oData = new CsFoamDataUnit(m_hData);
+                bReturn = oCon.sendData(ref (oData));
                 oCon.disconnectFromServer();
             }
 
@@ -6286,8 +6281,8 @@ namespace foam_cswrapper
         copyElementFrom(ref CsFoamDataUnit arg_roSource,
             String arg_sMemberName, int arg_iIndex = 0)
         {
-            int arg_iFuzzyIndex;
-            string strippedarg_sMemberName;
+            int iMemberIndex;
+            string sStrippedName;
 
             // A null member name copies every member of the source. Each one goes through the
             // two-argument overload, which copies all of its indices. The copy stops at the first
@@ -6299,7 +6294,7 @@ namespace foam_cswrapper
                 FOAM_DATA_TYPE type = arg_roSource.getFirstElement(
                     ref (sMemberName), ref (hEnum));
 
-                while (type != 0)
+                while (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {
                     if (!copyElementFrom(ref (arg_roSource), sMemberName))
                     {
@@ -6312,46 +6307,45 @@ namespace foam_cswrapper
             }
 
             // else...
-            arg_iFuzzyIndex = arg_iIndex;
-            strippedarg_sMemberName = null;
-            if ((strippedarg_sMemberName =
+            iMemberIndex = arg_iIndex;
+            if ((sStrippedName =
                 getCorrectMemberName(arg_sMemberName,
-                arg_iFuzzyIndex, ref (arg_iFuzzyIndex))) != null)
+                iMemberIndex, ref (iMemberIndex))) != null)
             {
                 FOAM_DATA_TYPE type = arg_roSource.getElementType(
-                    strippedarg_sMemberName);
+                    sStrippedName);
 
-                if (type != 0)
+                if (type != FOAM_DATA_TYPE.FoamTypeInvalid)
                 {	// 0 = FoamTypeInvalid
                     bool isOk = true;
 
-                    FOAM_DATA_TYPE arg_type = getElementType(
-                        strippedarg_sMemberName);
+                    FOAM_DATA_TYPE targetType = getElementType(
+                        sStrippedName);
 
-                    if (arg_type != 0 && arg_type != type)
+                    if (targetType != FOAM_DATA_TYPE.FoamTypeInvalid && targetType != type)
                     {	// INVALID_TYPE &
                         // do not change type flag of a
                         // member so remove it, here
-                        removeElement(strippedarg_sMemberName, -1);
+                        removeElement(sStrippedName, -1);
                     }
 
                     // -1 means all indices. The source indices are enumerated, and each one is
                     // copied by a recursive call with that index. The loop stops at the first
                     // failed index.
-                    if (arg_iFuzzyIndex == -1)
+                    if (iMemberIndex == -1)
                     {
                         IntPtr hEnum = NULLEnumHandle;
-                        int a = arg_roSource.getFirstIndex(
-                            strippedarg_sMemberName, ref (hEnum));
+                        int iIndex = arg_roSource.getFirstIndex(
+                            sStrippedName, ref (hEnum));
 
-                        while (a != -1 && isOk)
+                        while (iIndex != -1 && isOk)
                         {
                             // use recursive call here for access
                             // to array indices
                             isOk = copyElementFrom(ref (arg_roSource),
-                                strippedarg_sMemberName, a);
-                            a = arg_roSource.getNextIndex(
-                                strippedarg_sMemberName, ref (hEnum));
+                                sStrippedName, iIndex);
+                            iIndex = arg_roSource.getNextIndex(
+                                sStrippedName, ref (hEnum));
                         }
                     }
                     else
@@ -6367,79 +6361,79 @@ namespace foam_cswrapper
                         {
                             case FOAM_DATA_TYPE.FoamTypeBool:
                                 {
-                                    setBool(strippedarg_sMemberName,
-                                        arg_roSource.getBool(strippedarg_sMemberName,
-                                        false, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setBool(sStrippedName,
+                                        arg_roSource.getBool(sStrippedName,
+                                        false, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeChar:
                                 {
-                                    setChar(strippedarg_sMemberName,
-                                        arg_roSource.getChar(strippedarg_sMemberName,
-                                        ' ', ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setChar(sStrippedName,
+                                        arg_roSource.getChar(sStrippedName,
+                                        ' ', ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeShort:
                                 {
-                                    setShort(strippedarg_sMemberName,
-                                        arg_roSource.getShort(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setShort(sStrippedName,
+                                        arg_roSource.getShort(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeUShort:
                                 {
-                                    setUShort(strippedarg_sMemberName,
-                                        arg_roSource.getUShort(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setUShort(sStrippedName,
+                                        arg_roSource.getUShort(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeLong:
                                 {
-                                    setLong(strippedarg_sMemberName,
-                                        arg_roSource.getLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setLong(sStrippedName,
+                                        arg_roSource.getLong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeULong:
                                 {
-                                    setULong(strippedarg_sMemberName,
-                                        arg_roSource.getULong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setULong(sStrippedName,
+                                        arg_roSource.getULong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeLongLong:
                                 {
-                                    setLongLong(strippedarg_sMemberName,
-                                        arg_roSource.getLongLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setLongLong(sStrippedName,
+                                        arg_roSource.getLongLong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeULongLong:
                                 {
-                                    setULongLong(strippedarg_sMemberName,
-                                        arg_roSource.getULongLong(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setULongLong(sStrippedName,
+                                        arg_roSource.getULongLong(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeFloat:
                                 {
-                                    setFloat(strippedarg_sMemberName,
-                                        arg_roSource.getFloat(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setFloat(sStrippedName,
+                                        arg_roSource.getFloat(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeDouble:
                                 {
-                                    setDouble(strippedarg_sMemberName,
-                                        arg_roSource.getDouble(strippedarg_sMemberName,
-                                        0, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setDouble(sStrippedName,
+                                        arg_roSource.getDouble(sStrippedName,
+                                        0, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             case FOAM_DATA_TYPE.FoamTypeString:
                                 {
-                                    setString(strippedarg_sMemberName,
-                                        arg_roSource.getString(strippedarg_sMemberName,
-                                        null, ref (retc), arg_iFuzzyIndex), arg_iFuzzyIndex);
+                                    setString(sStrippedName,
+                                        arg_roSource.getString(sStrippedName,
+                                        null, ref (retc), iMemberIndex), iMemberIndex);
                                 }
                                 break;
                             // A struct element is inserted as a whole unit when the target has
@@ -6451,17 +6445,17 @@ namespace foam_cswrapper
                                     // Both wrappers are built with AutoDelete false, so disposing
                                     // or finalizing them frees nothing in either unit.
                                     CsFoamDataUnit subSource = new
-                                        CsFoamDataUnit(arg_roSource.getSubUnit(strippedarg_sMemberName,
-                                                                                arg_iFuzzyIndex ));
+                                        CsFoamDataUnit(arg_roSource.getSubUnit(sStrippedName,
+                                                                                iMemberIndex ));
                                     if (subSource.isData())
                                     {	// parent has subunit member
                                         CsFoamDataUnit subTarget = new
-                                            CsFoamDataUnit(getSubUnit(strippedarg_sMemberName,
-                                                                    arg_iFuzzyIndex));
+                                            CsFoamDataUnit(getSubUnit(sStrippedName,
+                                                                    iMemberIndex));
                                         if (!subTarget.isData())
                                         {
                                         // create sub unit and copy complete buffer into it
-                                            insertElementAsSubUnit(ref (subSource), strippedarg_sMemberName, arg_iFuzzyIndex);
+                                            insertElementAsSubUnit(ref (subSource), sStrippedName, iMemberIndex);
                                         }
                                         else
                                         {	// both sub units exist
@@ -6472,7 +6466,7 @@ namespace foam_cswrapper
                                                     ref (hEnum));
                                             // Stops at the first member that fails to merge and
                                             // reports false.
-                                            while (subtype != 0 && isOk)
+                                            while (subtype != FOAM_DATA_TYPE.FoamTypeInvalid && isOk)
                                             { // recursive call to copyElementFrom member by member
                                                 isOk = subTarget.copyElementFrom(ref (subSource),
                                                         sMemberName, -1);
@@ -6495,9 +6489,9 @@ namespace foam_cswrapper
                         } // switch (type)
                     }
 
-                    if (strippedarg_sMemberName != arg_sMemberName)
+                    if (sStrippedName != arg_sMemberName)
                     {
-                        strippedarg_sMemberName = null;
+                        sStrippedName = null;
                     }
                     return (isOk); // member successfully copied from source to target
                 } // if (type != FoamTypeInvalid) // 0 = FoamTypeInvalid
